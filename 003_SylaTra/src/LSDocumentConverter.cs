@@ -1,0 +1,788 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.Windows.Ink;
+using Microsoft.Win32;
+using System.IO;
+using System.Xml.Serialization;
+using System.Windows.Xps.Serialization;
+using System.Windows.Xps.Packaging;
+using System.Printing;
+using System.Windows.Shapes;
+using System.Windows.Markup;
+using System.Collections.Generic;
+using Microsoft.Office.Interop.Word;
+using System.Linq;
+using System.Windows.Media.Imaging;
+using System.Runtime.InteropServices;
+using Microsoft.Office.Core;
+using Excel = Microsoft.Office.Interop.Excel;
+using Point = System.Windows.Point;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace SylaTra
+{
+    public class OfficeToXpsConversionResult
+    {
+        public ConversionResult Result { get; set; }
+        public string ResultText { get; set; }
+        public Exception ResultError { get; set; }
+
+        public OfficeToXpsConversionResult()
+        {
+            this.Result = ConversionResult.UnexpectedError;
+            this.ResultText = string.Empty;
+        }
+
+        public OfficeToXpsConversionResult(ConversionResult result) : this()
+        {
+            this.Result = result;
+        }
+        public OfficeToXpsConversionResult(ConversionResult result, string resultText)
+            : this(result)
+        {
+            this.ResultText = resultText;
+        }
+
+        public OfficeToXpsConversionResult(ConversionResult result, string resultText, Exception exc)
+            : this(result, resultText)
+        {
+            this.ResultError = exc;
+        }
+
+    }
+
+    public abstract class DocToImgConvertAgent
+    {
+        public string DocPath { get; set; }
+        public string[] Imgs { get; set; }
+        public int ResultFlag { get; set; }
+        public string ResultText { get; set; }
+        public Exception ResultError { get; set; }
+        public double Progress { get; set; }
+        public bool Canceled { get; set; }
+
+        protected DocToImgConvertAgent()
+        {
+        }
+
+        public abstract void ConvertBegin();
+        public abstract void ConvertProgress();
+        public abstract void ConvertEnd();
+    }
+
+    public class LSDocumentConverter
+    {
+        public static void ConvertOfficeToImg(DocToImgConvertAgent agent)
+        {
+            if (agent == null)
+            {
+                return;
+            }
+
+            agent.Imgs = null;
+            agent.Progress = 0;
+            agent.ResultError = null;
+            agent.ResultText = null;
+            agent.ResultFlag = 0;
+
+            agent.ConvertBegin();
+            agent.ConvertProgress();
+
+            if (agent.Canceled)
+            {
+                //取消
+                agent.Progress = 1;
+                agent.ConvertProgress();
+                agent.ResultFlag = -1;
+                agent.ResultText = "取消";
+                agent.ConvertEnd();
+                return;
+            }
+
+            string resultXPSfile = System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".xps");
+            OfficeToXpsConversionResult xpsResult = LSDocumentConverter.ConvertToXps(agent.DocPath, ref resultXPSfile);
+            
+            if (agent.Canceled)
+            {
+                //取消
+                agent.Progress = 1;
+                agent.ConvertProgress();
+                agent.ResultFlag = -1;
+                agent.ResultText = "取消";
+                agent.ConvertEnd();
+                return;
+            }
+
+            if (xpsResult.Result != ConversionResult.OK)
+            {
+                //失败
+                agent.Progress = 1;
+                agent.ConvertProgress();
+                agent.ResultFlag = -1;
+                agent.ResultText = xpsResult.ResultText;
+                agent.ResultError = xpsResult.ResultError;
+                agent.ConvertEnd();
+                return;
+            }
+
+            agent.Progress = 0.5;
+            agent.ConvertProgress();
+
+            string[] imgPaths = null;
+            double offsetProgress = agent.Progress;
+            double progressPerPage;
+
+            XpsDocument d = new XpsDocument(resultXPSfile, System.IO.FileAccess.Read);
+            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            MemoryStream[] imgms = null;
+            try
+            {
+                int icount = dd.DocumentPaginator.PageCount;
+                imgPaths = new string[icount];
+                progressPerPage = (1 - offsetProgress) / icount;
+
+                DocumentPage[] factory_pages = new DocumentPage[icount];
+
+                //获取
+                for (int i = 0; i < icount; i++)
+                {
+                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                }
+
+                imgms = new MemoryStream[factory_pages.Count()];
+                for (int i = 0; i < factory_pages.Count(); i++)
+                {
+                    DocumentPage factory_page = factory_pages[i];
+                    imgms[i] = new MemoryStream();
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+
+                    System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
+                    jpgEnc.QualityLevel = 100;
+                    jpgEnc.Frames.Add(BitmapFrame.Create(bmp));
+                    jpgEnc.Save(imgms[i]);
+
+                    {
+                        FileStream fsImage = new FileStream(resultXPSfile + ".Page_" + (i + 1) + ".jpg", FileMode.Create);
+                        fsImage.Write(imgms[i].GetBuffer(), 0, (int)imgms[i].Length);
+                        fsImage.Close();
+                        imgms[i].Position = 0; // 原来的流的位置归0，这样写入空间时以正确从0开始
+
+                        imgPaths[i] = resultXPSfile + ".Page_" + (i + 1) + ".jpg";
+
+                        offsetProgress += progressPerPage;
+                        agent.Progress = offsetProgress;
+                        agent.ConvertProgress();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                agent.Progress = 1;
+                agent.ConvertProgress();
+                agent.ResultFlag = -1;
+                agent.ResultError = ex;
+                agent.ResultText = "生成图片异常";
+                agent.ConvertEnd();
+                return;
+            }
+            finally
+            {
+                if (imgms != null)
+                {
+                    foreach (MemoryStream m in imgms)
+                    {
+                        m.Close();
+                        m.Dispose();
+                    }
+                }
+            }
+
+            if (agent.Canceled)
+            {
+                //取消
+                agent.Progress = 1;
+                agent.ConvertProgress();
+                agent.ResultFlag = -1;
+                agent.ResultText = "取消";
+                agent.ConvertEnd();
+                return;
+            }
+
+            agent.Imgs = imgPaths;
+
+            agent.ResultFlag = 0;
+            agent.ResultText = "成功";
+            agent.ConvertEnd();
+        }
+
+        static List<string> wordExtensions = new List<string>() { ".doc", ".docx" };
+        static List<string> excelExtensions = new List<string>() { ".xls", ".xlsx" };
+        static List<string> powerpointExtensions = new List<string>() { ".ppt", ".pptx" };
+
+        public static OfficeToXpsConversionResult ConvertToXps(string sourceFilePath, ref string resultFilePath)
+        {
+            OfficeToXpsConversionResult ret = new OfficeToXpsConversionResult(ConversionResult.UnexpectedError);
+
+            if (!IsValidFilePath(sourceFilePath))
+            {
+                ret.Result = ConversionResult.InvalidFilePath;
+                ret.ResultText = sourceFilePath;
+                return ret;
+            }
+
+            string extension = System.IO.Path.GetExtension(sourceFilePath).ToLower();
+            if (!IsConvertableFilePath(sourceFilePath))
+            {
+                ret.Result = ConversionResult.InvalidFileExtension;
+                ret.ResultText = extension;
+                return ret;
+            }
+
+            if (wordExtensions.Contains(extension))
+            {
+                return ConvertFromWord(sourceFilePath, ref resultFilePath);
+            }
+            else if (excelExtensions.Contains(extension))
+            {
+                return ConvertFromExcel(sourceFilePath, ref resultFilePath);
+            }
+            else if (powerpointExtensions.Contains(extension))
+            {
+                return ConvertFromPowerPoint(sourceFilePath, ref resultFilePath);
+            }
+
+            return ret;
+        }
+
+        public static bool ImagesToDoc(ImageSource[] imgs, string dirPath)
+        {
+            if (string.IsNullOrWhiteSpace(dirPath) || imgs == null || imgs.Length == 0)
+            {
+                return false;
+            }
+
+            try
+            {
+                System.IO.File.Create(dirPath);
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+
+            //创建word应用程序
+
+            Microsoft.Office.Interop.Word.Application wordApp = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("000209FF-0000-0000-C000-000000000046")));
+            object missing = Type.Missing;
+
+            //创建新Word文档
+            wordApp.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+
+            try
+            {
+                object notSave = Type.Missing;
+                object originnalFile = Type.Missing;
+                object originalFormat = Type.Missing;
+
+                wordApp.Quit(ref notSave, ref originnalFile, ref originalFormat);
+
+                do
+                {
+                } while (Marshal.ReleaseComObject(wordApp) > 1);
+                wordApp = null;
+
+                //重新分配内存和清理没有使用的内存
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+
+            }
+            catch (Exception ex)
+            {
+                wordApp = null;
+            }
+
+            return true;
+        }
+
+        public bool XpsToImages(string path, string dirPath)
+        {
+            if (string.IsNullOrEmpty(dirPath))
+            {
+                return false;
+            }
+            if (dirPath[dirPath.Length - 1] != '\\')
+            {
+                dirPath += "\\";
+            }
+            if (!System.IO.Directory.Exists(dirPath))
+            {
+                System.IO.Directory.CreateDirectory(dirPath);
+            }
+
+            XpsDocument d = new XpsDocument(path, System.IO.FileAccess.Read);
+            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            MemoryStream[] ms = null;
+            try
+            {
+                int icount = dd.DocumentPaginator.PageCount;
+
+                DocumentPage[] factory_pages = new DocumentPage[icount];
+
+                //获取
+                for (int i = 0; i < icount; i++)
+                {
+                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                }
+
+                ms = new MemoryStream[factory_pages.Count()];
+                for (int i = 0; i < factory_pages.Count(); i++)
+                {
+                    DocumentPage factory_page = factory_pages[i];
+                    ms[i] = new MemoryStream();
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+
+                    System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
+                    jpgEnc.QualityLevel = 100;
+                    jpgEnc.Frames.Add(BitmapFrame.Create(bmp));
+                    jpgEnc.Save(ms[i]);
+
+                    FileStream fs = new FileStream(dirPath + "Page_" + (i + 1) + ".jpg", FileMode.Create);
+                    fs.Write(ms[i].GetBuffer(), 0, (int)ms[i].Length);
+                    fs.Close();
+                    ms[i].Position = 0; // 原来的流的位置归0，这样写入空间时以正确从0开始
+                }
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+            finally
+            {
+                if (ms != null)
+                {
+                    foreach (MemoryStream m in ms)
+                    {
+                        m.Close();
+                        m.Dispose();
+                    }
+                }
+            }
+            return true;
+        }
+
+        public static string[] XpsToImages2(string path)
+        {
+            XpsDocument d = new XpsDocument(path, System.IO.FileAccess.Read);
+            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            MemoryStream[] ms = null;
+            try
+            {
+                int icount = dd.DocumentPaginator.PageCount;
+                
+
+                DocumentPage[] factory_pages = new DocumentPage[icount];
+
+                //获取
+                for (int i = 0; i < icount; i++)
+                {
+                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                }
+
+                string[] vret = new string[factory_pages.Count()];
+                ms = new MemoryStream[factory_pages.Count()];
+                for (int i = 0; i < factory_pages.Count(); i++)
+                {
+                    DocumentPage factory_page = factory_pages[i];
+                    ms[i] = new MemoryStream();
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+
+                    System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
+                    jpgEnc.QualityLevel = 100;
+                    jpgEnc.Frames.Add(BitmapFrame.Create(bmp));
+                    jpgEnc.Save(ms[i]);
+
+                    string dirPath = System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".jpg");
+                    FileStream fs = new FileStream(dirPath, FileMode.Create);
+                    fs.Write(ms[i].GetBuffer(), 0, (int)ms[i].Length);
+                    fs.Close();
+                    ms[i].Position = 0; // 原来的流的位置归0，这样写入空间时以正确从0开始
+                    vret[i] = dirPath;
+                }
+
+                return vret;
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+            finally
+            {
+                if (ms != null)
+                {
+                    foreach (MemoryStream m in ms)
+                    {
+                        m.Close();
+                        m.Dispose();
+                    }
+                }
+            }
+        }
+
+        private static bool IsValidFilePath(string sourceFilePath)
+        {
+            if (string.IsNullOrEmpty(sourceFilePath))
+            {
+                return false;
+            }
+
+            try
+            {
+                return File.Exists(sourceFilePath);
+            }
+            catch (Exception)
+            {
+                // ignore
+            }
+
+            return false;
+        }
+
+        private static bool IsConvertableFilePath(string sourceFilePath)
+        {
+            string extension = System.IO.Path.GetExtension(sourceFilePath).ToLower();
+            return IsConvertableExtension(extension);
+        }
+
+        private static bool IsConvertableExtension(string extension)
+        {
+            return wordExtensions.Contains(extension) || excelExtensions.Contains(extension) || powerpointExtensions.Contains(extension);
+        }
+
+        public static string GetTempXpsFilePath()
+        {
+            return System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".xps");
+        }
+
+        #region ConvertFromWord, PowerPoint, Excel
+
+        private static OfficeToXpsConversionResult ConvertFromWord(string sourceFilePath, ref string resultFilePath)
+        {
+            object source = (object)sourceFilePath;
+            string dest = string.IsNullOrEmpty(resultFilePath) ? LSDocumentConverter.GetTempXpsFilePath() : resultFilePath;
+            WdExportFormat fileFormat = Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatXPS;
+            bool openAfterExport = false;
+            WdExportOptimizeFor optimazedFor = Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForOnScreen;
+            WdExportRange range = Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument;
+            int from = 0;
+            int to = 0;
+            WdExportItem item = Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent;
+            bool includeDocProps = true;
+            bool keepIRM = true;
+            WdExportCreateBookmarks createBookmarks = Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateWordBookmarks;
+            bool docStructureTags = true;
+            bool bitmapMissingFonts = true;
+            bool useISO19005 = false;
+
+            try
+            {
+                Microsoft.Office.Interop.Word.Application applicationObject = null;
+                Microsoft.Office.Interop.Word.Document document = null;
+
+                try
+                {
+                    // Start a new instance of the Word application
+                    Guid g = new Guid("000209FF-0000-0000-C000-000000000046");
+                    Type t = Type.GetTypeFromCLSID(g);
+                    applicationObject = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(t);
+                }
+                catch (Exception exc)
+                {
+                    return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToInitializeOfficeApp, "Word", exc);
+                }
+
+                try
+                {
+                    try
+                    {
+                        object fileName = Type.Missing;
+                        object confirmConversions = Type.Missing;
+                        object readOnly = Type.Missing;
+                        object addToRecentFiles = Type.Missing;
+                        object passwordDocument = Type.Missing;
+                        object passwordTemplate = Type.Missing;
+                        object revert = Type.Missing;
+                        object writePasswordDocument = Type.Missing;
+                        object writePasswordTemplate = Type.Missing;
+                        object format = Type.Missing;
+                        object encoding = Type.Missing;
+                        object visible = Type.Missing;
+                        object openRepair = Type.Missing;
+                        object documentDirection = Type.Missing;
+                        object noEncodingDialog = Type.Missing;
+
+                        // Try to open the document
+                        document = applicationObject.Documents.Open(ref source, ref fileName, ref confirmConversions,
+                            ref readOnly, ref addToRecentFiles, ref passwordDocument, ref passwordTemplate,
+                            ref revert, ref writePasswordDocument, ref writePasswordTemplate, ref format,
+                            ref encoding, ref visible, ref openRepair, ref documentDirection, ref noEncodingDialog);
+
+                    }
+                    catch (Exception exc)
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile, exc.Message, exc);
+                    }
+
+                    if (document != null)
+                    {
+                        try
+                        {
+                            object saveChanges = Type.Missing;
+                            document.ExportAsFixedFormat(dest, fileFormat, openAfterExport, optimazedFor,
+                                range, from, to, item, includeDocProps, keepIRM, createBookmarks,
+                                docStructureTags, bitmapMissingFonts, useISO19005, ref saveChanges);
+                        }
+                        catch (Exception exc)
+                        {
+                            return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToExportToXps, "Word", exc);
+                        }
+                    }
+                    else
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile);
+                    }
+                }
+                finally
+                {
+                    if (document != null)
+                    {
+                        object doNotSaveChanges = Type.Missing;
+                        object originnalFile = Type.Missing;
+                        object originalFormat = Type.Missing;
+                        document.Close(ref doNotSaveChanges, ref originnalFile, ref originalFormat);
+                        document = null;
+                    }
+
+                    if (applicationObject != null)
+                    {
+                        object notSave = Type.Missing;
+                        object originnalFile = Type.Missing;
+                        object originalFormat = Type.Missing;
+                        applicationObject.Quit(ref notSave, ref originnalFile, ref originalFormat);
+                        applicationObject = null;
+                    }
+
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+            }
+            catch(Exception ex)
+            {
+                return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToAccessOfficeInterop, "Word", ex);
+            }
+
+            resultFilePath = dest;
+            return new OfficeToXpsConversionResult(ConversionResult.OK, dest);
+        }
+
+
+        private static OfficeToXpsConversionResult ConvertFromPowerPoint(string sourceFilePath, ref string resultFilePath)
+        {
+            string source = sourceFilePath;
+            string dest = string.IsNullOrEmpty(resultFilePath) ? LSDocumentConverter.GetTempXpsFilePath() : resultFilePath;
+
+            try
+            {
+                Microsoft.Office.Interop.PowerPoint.Application applicationObject = null;
+                Microsoft.Office.Interop.PowerPoint.Presentation document = null;
+
+                try
+                {
+                    // Start a new instance of the PowerPoint application
+                    Guid g = new Guid("91493441-5A91-11CF-8700-00AA0060263B");
+                    Type t = Type.GetTypeFromCLSID(g);
+                    applicationObject = (Microsoft.Office.Interop.PowerPoint.Application)Activator.CreateInstance(t);
+                }
+                catch (Exception exc)
+                {
+                    return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToInitializeOfficeApp, "PowerPoint", exc);
+                }
+
+                try
+                {
+                    try
+                    {
+                        // Try to open the document
+                        document = applicationObject.Presentations.Open(source, MsoTriState.msoTrue, MsoTriState.msoTrue, MsoTriState.msoFalse);
+                    }
+                    catch (Exception exc)
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile, exc.Message, exc);
+                    }
+
+                    if (document != null)
+                    {
+                        try
+                        {
+                            // Export document
+                            document.ExportAsFixedFormat(dest,
+                                Microsoft.Office.Interop.PowerPoint.PpFixedFormatType.ppFixedFormatTypeXPS,
+                                Microsoft.Office.Interop.PowerPoint.PpFixedFormatIntent.ppFixedFormatIntentScreen,
+                                MsoTriState.msoFalse,
+                                Microsoft.Office.Interop.PowerPoint.PpPrintHandoutOrder.ppPrintHandoutVerticalFirst,
+                                Microsoft.Office.Interop.PowerPoint.PpPrintOutputType.ppPrintOutputSlides,
+                                MsoTriState.msoFalse,
+                                null,
+                                Microsoft.Office.Interop.PowerPoint.PpPrintRangeType.ppPrintAll,
+                                string.Empty,
+                                true,
+                                true,
+                                true,
+                                true,
+                                false,
+                                Type.Missing);
+                        }
+                        catch (Exception exc)
+                        {
+                            return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToExportToXps, "PowerPoint", exc);
+                        }
+                    }
+                    else
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile);
+                    }
+                }
+                finally
+                {
+                    // Close document and PowerPoint application
+                    if (document != null)
+                    {
+                        document.Close();
+                        document = null;
+                    }
+
+                    if (applicationObject != null)
+                    {
+                        applicationObject.Quit();
+                        applicationObject = null;
+                    }
+
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+            }
+            catch (Exception exc)
+            {
+                return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToAccessOfficeInterop, "PowerPoint", exc);
+            }
+
+            resultFilePath = dest;
+            return new OfficeToXpsConversionResult(ConversionResult.OK, dest);
+        }
+
+
+        private static OfficeToXpsConversionResult ConvertFromExcel(string sourceFilePath, ref string resultFilePath)
+        {
+            string source = sourceFilePath;
+            string dest = String.IsNullOrEmpty(resultFilePath) ? LSDocumentConverter.GetTempXpsFilePath() : resultFilePath;
+            Excel.XlFixedFormatType fileFormat = Excel.XlFixedFormatType.xlTypeXPS;
+            Excel.XlFixedFormatQuality quality = Excel.XlFixedFormatQuality.xlQualityStandard;
+            bool ignorePrintAreas = true;
+            bool openAfterPublish = false;
+            bool includeDocProps = true;
+
+            try
+            {
+                Excel.Application applicationObject = null;
+                Excel.Workbook document = null;
+
+                try
+                {
+                    // Start a new instance of the Excel application
+                    Guid g = new Guid("00024500-0000-0000-C000-000000000046");
+                    Type t = Type.GetTypeFromCLSID(g);
+                    applicationObject = (Excel.Application)Activator.CreateInstance(t);
+                }
+                catch (Exception exc)
+                {
+                    return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToInitializeOfficeApp, "Excel", exc);
+                }
+
+                try
+                {
+                    try
+                    {
+                        // Try to open the document
+                        document = applicationObject.Workbooks.Open(source, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                            Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    }
+                    catch (Exception exc)
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile, exc.Message, exc);
+                    }
+
+
+                    if (document != null)
+                    {
+                        try
+                        {
+                            // Export document
+                            document.ExportAsFixedFormat(fileFormat, dest, quality, includeDocProps, ignorePrintAreas, Type.Missing, Type.Missing, openAfterPublish, Type.Missing);
+                        }
+                        catch (Exception exc)
+                        {
+                            return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToExportToXps, "Excel", exc);
+                        }
+                    }
+                    else
+                    {
+                        return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToOpenOfficeFile);
+                    }
+                }
+                finally
+                {
+                    // Close document and Excel application
+                    if (document != null)
+                    {
+                        document.Close(Type.Missing, Type.Missing, Type.Missing);
+                        document = null;
+                    }
+
+                    if (applicationObject != null)
+                    {
+                        applicationObject.Quit();
+                        applicationObject = null;
+                    }
+
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+            }
+            catch (Exception exc)
+            {
+                return new OfficeToXpsConversionResult(ConversionResult.ErrorUnableToAccessOfficeInterop, "Excel", exc);
+            }
+
+            resultFilePath = dest;
+            return new OfficeToXpsConversionResult(ConversionResult.OK, dest);
+        }
+
+        #endregion
+    }
+
+}

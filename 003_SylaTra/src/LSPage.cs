@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using Microsoft.Ink;
+
+using System.Windows.Controls;
+using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
+using System.Windows.Documents;
+using System.Windows.Media.Animation;
+
+namespace SylaTra
+{
+    public interface IPageListener
+    {
+        void OnPagePropertyChanged(SylaTraPage sender, String name, Object oldValue, Object newValue);
+        void OnObjectListChanged(SylaTraPage sender, List<LSPageObject> added, List<LSPageObject> removed);
+        void OnObjectModified(SylaTraPage sender, LSPageObject obj);
+    }
+
+    internal enum SylaTraEditingMode
+    {
+        Locked,
+        Select,
+        PointErase,
+        ObjectErase,
+        RectErase,
+        AreaErase,
+        MoveAll,
+        EditText,
+    }
+
+    public enum SylaTraPageType
+    {
+        BoardPage,
+        NotePage
+    }
+}

@@ -1,0 +1,76 @@
+using System.Windows;
+using System.Windows.Media;
+using WATERMARK;
+using System.Windows.Ink;
+
+namespace SylaTra
+{
+	/// <summary>
+	/// Wraps a ready-made geometry and keeps a fixed margin of 10 on each side instead of node_R.
+	/// </summary>
+	public class LSPageObjectPath : LSPageObjectShape
+	{
+		PathGeometry geometry;
+		public LSPageObjectPath(PathGeometry path)
+		{
+			RectX = path.Bounds.X - 10;
+			RectY = path.Bounds.Y - 10;
+			RectW = path.Bounds.Width + 20;
+			RectH = path.Bounds.Height + 20;
+			RectA = 0;
+			// Untouched copy. Update always starts from it, so transforms never compound.
+			geometry = path.Clone();
+
+			_path.Data = geometry.Clone();
+		}
+
+		protected override void Update()
+		{
+			PathGeometry geo = geometry.Clone();
+
+			double pathOriginCentorPointX = geo.Bounds.X + geo.Bounds.Width * 0.5;
+			double pathOriginCentorPointY = geo.Bounds.Y + geo.Bounds.Height * 0.5;
+
+			// Shift that moves the source bounds' centre onto the box centre.
+			double translateX = RectX + RectW * 0.5 - pathOriginCentorPointX;
+			double translateY = RectY + RectH * 0.5 - pathOriginCentorPointY;
+
+			// Box size less the 20-unit margin, relative to the source size. This is 1 while the
+			// box is unchanged.
+			double scaleX = ((double)RectW - 20) / geo.Bounds.Width;
+			double scaleY = ((double)RectH - 20) / geo.Bounds.Height;
+
+			TransformGroup transformGroup = new TransformGroup();
+			transformGroup.Children.Add(new RotateTransform(RectA, translateX, translateY));
+			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY));
+			transformGroup.Children.Add(new TranslateTransform(translateX, translateY));
+
+			geo.Transform = transformGroup;
+			_path.Data = geo;
+
+		}
+		public override LSPageObject Clone()
+		{
+			// Starts from the source geometry, then takes over the current box.
+			LSPageObjectPath copy = new LSPageObjectPath(geometry);
+
+			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeStrokeThickness = ShapeStrokeThickness;
+			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
+
+			for (int i = 0; i < PointList.Count; i++)
+			{
+				copy.PointList.Add(new Point(PointList[i].X, PointList[i].Y));
+			}
+			copy.RectX = RectX;
+			copy.RectY = RectY;
+			copy.RectW = RectW;
+			copy.RectH = RectH;
+			copy.RectA = RectA;
+
+			copy.Update();
+
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Windows;
+using System.Windows.Media;
+
+namespace SylaTra
+{
+    /// <summary>
+    /// 正六边形
+    /// </summary>
+    public class LSPageObjectZ6B : LSPageObjectShape
+    {
+        /// <summary>
+        /// Eight points: 0 is the centre, 1 is the cursor, and 2 to 7 are the vertices.
+        /// </summary>
+        override public bool ReceiveDownPoint(double x, double y)
+        {
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.PointList.Add(new Point(x, y));
+            this.RectA = 0;
+            this.RectX = x - 5f;
+            this.RectY = y - 5f;
+            this.RectW = 10;
+            this.RectH = 10;
+            this.Update();
+            return false;
+        }
+
+        override public bool ReceiveDragPoint(double x, double y)
+        {
+            this.PointList[1] = new Point(x, y);
+
+            // The radius is the distance from the centre to the cursor. A drag back onto the
+            // centre gives r = 0 and collapses the hexagon.
+            double r = LSPageObjectShape.PtToPtDis(this.PointList[0].X, this.PointList[0].Y, this.PointList[1].X, this.PointList[1].Y);
+            double perAng = Math.PI * 2.0 / 6.0;
+
+            for (int i = 0; i < 6; i++)
+            {
+                // Starting at angle 0 puts vertices at the far left and far right, which leaves
+                // flat top and bottom edges.
+                x = this.PointList[0].X + r * Math.Cos(perAng * i);
+                y = this.PointList[0].Y + r * Math.Sin(perAng * i);
+                this.PointList[2 + i] = new Point(x, y);
+            }
+
+            this.RectX = this.PointList[0].X - r - 5f;
+            // Points 3 and 4 lie at centre y + r·sin 60°, about 0.866r, and points 6 and 7 mirror
+            // them above. The box is therefore trimmed by r minus that at both top and bottom.
+            // With r = 100 the box starts 91.6 above the centre and is 183.2 high and 210 wide.
+            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - 5f;
+            this.RectW = r * 2 + 10f;
+            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.Update();
+            return false;
+        }
+
+        override public bool ReceiveUpPoint(double x, double y)
+        {
+            this.PointList[1] = new Point(x, y);
+
+            double r = LSPageObjectShape.PtToPtDis(this.PointList[0].X, this.PointList[0].Y, this.PointList[1].X, this.PointList[1].Y);
+            double perAng = Math.PI * 2.0 / 6.0;
+
+            for (int i = 0; i < 6; i++)
+            {
+                x = this.PointList[0].X + r * Math.Cos(perAng * i);
+                y = this.PointList[0].Y + r * Math.Sin(perAng * i);
+                this.PointList[2 + i] = new Point(x, y);
+            }
+
+            this.RectX = this.PointList[0].X - r - 5f;
+            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - 5f;
+            this.RectW = r * 2 + 10f;
+            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.Update();
+            return true;
+        }
+
+        protected override void Update()
+        {
+            StreamGeometry geo = new StreamGeometry();
+            using (StreamGeometryContext w = geo.Open())
+            {
+                w.BeginFigure(this.PointList[2], true, true);
+                w.LineTo(this.PointList[3], true, true);
+                w.LineTo(this.PointList[4], true, true);
+                w.LineTo(this.PointList[5], true, true);
+                w.LineTo(this.PointList[6], true, true);
+                w.LineTo(this.PointList[7], true, true);
+                w.Close();
+            }
+            this._path.Data = geo;
+        }
+
+        override public LSPageObject Clone()
+        {
+            LSPageObjectZ6B o = new LSPageObjectZ6B();
+            o.ShapeStroke = this.ShapeStroke;
+            o.ShapeStrokeThickness = this.ShapeStrokeThickness;
+            o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
+            for (int i = 0; i < this.PointList.Count; i++)
+            {
+                o.PointList.Add(new Point(this.PointList[i].X, this.PointList[i].Y));
+            }
+            o.RectX = this.RectX;
+            o.RectY = this.RectY;
+            o.RectW = this.RectW;
+            o.RectH = this.RectH;
+            o.RectA = this.RectA;
+            o.Update();
+            return o;
+        }
+    }
+}

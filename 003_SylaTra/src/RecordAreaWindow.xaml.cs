@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.ServiceModel;
+
+namespace SylaTra
+{
+    /// <summary>
+    /// Interaction logic for RecordAreaWindow.xaml
+    /// </summary>
+    public partial class RecordAreaWindow : Window
+    {
+        /// <summary>
+        /// Window with an empty layout; it holds no state of its own.
+        /// </summary>
+        public RecordAreaWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace SylaTra
+{
+    public partial class WaitWindow : Window
+    {
+        public WaitWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Cancel only closes the window.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

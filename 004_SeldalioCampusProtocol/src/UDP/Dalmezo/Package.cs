@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Reflection;
+
+namespace Seldalio.Campus.Protocol.UDP.Dalmezo
+{
+	/// <summary>
+	/// 报文接口
+	/// </summary>
+    public class Package
+    {
+        /// <summary>
+        /// 报文头
+        /// </summary>
+        public UHead Head;
+        /// <summary>
+        /// 报文体
+        /// </summary>
+        public Body.IBase Body;
+        /// <summary>
+        /// 报文字段集合
+        /// </summary>
+        protected List<Property> ls;
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public Package()
+        {
+            this.ls = new List<Property>();
+            Head = new UHead();
+            // Every new package takes its sequence number from BaseParam.G_Fno when it is
+            // constructed.
+            Head.Seq_no.Value = BaseParam.G_Fno;
+        }
+
+        /// <summary>
+        /// 转为报文格式化封装字符
+        /// </summary>
+        /// <returns></returns>
+        public string LsString()
+        {
+            if (this.Body != null)
+            {
+                // The function number is derived from the body's type name only when none is set,
+                // so a value assigned beforehand is kept.
+                if (string.IsNullOrEmpty(Head.Func_no.Value))
+                    Head.Func_no.Value = BaseParam.FNo(this.Body.GetType().ToString());
+                // ConsLs appends to ls without clearing it, and the output string is built from
+                // everything ls holds.
+                this.ConsLs(this.Body);
+            }
+
+            return this.GetPropertyString();
+        }
+
+        /// <summary>
+        /// 获取字段集合方法
+        /// </summary>
+        /// <returns></returns>
+        public List<Property> GetPropertyInfoArray()
+        {
+            List<Property> lsX = new List<Property>();
+            try
+            {
+                Type type = this.GetType();
+                FieldInfo[] fis = type.GetFields();
+                for (int i = 0; i < fis.Length; i++)
+                {
+                    Type t = Type.GetType(fis[i].FieldType.FullName);
+                    FieldInfo[] fisP = t.GetFields();
+                    object obj = new object();
+                    for (int ii = 0; ii < fisP.Length; ii++)
+                    {
+                        Property p = (Property)fisP[ii].GetValue(obj);
+                        lsX.Add(p);
+                    }
+
+                }
+
+                lsX.Sort();
+            }
+            catch (Exception e)
+            {
+            }
+            return lsX;
+        }
+
+
+        /// <summary>
+        /// 字段转为字符串
+        /// </summary>
+        /// <returns></returns>
+        public string GetPropertyString()
+        {
+            string rs = "";
+            string val;
+            int len;
+            eType type;
+            string str = "";
+            int l1, l2, lsub;
+            List<string[]> lsG = new List<string[]>();
+            // Fields are emitted in ls order, which is the reflection order of the body's fields.
+            for (int i = 0; i < ls.Count; i++)
+            {
+                Property p = ls[i];
+                val = p.Value;
+                len = p.Len;
+                type = p.Type;
+                l1 = 0;
+                l2 = 0;
+                lsub = 0;
+                // A field whose value is null adds nothing at all, not even padding, so every
+                // later field shifts left.
+                if (val != null)
+                {
+                    switch (type)
+                    {
+                        case eType.String:
+                            // The width is counted in Encoding.Default bytes. Each character that
+                            // needs extra bytes takes one pad space away. For example, Len 31 with
+                            // two double-byte and three single-byte characters takes 29
+                            // characters: 7 bytes plus 24 spaces. Len may exceed the value by at
+                            // most 35 characters before Substring throws.
+                            str = val + "                                   ";
+                            l2 = val.Length;
+                            l1 = Encoding.Default.GetByteCount(val);
+                            lsub = l1 - l2;
+                            if (lsub > 0)
+                                len -= lsub;
+                            rs += str.Substring(0,len);
+                            break;
+                        case eType.Integer:
+                            // Zero-padded on the left and cut to the rightmost Len characters, so
+                            // "7" with Len 4 becomes "0007" and longer values lose leading digits.
+                            str = "0000000000000000000000000000000000000000000" + val;
+                            rs += str.Substring(str.Length - len, len);
+                            break;
+                        case eType.Datetime:
+                            // Always 14 characters whatever Len says. The value must be parseable
+                            // by DateTime.Parse.
+                            str = DateTime.Parse(val).ToString("yyyyMMddHHmmss");
+                            rs += str;
+                            break;
+                        case eType.LString:
+                            // Each comma-separated item is padded to Len bytes on its own and
+                            // appended in place.
+                            string[] lsl = val.Split(',');
+                            string sl="";
+                            for (int ii = 0; ii < lsl.Length; ii++)
+                            {
+                                int slen = len;
+                                sl = lsl[ii].ToString();
+                                str = sl + "                                   ";
+                                l2 = sl.Length;
+                                l1 = Encoding.Default.GetByteCount(sl);
+                                lsub = l1 - l2;
+                                if (lsub > 0)
+                                    slen -= lsub;
+                                rs += str.Substring(0, slen);
+                            }
+                            break;
+                        case eType.Gather_S:
+                            // Gathered items are not appended here. They are stored as a column in
+                            // lsG and written after all other fields.
+                            string[] lsig = val.Split(',');
+                            string sss="";
+                            string[] lss = new string[lsig.Length];
+                            
+                            for (int ii = 0; ii < lsig.Length; ii++)
+                            {
+                                int slen = len;
+                                sss = lsig[ii].ToString();
+                                str = sss + "                                                                          ";
+                                l2 = sss.Length;
+                                l1 = Encoding.Default.GetByteCount(sss);
+                                lsub = l1 - l2;
+                                if (lsub > 0)
+                                    slen -= lsub;
+                                lss[ii] = str.Substring(0, slen);
+                                if (ii == (lsig.Length - 1))
+                                    lsG.Add(lss);
+                            }
+                            break;
+                        case eType.Gather_I:
+                            // Same as Gather_S, but each item is zero-padded on the left like
+                            // Integer.
+                            string[] lsgi = val.Split(',');
+                            string sgi="";
+                            string[] lgi = new string[lsgi.Length];
+
+                            for (int ii = 0; ii < lsgi.Length; ii++)
+                            {
+                                sgi = lsgi[ii].ToString();
+                                str = "0000000000000000000000000000000000000000000" + sgi;
+                                lgi[ii] = str.Substring(str.Length - len, len);
+                                if (ii == (lsgi.Length - 1))
+                                    lsG.Add(lgi);
+                            }
+                            break;
+                    }
+                }
+            }
+            int count = lsG.Count;
+            string send = "";
+            if (count > 0)
+            {
+                // Gathered columns are interleaved row by row. The row count comes from the first
+                // gathered field, so every other gathered field needs at least that many items.
+                // For example, "a,b" and "c,d" give a c b d.
+                int len2=lsG[0].Length ;
+                for (int i = 0; i < len2; i++)
+                {
+                    for (int ii = 0; ii < count;ii++ )
+                    {
+                        string[] el = lsG[ii];
+                        send += el[i];
+                    }
+                }
+            }
+            rs += send;
+            // The header is prepended as stored, without padding to the declared widths: function
+            // number, then sequence number, then length.
+            rs = Head.Seq_no.Value + rs;
+            rs = Head.Func_no.Value + rs;
+            // The length counts the bytes of the function number, sequence number and body, plus 4
+            // for the length field itself. For example, 2 + 4 + 10 bytes gives "0020".
+            int len3 = Encoding.Default.GetByteCount(rs) + 4;
+            str = "0000" + len3.ToString();
+            rs = str.Substring(str.Length - 4, 4) + rs;
+            return rs;
+        }
+
+        /// <summary>
+        /// 把类转为集合
+        /// </summary>
+        /// <param name="body"></param>
+        public void ConsLs(Object body)
+        {
+
+            if (body != null)
+            {
+                Type typeC = body.GetType();
+
+                // Only non-public instance fields are taken, which includes internal ones. Each
+                // must hold a Property.
+                FieldInfo[] fis1 = typeC.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                object obj1 = body;
+                for (int i1 = 0; i1 < fis1.Length; i1++)
+                {
+                    Property p1 = (Property)fis1[i1].GetValue(obj1);
+                    ls.Add(p1);
+                }
+            }
+        }
+		
+		/// <summary>
+		/// 取出报文头信息
+		/// </summary>
+		/// <param name="receivemsg">接收到的报文字符串</param>
+		/// <param name="leftmsg">剩余的报文字符串</param>
+		/// <returns>成功为true，失败为false</returns>
+        public bool ConBody(string receivemsg, out string leftmsg)
+        {
+            //报文头开始位置
+            int BodyPosition = 0;
+            int ReceiveMsgLen = 0;
+            int Len = 0;
+            leftmsg = "";
+            // The first Head.Length.Len characters give the total message length, including this
+            // field. int.Parse throws if they are not numeric.
+            Head.Length.Value = receivemsg.Substring(BodyPosition, Head.Length.Len).Trim();
+            BodyPosition += Head.Length.Len;
+            Len = int.Parse(Head.Length.Value);
+
+            ReceiveMsgLen = receivemsg.Length;
+            // When the buffer is shorter than the stated length, false is returned with leftmsg
+            // empty, and the caller still holds the whole input.
+            if (Len > ReceiveMsgLen)
+            {
+                return false;//报文段不完整
+            }
+            else
+            {
+                //剩余报文段
+                leftmsg = receivemsg.Substring(Len);
+                receivemsg = receivemsg.Substring(0, Len);
+                //取出功能号
+                Head.Func_no.Value = receivemsg.Substring(BodyPosition, this.Head.Func_no.Len).Trim();
+                BodyPosition += Head.Func_no.Len;
+
+                //取出流水号
+                Head.Seq_no.Value = receivemsg.Substring(BodyPosition, this.Head.Seq_no.Len).Trim();
+                BodyPosition += Head.Seq_no.Len;
+
+                //根据功能号获取报文体类名
+                string ClassName = BaseParam.ClassName(Head.Fno);
+                Assembly assembly = Assembly.Load("Seldalio.Campus.Protocol");
+                Type type = assembly.GetType(ClassName);
+                if (type == null)
+                {
+                    return false;
+                }
+                object obj = Activator.CreateInstance(type);
+                //取报文各段类型
+                FieldInfo[] FieldInfos = type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < FieldInfos.Length; i++)
+                {
+                    Property p = (Property)FieldInfos[i].GetValue(obj);
+                    // Fields are cut one after another at their declared widths and kept
+                    // untrimmed. Substring throws if the message is shorter than the fields need.
+                    p.Value = receivemsg.Substring(BodyPosition, p.Len);
+                    BodyPosition += p.Len;
+                    FieldInfos[i].SetValue(obj, p);
+                }
+                // A body type with no such fields leaves Body null even though the call succeeds.
+                if (FieldInfos.Length == 0)
+                    this.Body = null;
+                else
+                    this.Body = (Body.IBase)obj;
+                return true;
+            }
+        }
+    }
+
+}
