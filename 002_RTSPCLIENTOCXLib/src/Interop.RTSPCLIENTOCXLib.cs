@@ -34,7 +34,8 @@ namespace RTSPCLIENTOCXLib {
             this.m_ConnectionPointContainer = ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(container));
         }
         public void Dispose() {
-            // SuppressFinalize after this keeps the collector from running Finalize again.
+            // Finalize here is the private method that unadvises the sinks, not a finalizer; the class
+            // has none, so SuppressFinalize has nothing to stop.
             this.Finalize();
             System.GC.SuppressFinalize(this);
         }

@@ -22,6 +22,38 @@ namespace RTSPCLIENTOCXLib
     }
 
     /// <summary>
+    /// The control's event (source) interface. The control raises no events, so it has no members;
+    /// the IID is the one the event provider looks up on the connection point container.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport]
+    [System.Runtime.InteropServices.TypeLibType(System.Runtime.InteropServices.TypeLibTypeFlags.FHidden | System.Runtime.InteropServices.TypeLibTypeFlags.FDispatchable)]
+    [System.Runtime.InteropServices.Guid("D24840F5-D1EE-4E20-BC77-320BD4E522C3")]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+    public interface _DRTSPClientOCXEvents
+    {
+    }
+
+    /// <summary>
+    /// The managed event interface of the event source; with no events it has no members.
+    /// </summary>
+    [System.Runtime.InteropServices.ComVisible(false)]
+    [System.Runtime.InteropServices.ComEventInterface(typeof(_DRTSPClientOCXEvents), typeof(_DRTSPClientOCXEvents_EventProvider))]
+    public interface _DRTSPClientOCXEvents_Event
+    {
+    }
+
+    /// <summary>
+    /// The coclass interface: it shares the IID of _DRTSPClientOCX, and `new RTSPClientOCX()`
+    /// creates RTSPClientOCXClass.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport]
+    [System.Runtime.InteropServices.Guid("D03D1CB4-3A39-4398-A4CF-0EE0A6E63479")]
+    [System.Runtime.InteropServices.CoClass(typeof(RTSPClientOCXClass))]
+    public interface RTSPClientOCX : _DRTSPClientOCX, _DRTSPClientOCXEvents_Event
+    {
+    }
+
+    /// <summary>
     /// Dispatch-only interface: calls go through IDispatch by DispId, so the DispId values, not the
     /// member order or names, must match the control's type library.
     /// </summary>
