@@ -47,7 +47,7 @@ namespace SylaTra {
                         // picks them up when the mode is entered.
                         if (DocWnd.Document.EditMode == DocEditMode.Mode1) {
                             double size = DocWnd.Document.InkEraserSize;
-                            if (DocWnd.Document.InkEraserShape == InkEraser.EraserShapeEnum.EraserShape_Rectangle)
+                            if (DocWnd.Document.InkEraserShape == InkEraserShapes.Rect)
                                 DocWnd.PageInkCanvas.EraserShape = new RectangleStylusShape(size, size);
                             else
                                 DocWnd.PageInkCanvas.EraserShape = new EllipseStylusShape(size, size);

@@ -44,6 +44,7 @@ namespace SylaTra {
 		private double _shapeThickness = 2;
 		private DoubleCollection _shapeStrokeDashArray;
 		protected System.Windows.Shapes.Path _path;
+		protected const int node_R = 10;
 
 		public LSPageObjectShape()
 			: base() {

@@ -118,7 +118,7 @@ namespace SylaTra {
                     // The eraser footprint is always square or circular, with the same size used
                     // for width and height.
                     double size = Document.InkEraserSize;
-                    if (Document.InkEraserShape == InkEraser.EraserShapeEnum.EraserShape_Rectangle)
+                    if (Document.InkEraserShape == InkEraserShapes.Rect)
                         PageInkCanvas.EraserShape = new RectangleStylusShape(size, size);
                     else
                         PageInkCanvas.EraserShape = new EllipseStylusShape(size, size);
@@ -360,7 +360,7 @@ namespace SylaTra {
                     // The list has run out of items, so a new thumbnail is appended for this page.
                     if (PagesPreview.Items.Count <= index) {
                         itemView = new ListViewItem();
-                        itemView.Content = new SylaTraPageView(page);
+                        itemView.Content = new SylaTraPageView(page, 6);
                         // The handlers are attached after IsSelected is set, so creating the item
                         // for the active page raises no handled Selected event.
                         itemView.IsSelected = (page == _document.ActivePage);
@@ -392,7 +392,7 @@ namespace SylaTra {
                                 // Not found (lp equals Count): a new thumbnail is inserted at
                                 // index. For items [A,B] and pages [A,X,B], X is inserted at 1.
                                 itemView = new ListViewItem();
-                                itemView.Content = new SylaTraPageView(page);
+                                itemView.Content = new SylaTraPageView(page, 6);
                                 itemView.IsSelected = (page == _document.ActivePage);
                                 itemView.Selected += new RoutedEventHandler(PageViewItemSelected);
                                 itemView.PreviewMouseUp += new MouseButtonEventHandler(PageViewItemClicked);

@@ -548,11 +548,11 @@ namespace SylaTra
                 bool isEmpty = true;
                 
                 // A document with no pages counts as empty. Any page that is not of type
-                // BasePaper, or that holds content, makes it non-empty.
+                // BoardPage, or that holds content, makes it non-empty.
                 for(int i=0; i != PageList.Count; i++)
                 {
                     SylaTraPage page = PageList[i];
-                    if( page.Type != PageType.BasePaper || !page.IsEmpty())
+                    if( page.Type != SylaTraPageType.BoardPage || !page.IsEmpty())
                     {
                         isEmpty = false;
                         break;

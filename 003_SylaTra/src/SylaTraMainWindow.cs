@@ -2722,7 +2722,7 @@
                                 // is dropped and no pages are added.
                                 if (CancelImportDoc) return;
 
-                                if (convertResult.Result == OfficeConversionResult.Success)
+                                if (convertResult.Result == ConversionResult.OK)
                                 {
                                    
                                     // Rendering and inserting pages are queued to the UI thread

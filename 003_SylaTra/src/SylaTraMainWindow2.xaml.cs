@@ -2516,7 +2516,7 @@ namespace SylaTra
                             {
                                 return;
                             }
-                            if (res.Result == LSDocumentConverter.LSOfficeConvertResult.LSOCR_OK)
+                            if (res.Result == ConversionResult.OK)
                             {
                                 // Pages are built on the UI thread because they create WPF images
                                 // and change the document.
