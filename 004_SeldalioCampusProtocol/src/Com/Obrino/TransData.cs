@@ -18,12 +18,12 @@ namespace Seldalio.Campus.Protocol.Com.Obrino
             string str1 = "";
 
             // Hex pairs are dropped until the start byte "0B", so any leading text is discarded
-            // from the caller's string.
+            // from the caller's string; with no start byte null is returned.
             while (s != "0B")
             {
                 str = str.Substring(2);
+                if (str.Length < 2) return null;
                 s = str.Substring(0, 2);
-                if (str.Length < 2) break;
             }
 
             sLd.Head = s;

@@ -68,9 +68,9 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                 FieldInfo[] fis = type.GetFields();
                 for (int i = 0; i < fis.Length; i++)
                 {
-                    Type t = Type.GetType(fis[i].FieldType.FullName);
-                    FieldInfo[] fisP = t.GetFields();
-                    object obj = new object();
+                    object obj = fis[i].GetValue(this);
+                    Type t = obj.GetType();
+                    FieldInfo[] fisP = t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
                     for (int ii = 0; ii < fisP.Length; ii++)
                     {
                         Property p = (Property)fisP[ii].GetValue(obj);

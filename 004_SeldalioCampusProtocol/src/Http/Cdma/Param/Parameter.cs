@@ -1,5 +1,10 @@
 namespace Seldalio.Campus.Protocol.Http.Cdma.Param
 {
+    public abstract class Parameter
+    {
+        public abstract string Code { get; }
+    }
+
     public abstract class POwnNumber : Parameter
     {
         /// <summary>

@@ -38,7 +38,7 @@ namespace Seldalio.Campus.Protocol.Http.Seldalio.Request
                 if (this.Location.Length > 10)
                 {
                     int indexEE = this.Location.IndexOf("E");
-                    if (indexEE <= 0)
+                    if (indexEE < 0)
                         indexEE = this.Location.IndexOf("W");     //西经是W
 
                     int indexNN = this.Location.IndexOf("S");
