@@ -1,4 +1,3 @@
-using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -37,11 +36,7 @@ namespace SylaTra
         /// </summary>
         public static T DeepCopy<T>(T source)
         {
-            string xaml = XamlWriter.Save(source);
-            using (StringReader reader = new StringReader(xaml))
-            {
-                return (T)XamlReader.Load(System.Xml.XmlReader.Create(reader));
-            }
+            return (T)XamlReader.Parse(XamlWriter.Save(source));
         }
     }
 }
