@@ -2,7 +2,7 @@
 // that cannot be had here: this one plays nothing and shows the name of the movie it was given.
 using System.Windows.Controls;
 
-namespace SylaTra
+namespace FlashPlayer
 {
     public class FlashPlayer : ContentControl
     {
