@@ -64,18 +64,22 @@ namespace SylaTra {
                     if (isOpen) {
                         CoverControl.Reset();
                         CoverControl.Visibility = Visibility.Visible;
+                        NotifyPropertyChanged("OnCurtainOpened");
                     }
                     else {
                         CoverControl.Visibility = Visibility.Hidden;
+                        NotifyPropertyChanged("OnCurtainClosed");
                     }
                     break;
                 case PageToolEnum.Spotlight:
                     if (isOpen) {
                         SpotlightControl.Reset();
                         SpotlightControl.Visibility = Visibility.Visible;
+                        NotifyPropertyChanged("OnSpotlightOpened");
                     }
                     else {
                         SpotlightControl.Visibility = Visibility.Hidden;
+                        NotifyPropertyChanged("OnSpotlightClosed");
                     }
                     break;
                 case PageToolEnum.Magnifier:
