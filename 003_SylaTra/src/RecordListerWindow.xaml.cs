@@ -86,9 +86,9 @@ namespace SylaTra
                 ListBoxItem listitem = temp as ListBoxItem;
                 FileInfo finfo = listitem.Content as FileInfo;
                 LCServer server = LCServer.GetInstance();
-                // Uploading needs a signed-in cloud account, and this is checked before the wait
-                // window appears.
-                if(!server.IsOnline)
+                // Uploading needs a signed-in cloud account; if there is none the login window
+                // opens, before the wait window appears.
+                if(!LCLoginWindow.EnsureLogin(this))
                 {
                     MessageBox.Show(this, "请先登录云账号。","提示");
                     return;

@@ -2669,7 +2669,7 @@ namespace SylaTra
         private void OnUploadDocument(object sender, RoutedEventArgs e)
         {
             var lcServer = LCServer.GetInstance();
-            if(!lcServer.IsOnline)
+            if(!LCLoginWindow.EnsureLogin(this))
             {
                 MessageBox.Show(this, "请先登录云账号。", "提示");
                 return;
