@@ -452,6 +452,7 @@ namespace SylaTra
                 {
                     UserToken = json.body.token;
                     User = json.body.user;
+                    UserDocNode = LCDocumentNode.GetRoot(UserToken);
                     return 0;
                 }
                 else
