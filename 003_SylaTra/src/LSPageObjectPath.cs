@@ -2,6 +2,8 @@ using System.Windows;
 using System.Windows.Media;
 using WATERMARK;
 using System.Windows.Ink;
+using System.Windows.Markup;
+using System.IO;
 
 namespace SylaTra
 {
@@ -22,6 +24,22 @@ namespace SylaTra
 			geometry = path.Clone();
 
 			_path.Data = geometry.Clone();
+		}
+		// For CreateObject: Load replaces the empty geometry with the saved one.
+		public LSPageObjectPath()
+		{
+			geometry = new PathGeometry();
+		}
+		public override void Save(BinaryWriter stream)
+		{
+			base.Save(stream);
+			stream.Write(XamlWriter.Save(geometry));
+		}
+		public override void Load(BinaryReader stream)
+		{
+			base.Load(stream);
+			geometry = (PathGeometry)XamlReader.Parse(stream.ReadString());
+			Update();
 		}
 
 		protected override void Update()

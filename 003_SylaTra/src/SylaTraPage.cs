@@ -332,6 +332,7 @@ namespace SylaTra
                 case "SylaTra.LSPageObjectMedia": obj = new LSPageObjectMedia(); break;
                 case "SylaTra.LSPageObjectFlash": obj = new LSPageObjectFlash(); break;
                 case "SylaTra.LSPageObjectText": obj = new LSPageObjectText(); break;
+                case "SylaTra.LSPageObjectPath": obj = new LSPageObjectPath(); break;
             }
             return obj;
         }
