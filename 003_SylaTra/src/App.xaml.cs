@@ -159,6 +159,7 @@ namespace SylaTra
             try
             {
                 NoteWind2 = SylaTraMainWindow2.GetInstance();
+                InitNotifyIcon();
                 // A second argument of "load" starts the app without showing the main window.
                 if (e.Args == null || e.Args.Length <= 1 || !e.Args[1].Equals("load"))
                 {

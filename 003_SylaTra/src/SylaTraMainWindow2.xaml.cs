@@ -333,7 +333,7 @@ namespace SylaTra
 
         private bool _isMinimize = false;
         /// <summary>
-        /// True hides the toolbar and moves SylaTraFloatWindow to the toolbar's position. The
+        /// True hides the toolbar and shows SylaTraFloatWindow at the toolbar's position. The
         /// document window is also hidden unless Status is 1. False does not bring back the
         /// previous document: it starts a new document from a fresh desktop snapshot and enters
         /// Status 3.
@@ -355,6 +355,7 @@ namespace SylaTra
                         DocWindow.Hide();
                     }
                     SylaTraFloatWindow.GetInstance().SetLocation(Left, Top);
+                    SylaTraFloatWindow.GetInstance().Show();
                 }
                 else
                 {
@@ -567,7 +568,7 @@ namespace SylaTra
                 case SylaTraPageType.NotePage:
                     // The toolbar and the document window are hidden while the desktop is
                     // captured, so that neither appears on the new page. SylaTraFloatWindow is
-                    // hidden explicitly because IsMinimize = true positions it.
+                    // hidden explicitly because IsMinimize = true shows it.
                     this.IsMinimize = true;
                     SylaTraFloatWindow.GetInstance().Hide();
                     ImageSource DeskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
