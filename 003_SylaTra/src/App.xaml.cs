@@ -158,6 +158,9 @@ namespace SylaTra
         {
             try
             {
+                // 云服务器地址来自配置文件(SylaTra.exe.config)
+                LCServer.ServerAddress = SylaTra.Properties.Settings.Default.ServerAddress;
+                LCServer.ServerBaseAddress = new Uri(LCServer.ServerAddress).GetLeftPart(UriPartial.Authority) + "/";
                 NoteWind2 = SylaTraMainWindow2.GetInstance();
                 InitNotifyIcon();
                 // A second argument of "load" starts the app without showing the main window.

@@ -28,14 +28,14 @@ namespace SylaTra
         public static string ForgotPswdAddress = "http://www.baidu.com";
 
         /// <summary>
-        /// 服务器基地址
+        /// 服务器基地址(启动时由ServerAddress得出)
         /// </summary>
-        public static string ServerBaseAddress = "http://203.0.113.10:8000/";
+        public static string ServerBaseAddress;
 
         /// <summary>
-        /// 手机开放的基本服务器地址
+        /// 手机开放的基本服务器地址(启动时从配置ServerAddress读入)
         /// </summary>
-        public static string ServerAddress = "http://203.0.113.10:8000/edu_cloud/module/terminal";
+        public static string ServerAddress;
 
         /// <summary>
         /// 登录的URL子地址
