@@ -2296,8 +2296,10 @@ namespace SylaTra
                 case 1:
                     try
                     {
-                        Stream sm = openDlg.OpenFile();
-                        Document = new SylaTraDocument(sm);
+                        using (Stream sm = openDlg.OpenFile())
+                        {
+                            Document = new SylaTraDocument(sm);
+                        }
                         _docFilePath = openDlg.FileName;
                         IsSaved = true;
                         return true;
@@ -2338,8 +2340,11 @@ namespace SylaTra
                     // deleted first. Otherwise a shorter save would leave the tail of the previous
                     // content behind.
                     File.Delete(_docFilePath);
-                    Stream sm = File.OpenWrite(_docFilePath);
-                    Document.SaveDocument(sm);
+                    using (Stream sm = File.OpenWrite(_docFilePath))
+                    {
+                        if (!Document.SaveDocument(sm))
+                            return false;
+                    }
                     IsSaved = true;
                     return true;
                 }
@@ -2381,8 +2386,11 @@ namespace SylaTra
             }
             try
             {
-                Stream sm = saveDlg.OpenFile();
-                Document.SaveDocument(sm);
+                using (Stream sm = saveDlg.OpenFile())
+                {
+                    if (!Document.SaveDocument(sm))
+                        return false;
+                }
                 _docFilePath = saveDlg.FileName;
                 IsSaved = true;
                 return true;
