@@ -260,7 +260,7 @@ namespace SylaTra
             return ret;
         }
 
-        public static bool ImagesToDoc(ImageSource[] imgs, string dirPath)
+        public static bool ImagesToDoc(string[] imgs, string dirPath)
         {
             if (string.IsNullOrWhiteSpace(dirPath) || imgs == null || imgs.Length == 0)
             {
@@ -269,7 +269,7 @@ namespace SylaTra
 
             try
             {
-                System.IO.File.Create(dirPath);
+                System.IO.File.Create(dirPath).Close();
             }
             catch (Exception ex)
             {
@@ -282,7 +282,36 @@ namespace SylaTra
             object missing = Type.Missing;
 
             //创建新Word文档
-            wordApp.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+            Document doc = wordApp.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+
+            //每张图片一页，插在文档末尾，另存为 dirPath
+            bool saved = false;
+            try
+            {
+                object collapseEnd = WdCollapseDirection.wdCollapseEnd;
+                object pageBreak = WdBreakType.wdPageBreak;
+                for (int i = 0; i < imgs.Length; i++)
+                {
+                    if (i > 0)
+                    {
+                        Range breakRange = doc.Content;
+                        breakRange.Collapse(ref collapseEnd);
+                        breakRange.InsertBreak(ref pageBreak);
+                    }
+                    Range range = doc.Content;
+                    range.Collapse(ref collapseEnd);
+                    object anchor = range;
+                    doc.InlineShapes.AddPicture(imgs[i], ref missing, ref missing, ref anchor);
+                }
+
+                object fileName = dirPath;
+                object fileFormat = WdSaveFormat.wdFormatDocument;
+                doc.SaveAs2(ref fileName, ref fileFormat);
+                saved = true;
+            }
+            catch (Exception)
+            {
+            }
 
             try
             {
@@ -309,7 +338,57 @@ namespace SylaTra
                 wordApp = null;
             }
 
-            return true;
+            return saved;
+        }
+
+        /// <summary>
+        /// 把文档的每一页按屏幕大小画成 PNG，依次写入 dirPath（为空时写入新建的临时文件夹），返回图片路径
+        /// </summary>
+        public static string[] DocumentToImages(SylaTraDocument document, string dirPath)
+        {
+            if (string.IsNullOrEmpty(dirPath))
+            {
+                dirPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            }
+            System.IO.Directory.CreateDirectory(dirPath);
+
+            int notePageWidth = (int)SystemParameters.PrimaryScreenWidth;
+            int notePageHeight = (int)SystemParameters.PrimaryScreenHeight;
+            Size size = new Size(notePageWidth, notePageHeight);
+
+            // 先用空白页排版一次，背景格线按排好的页面尺寸画出
+            SylaTraPageView view = new SylaTraPageView(new SylaTraPage(), 6);
+            view.Width = notePageWidth;
+            view.Height = notePageHeight;
+
+            string[] imgs = new string[document.PageCount];
+            for (int i = 0; i < document.PageCount; i++)
+            {
+                view.Measure(size);
+                view.Arrange(new Rect(size));
+                view.UpdateLayout();
+
+                // 页面对象同一时间只能显示在一个视图里，所以画的是页面的副本
+                MemoryStream ms = new MemoryStream();
+                document.GetPage(i).WriteToStream(new BinaryWriter(ms));
+                ms.Position = 0;
+                SylaTraPage notePage = new SylaTraPage();
+                notePage.ReadFromStream(new BinaryReader(ms));
+                view.NotePage = notePage;
+                view.UpdateLayout();
+
+                RenderTargetBitmap rtb = new RenderTargetBitmap(notePageWidth, notePageHeight, 96, 96, PixelFormats.Pbgra32);
+                rtb.Render(view);
+
+                imgs[i] = System.IO.Path.Combine(dirPath, "Page_" + (i + 1) + ".png");
+                using (FileStream fs = new FileStream(imgs[i], FileMode.Create))
+                {
+                    PngBitmapEncoder pngEncoder = new PngBitmapEncoder();
+                    pngEncoder.Frames.Add(BitmapFrame.Create(rtb));
+                    pngEncoder.Save(fs);
+                }
+            }
+            return imgs;
         }
 
         public bool XpsToImages(string path, string dirPath)

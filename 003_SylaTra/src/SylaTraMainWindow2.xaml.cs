@@ -2619,34 +2619,15 @@ namespace SylaTra
             }
             try
             {
-                Stream sm = saveDlg.OpenFile();
-                
-                ImageSource[] imgs = new ImageSource[Document.PageCount];
-                SylaTraPageView page = new SylaTraPageView();
-                int notePageWidth = (int)SystemParameters.PrimaryScreenWidth;
-                int notePageHeight = (int)SystemParameters.PrimaryScreenHeight;
-
-                page.Width = notePageWidth;
-                page.Height = notePageHeight;
-                for (int loop = 0; loop < Document.PageCount; ++loop)
+                string[] imgs = LSDocumentConverter.DocumentToImages(Document, null);
+                if (!LSDocumentConverter.ImagesToDoc(imgs, saveDlg.FileName))
                 {
-                    var notePage = Document.GetPage(loop);
-                    var rtb = new System.Windows.Media.Imaging.RenderTargetBitmap(notePageWidth, notePageHeight, 96, 96,
-                        System.Windows.Media.PixelFormats.Pbgra32);
-                    rtb.Render(page);
-                    imgs[loop] = rtb;
-
-                    using (System.IO.FileStream outStream = new System.IO.FileStream("E:\\img"+loop+".png", System.IO.FileMode.Create))
-                    {
-                        System.Windows.Media.Imaging.PngBitmapEncoder pngEncoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
-                        pngEncoder.Interlace = System.Windows.Media.Imaging.PngInterlaceOption.On;
-                        pngEncoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(rtb));
-                        pngEncoder.Save(outStream);
-                    }
+                    MessageBox.Show("导出失败！");
                 }
             }
             catch (Exception)
             {
+                MessageBox.Show("导出失败！");
             }
         }
 

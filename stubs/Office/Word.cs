@@ -1,6 +1,7 @@
 // Stand-in for Microsoft Word's interop (Microsoft.Office.Interop.Word). Word is a host program that cannot be had
-// here: a document that exists opens, but exporting needs Word and fails as Office does, with a COMException, which
-// LSDocumentConverter reports as ErrorUnableToExportToXps. Only the members LSDocumentConverter calls.
+// here: a document that exists opens and a new one takes pictures that exist, but exporting or saving needs Word and
+// fails as Office does, with a COMException, which LSDocumentConverter reports (ErrorUnableToExportToXps, or false
+// from ImagesToDoc). Only the members LSDocumentConverter calls.
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -11,6 +12,9 @@ namespace Microsoft.Office.Interop.Word
     public enum WdExportRange { wdExportAllDocument }
     public enum WdExportItem { wdExportDocumentContent }
     public enum WdExportCreateBookmarks { wdExportCreateWordBookmarks }
+    public enum WdCollapseDirection { wdCollapseEnd }
+    public enum WdBreakType { wdPageBreak }
+    public enum WdSaveFormat { wdFormatDocument }
 
     public class Application
     {
@@ -43,6 +47,15 @@ namespace Microsoft.Office.Interop.Word
 
     public class Document
     {
+        public Range Content { get { return new Range(); } }
+
+        public InlineShapes InlineShapes { get; } = new InlineShapes();
+
+        public void SaveAs2(ref object fileName, ref object fileFormat)
+        {
+            throw new COMException("Microsoft Word is not installed; cannot save " + fileName);
+        }
+
         public void ExportAsFixedFormat(string dest, WdExportFormat fileFormat, bool openAfterExport,
             WdExportOptimizeFor optimazedFor, WdExportRange range, int from, int to, WdExportItem item,
             bool includeDocProps, bool keepIRM, WdExportCreateBookmarks createBookmarks, bool docStructureTags,
@@ -53,6 +66,28 @@ namespace Microsoft.Office.Interop.Word
 
         public void Close(ref object doNotSaveChanges, ref object originalFile, ref object originalFormat)
         {
+        }
+    }
+
+    public class Range
+    {
+        public void Collapse(ref object direction)
+        {
+        }
+
+        public void InsertBreak(ref object type)
+        {
+        }
+    }
+
+    public class InlineShapes
+    {
+        public void AddPicture(string fileName, ref object linkToFile, ref object saveWithDocument, ref object range)
+        {
+            if (!File.Exists(fileName))
+            {
+                throw new COMException("Word cannot find the picture " + fileName);
+            }
         }
     }
 }
