@@ -16,6 +16,8 @@ namespace SylaTra
 
         private bool resizeEnable;
         private bool rotateEnable;
+        // Set by SylaTraPage.SetEditRect when a selected object is locked.
+        public bool Locked;
 
         public DeleteDelegate Delete;
         public CloneDelegate Clone;

@@ -2447,6 +2447,8 @@ namespace SylaTra
             openDlg.Title = "选择需要注解的文档";
             openDlg.CheckFileExists = true;
             openDlg.Filter = "Office文档,XPS文档|*.doc;*.docx;*.ppt;*.pptx;*.xls;*.xlsx;*.xps";
+            if (sender == MenuItemXPS)
+                openDlg.Filter = "XPS文档|*.xps";
             if (openDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 var FileName = openDlg.FileName;
@@ -2761,6 +2763,7 @@ namespace SylaTra
 
         private void MenuItemXPS_Click(object sender, RoutedEventArgs e)
         {
+            OnImportDocument(sender, e);
         }
 
         private void MenuItemEmptyBoard_Click(object sender, RoutedEventArgs e)

@@ -1408,6 +1408,18 @@ namespace SylaTra
             return true;
         }
 
+        public void LockSelectedObj(bool locked)
+        {
+            foreach (LSPageObject obj in this._objectes)
+            {
+                if (obj.IsSelected)
+                {
+                    obj.IsLocked = locked;
+                    this.NotifyObjectChanged(obj);
+                }
+            }
+        }
+
         public void ClearObjSelect()
         {
             foreach (LSPageObject obj in this._objectes)
@@ -1504,11 +1516,13 @@ namespace SylaTra
         {
             int selCnt = 0;
             bool rotateEnable = true;
+            editRect.Locked = false;
             for (int i = this._objectes.Count - 1; i >= 0; i--)
             {
                 if (this._objectes[i].IsSelected)
                 {
                     selCnt++;
+                    editRect.Locked |= this._objectes[i].IsLocked;
                     if (this._objectes[i] is LSPageObjectFlash)
                     {
                         rotateEnable = false;

@@ -543,12 +543,20 @@ namespace SylaTra
 
         private void LockEdit()
         {
-
+            if (NotePage != null)
+            {
+                NotePage.LockSelectedObj(true);
+                _editRect.Locked = true;
+            }
         }
 
         private void UnlockEdit()
         {
-
+            if (NotePage != null)
+            {
+                NotePage.LockSelectedObj(false);
+                _editRect.Locked = false;
+            }
         }
 
 
@@ -1189,6 +1197,10 @@ namespace SylaTra
                             _rectangle.Visibility = Visibility.Visible;
                         }
                     }
+                    // A locked selection keeps its menu and delete, but is not moved, resized
+                    // or rotated.
+                    if (_editRect.Locked && (_editFlag == 0 || _editFlag > 2))
+                        _editFlag = -1;
                     if (_editFlag == 1)
                     {
                         _editRect.OnMenu();
