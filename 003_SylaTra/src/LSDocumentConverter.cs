@@ -23,6 +23,8 @@ using Microsoft.Office.Core;
 using Excel = Microsoft.Office.Interop.Excel;
 using Point = System.Windows.Point;
 using Word = Microsoft.Office.Interop.Word;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
 
 namespace SylaTra
 {
@@ -339,6 +341,69 @@ namespace SylaTra
             }
 
             return saved;
+        }
+
+        public static bool ImagesToPpt(string[] imgs, string path)
+        {
+            if (string.IsNullOrWhiteSpace(path) || imgs == null || imgs.Length == 0)
+            {
+                return false;
+            }
+
+            //创建PowerPoint应用程序
+            Microsoft.Office.Interop.PowerPoint.Application pptApp = (Microsoft.Office.Interop.PowerPoint.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B")));
+            try
+            {
+                //新演示文稿：幻灯片大小按图片大小（96dpi 像素折算为磅），每张图片一页铺满
+                Microsoft.Office.Interop.PowerPoint.Presentation presentation = pptApp.Presentations.Add(MsoTriState.msoFalse);
+                BitmapFrame firstImg = BitmapFrame.Create(new Uri(imgs[0]), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                presentation.PageSetup.SlideWidth = (float)(firstImg.Width * 0.75);
+                presentation.PageSetup.SlideHeight = (float)(firstImg.Height * 0.75);
+                for (int i = 0; i < imgs.Length; i++)
+                {
+                    presentation.Slides.Add(i + 1, Microsoft.Office.Interop.PowerPoint.PpSlideLayout.ppLayoutBlank).Shapes.AddPicture(imgs[i],
+                        MsoTriState.msoFalse, MsoTriState.msoTrue, 0, 0, presentation.PageSetup.SlideWidth, presentation.PageSetup.SlideHeight);
+                }
+                presentation.SaveAs(path, System.IO.Path.GetExtension(path).ToLower() == ".ppt"
+                    ? Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsPresentation
+                    : Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsOpenXMLPresentation);
+                presentation.Close();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            finally
+            {
+                pptApp.Quit();
+                pptApp = null;
+
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+        }
+
+        /// <summary>
+        /// 每张图片一页 PDF，页面大小按图片大小，另存为 path
+        /// </summary>
+        public static void ImagesToPdf(string[] imgs, string path)
+        {
+            PdfDocument pdf = new PdfDocument();
+            foreach (string img in imgs)
+            {
+                XImage image = XImage.FromFile(img);
+                PdfPage page = pdf.AddPage();
+                page.Width = XUnit.FromPoint(image.PointWidth);
+                page.Height = XUnit.FromPoint(image.PointHeight);
+                using (XGraphics gfx = XGraphics.FromPdfPage(page))
+                {
+                    gfx.DrawImage(image, 0, 0, image.PointWidth, image.PointHeight);
+                }
+            }
+            pdf.Save(path);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing.Printing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -2622,7 +2623,7 @@ namespace SylaTra
             try
             {
                 string[] imgs = LSDocumentConverter.DocumentToImages(Document, null);
-                if (!LSDocumentConverter.ImagesToDoc(imgs, saveDlg.FileName))
+                if (!(saveDlg.FilterIndex == 2 ? LSDocumentConverter.ImagesToPpt(imgs, saveDlg.FileName) : LSDocumentConverter.ImagesToDoc(imgs, saveDlg.FileName)))
                 {
                     MessageBox.Show("导出失败！");
                 }
@@ -2633,29 +2634,198 @@ namespace SylaTra
             }
         }
 
+        /// <summary>
+        /// 选择导出的文件，文档没有页面或取消时返回 null
+        /// </summary>
+        private string ChooseExportFile(string filter)
+        {
+            if (Document == null || Document.PageCount == 0)
+            {
+                return null;
+            }
+
+            System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
+            saveDlg.InitialDirectory = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            saveDlg.FileName = "未命名";
+            saveDlg.AddExtension = true;
+            saveDlg.Filter = filter;
+            saveDlg.RestoreDirectory = true;
+            return saveDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK ? saveDlg.FileName : null;
+        }
+
         private void OnExportToPicture(object sender, RoutedEventArgs e)
         {
+            if (Document == null || Document.PageCount == 0)
+            {
+                return;
+            }
 
+            System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
+            folderDlg.SelectedPath = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            if (folderDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
+            try
+            {
+                LSDocumentConverter.DocumentToImages(Document, folderDlg.SelectedPath);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("导出失败！");
+            }
         }
 
         private void OnExportToPPT(object sender, RoutedEventArgs e)
         {
-            
+            string fileName = ChooseExportFile("PPT文件 (*.ppt;*.pptx)|*.ppt;*.pptx");
+            if (fileName == null)
+            {
+                return;
+            }
+            try
+            {
+                if (!LSDocumentConverter.ImagesToPpt(LSDocumentConverter.DocumentToImages(Document, null), fileName))
+                {
+                    MessageBox.Show("导出失败！");
+                }
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("导出失败！");
+            }
         }
 
         private void OnExportToPDF(object sender, RoutedEventArgs e)
         {
-
+            string fileName = ChooseExportFile("PDF文件 (*.pdf)|*.pdf");
+            if (fileName == null)
+            {
+                return;
+            }
+            try
+            {
+                LSDocumentConverter.ImagesToPdf(LSDocumentConverter.DocumentToImages(Document, null), fileName);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("导出失败！");
+            }
         }
 
         private void OnPrintDocument(object sender, RoutedEventArgs e)
         {
-            
+            if (Document == null || Document.PageCount == 0)
+            {
+                return;
+            }
+
+            PrintDialog printDlg = new PrintDialog();
+            if (printDlg.ShowDialog() != true)
+            {
+                return;
+            }
+            try
+            {
+                // 每页的图片等比缩放到纸张上，整个文档作为一个打印任务
+                System.Windows.Documents.FixedDocument fixedDoc = new System.Windows.Documents.FixedDocument();
+                foreach (string img in LSDocumentConverter.DocumentToImages(Document, null))
+                {
+                    Image image = new Image();
+                    image.Source = new BitmapImage(new Uri(img));
+                    image.Width = printDlg.PrintableAreaWidth;
+                    image.Height = printDlg.PrintableAreaHeight;
+                    System.Windows.Documents.FixedPage fixedPage = new System.Windows.Documents.FixedPage();
+                    fixedPage.Width = printDlg.PrintableAreaWidth;
+                    fixedPage.Height = printDlg.PrintableAreaHeight;
+                    fixedPage.Children.Add(image);
+                    System.Windows.Documents.PageContent pageContent = new System.Windows.Documents.PageContent();
+                    pageContent.Child = fixedPage;
+                    fixedDoc.Pages.Add(pageContent);
+                }
+                printDlg.PrintDocument(fixedDoc.DocumentPaginator, App.APP_TITLE);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("打印失败！");
+            }
         }
+
+        // Simple MAPI：把附件交给用户默认的邮件程序
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        private class MapiMessage
+        {
+            public int reserved;
+            public string subject;
+            public string noteText;
+            public string messageType;
+            public string dateReceived;
+            public string conversationID;
+            public int flags;
+            public IntPtr originator;
+            public int recipCount;
+            public IntPtr recips;
+            public int fileCount;
+            public IntPtr files;
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        private class MapiFileDesc
+        {
+            public int reserved;
+            public int flags;
+            public int position;
+            public string pathName;
+            public string fileName;
+            public IntPtr fileType;
+        }
+
+        private const int MAPI_LOGON_UI = 0x1;
+        private const int MAPI_DIALOG = 0x8;
+
+        [DllImport("mapi32.dll", CharSet = CharSet.Ansi)]
+        private static extern int MAPISendMail(IntPtr session, IntPtr uiParam, MapiMessage message, int flags, int reserved);
 
         private void OnEmailDocument(object sender, RoutedEventArgs e)
         {
+            if (Document == null || Document.PageCount == 0)
+            {
+                return;
+            }
 
+            try
+            {
+                // 文档存为临时 .lsn 文件，作为附件打开用户的写邮件窗口
+                string lsnPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), _docFilePath == null ? "未命名.lsn" : System.IO.Path.GetFileName(_docFilePath));
+                using (Stream sm = File.Create(lsnPath))
+                {
+                    if (!Document.SaveDocument(sm))
+                    {
+                        MessageBox.Show("保存失败！");
+                        return;
+                    }
+                }
+
+                MapiFileDesc file = new MapiFileDesc();
+                file.position = -1;
+                file.pathName = lsnPath;
+                MapiMessage message = new MapiMessage();
+                message.fileCount = 1;
+                message.files = Marshal.AllocHGlobal(Marshal.SizeOf(file));
+                Marshal.StructureToPtr(file, message.files, false);
+                int ret = MAPISendMail(IntPtr.Zero, new System.Windows.Interop.WindowInteropHelper(this).Handle, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
+                Marshal.DestroyStructure(message.files, typeof(MapiFileDesc));
+                Marshal.FreeHGlobal(message.files);
+                // 0 成功，1 用户取消
+                if (ret > 1)
+                {
+                    MessageBox.Show("发送邮件失败！");
+                }
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("发送邮件失败！");
+            }
         }
 
         private void OnUploadDocument(object sender, RoutedEventArgs e)
