@@ -434,12 +434,7 @@ namespace SylaTra
                 view.UpdateLayout();
 
                 // 页面对象同一时间只能显示在一个视图里，所以画的是页面的副本
-                MemoryStream ms = new MemoryStream();
-                document.GetPage(i).WriteToStream(new BinaryWriter(ms));
-                ms.Position = 0;
-                SylaTraPage notePage = new SylaTraPage();
-                notePage.ReadFromStream(new BinaryReader(ms));
-                view.NotePage = notePage;
+                view.NotePage = document.GetPage(i).Clone();
                 view.UpdateLayout();
 
                 RenderTargetBitmap rtb = new RenderTargetBitmap(notePageWidth, notePageHeight, 96, 96, PixelFormats.Pbgra32);
