@@ -2600,23 +2600,8 @@ namespace SylaTra
 
         private void OnExportDocument(object sender, RoutedEventArgs e)
         {
-            if (Document == null || Document.PageCount == 0)
-            {
-                return;
-            }
-
-            var app = AppConfig.GetInstanse();
-            var folder = app.GetOption(OptionEnum.DocPath);
-
-            System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
-            saveDlg.InitialDirectory = folder;
-            saveDlg.FileName = "未命名";
-            saveDlg.AddExtension = true;
-            saveDlg.Filter = "Word文件 (*.doc)|*.doc|PPT文件 (*.ppt)|*.ppt";
-            saveDlg.FilterIndex = 1;
-            saveDlg.RestoreDirectory = true;
-            saveDlg.AddExtension = true;
-            if (saveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.SaveFileDialog saveDlg = ChooseExportFile("Word文件 (*.doc)|*.doc|PPT文件 (*.ppt)|*.ppt");
+            if (saveDlg == null)
             {
                 return;
             }
@@ -2637,7 +2622,7 @@ namespace SylaTra
         /// <summary>
         /// 选择导出的文件，文档没有页面或取消时返回 null
         /// </summary>
-        private string ChooseExportFile(string filter)
+        private System.Windows.Forms.SaveFileDialog ChooseExportFile(string filter)
         {
             if (Document == null || Document.PageCount == 0)
             {
@@ -2650,7 +2635,7 @@ namespace SylaTra
             saveDlg.AddExtension = true;
             saveDlg.Filter = filter;
             saveDlg.RestoreDirectory = true;
-            return saveDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK ? saveDlg.FileName : null;
+            return saveDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK ? saveDlg : null;
         }
 
         private void OnExportToPicture(object sender, RoutedEventArgs e)
@@ -2678,14 +2663,14 @@ namespace SylaTra
 
         private void OnExportToPPT(object sender, RoutedEventArgs e)
         {
-            string fileName = ChooseExportFile("PPT文件 (*.ppt;*.pptx)|*.ppt;*.pptx");
-            if (fileName == null)
+            System.Windows.Forms.SaveFileDialog saveDlg = ChooseExportFile("PPT文件 (*.ppt;*.pptx)|*.ppt;*.pptx");
+            if (saveDlg == null)
             {
                 return;
             }
             try
             {
-                if (!LSDocumentConverter.ImagesToPpt(LSDocumentConverter.DocumentToImages(Document, null), fileName))
+                if (!LSDocumentConverter.ImagesToPpt(LSDocumentConverter.DocumentToImages(Document, null), saveDlg.FileName))
                 {
                     MessageBox.Show("导出失败！");
                 }
@@ -2698,14 +2683,14 @@ namespace SylaTra
 
         private void OnExportToPDF(object sender, RoutedEventArgs e)
         {
-            string fileName = ChooseExportFile("PDF文件 (*.pdf)|*.pdf");
-            if (fileName == null)
+            System.Windows.Forms.SaveFileDialog saveDlg = ChooseExportFile("PDF文件 (*.pdf)|*.pdf");
+            if (saveDlg == null)
             {
                 return;
             }
             try
             {
-                LSDocumentConverter.ImagesToPdf(LSDocumentConverter.DocumentToImages(Document, null), fileName);
+                LSDocumentConverter.ImagesToPdf(LSDocumentConverter.DocumentToImages(Document, null), saveDlg.FileName);
             }
             catch (Exception)
             {
