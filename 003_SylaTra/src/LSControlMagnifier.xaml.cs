@@ -19,7 +19,6 @@ namespace SylaTra
         private double X;
         private double Y;
 
-        private Visual visual;
         bool isDrag;
         Point pt;
 
@@ -54,7 +53,6 @@ namespace SylaTra
         /// </summary>
         public void SetVisual(Visual v)
         {
-            visual = v;
             PART_Brush.Visual = v;
         }
 
@@ -73,7 +71,7 @@ namespace SylaTra
             Canvas.SetLeft(PART_Grid, X);
             Canvas.SetTop(PART_Grid, Y);
             // The lens centre in the visual's own coordinates, which an absolute Viewbox uses.
-            Point c = LayoutRoot.TransformToVisual(visual).Transform(new Point(X + 0.5 * PART_Grid.Width, Y + 0.5 * PART_Grid.Height));
+            Point c = LayoutRoot.TransformToVisual(PART_Brush.Visual).Transform(new Point(X + 0.5 * PART_Grid.Width, Y + 0.5 * PART_Grid.Height));
             double w = PART_Grid.Width / Zoom;
             double h = PART_Grid.Height / Zoom;
             PART_Brush.Viewbox = new Rect(c.X - 0.5 * w, c.Y - 0.5 * h, w, h);
