@@ -21,14 +21,13 @@ namespace SylaTra
         }
 
         /// <summary>
-        /// A new command folds into the top one when it can; otherwise it is pushed and the redo
-        /// history is dropped.
+        /// A new command folds into the top one when it can. Either way the redo history is
+        /// dropped, because it no longer follows from the current state.
         /// </summary>
         public void Enqueue(CommandItem item)
         {
-            if (_undoStack.Count > 0 && _undoStack.Peek().Merge(item))
-                return;
-            _undoStack.Push(item);
+            if (_undoStack.Count == 0 || !_undoStack.Peek().Merge(item))
+                _undoStack.Push(item);
             _redoStack.Clear();
         }
 

@@ -568,16 +568,21 @@ namespace SylaTra
                     break;
                 case SylaTraPageType.NotePage:
                     // The toolbar and the document window are hidden while the desktop is
-                    // captured, so that neither appears on the new page. SylaTraFloatWindow is
-                    // hidden explicitly because IsMinimize = true shows it.
-                    this.IsMinimize = true;
-                    SylaTraFloatWindow.GetInstance().Hide();
+                    // captured, so that neither appears on the new page, then come back as they
+                    // were.
+                    bool docShown = DocWindow.IsVisible;
+                    Hide();
+                    DocWindow.Hide();
                     ImageSource DeskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
                     page = new SylaTraPage();
                     page.SetToNotePage(DeskImg);
                     Document.InsertPage(index, page);
                     Document.NextPage();
-                    this.IsMinimize = false;
+                    if (docShown)
+                    {
+                        DocWindow.Show();
+                    }
+                    Show();
                     break;
             }
         }

@@ -745,9 +745,9 @@ namespace SylaTra
             /// <summary>
             /// COUNT is a group number shared by every add/remove command. Break starts a new
             /// group. A command built with merge true takes the current number, so it can only fold
-            /// into an earlier command that carries the same number. StopErase and StopDelete call
-            /// Break, so one erase or delete gesture becomes one undo step and the next gesture
-            /// starts its own.
+            /// into an earlier command that carries the same number. StartErase/StartDelete and
+            /// StopErase/StopDelete call Break, so one erase or delete gesture becomes one undo step
+            /// of its own.
             /// </summary>
             static int COUNT = 0;
             static public void Break()
@@ -1288,6 +1288,7 @@ namespace SylaTra
         /// </summary>
         public void StartErase(StylusShape eraserTip)
         {
+            LPObjectesAddedOrRemovedCI.Break();
             eraseStrokes = new StrokeCollection();
             foreach (LSPageObject obj in this._objectes)
             {
@@ -1330,9 +1331,12 @@ namespace SylaTra
         }
 
         /// <summary>
-        /// Nothing to prepare here; grouping is only ended by StopDelete.
+        /// Starts a new group, so the delete gesture does not fold into the command before it.
         /// </summary>
-        public void StartDelete() { }
+        public void StartDelete()
+        {
+            LPObjectesAddedOrRemovedCI.Break();
+        }
 
         /// <summary>
         /// Removes every object under the point, not just the topmost. Walks backwards because each
