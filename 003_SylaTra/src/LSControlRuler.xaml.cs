@@ -797,8 +797,8 @@ namespace SylaTra
                             double dzx = point.X - pCenterX - x0;
                             double dzy = point.Y - pCenterY - y0;
                             double a = Math.Atan2(dzy, dzx) - asrc;
-                            Ruler180_Rotate.CenterX = x0;
-                            Ruler180_Rotate.CenterY = y0;
+                            Ruler30_Rotate.CenterX = x0;
+                            Ruler30_Rotate.CenterY = y0;
                             Ruler30_Rotate.Angle = pAngle + a * 180 / Math.PI;
                         }
                         break;
@@ -956,6 +956,37 @@ namespace SylaTra
                             RulerAngle_Rotate.Angle = pAngle + a * 180 / Math.PI;
                             RulerAngle_Rotate.CenterX = x0;
                             RulerAngle_Rotate.CenterY = y0;
+                        }
+                        break;
+                    case 43:
+                        {
+                            // An arc along the curved edge: centre the base-line centre, radius
+                            // height − 10, from the direction of the press point to that of the
+                            // mouse. The turn is wrapped into (-π, π], as the dial is a semicircle.
+                            double x1 = pCenterX + RulerAngle_Border.ActualWidth / 2;
+                            double y1 = pCenterY + RulerAngle_Border.ActualHeight - 10;
+                            double r = RulerAngle_Border.ActualHeight - 10;
+                            double asrc = Math.Atan2(pPressY - y1, pPressX - x1);
+                            double delta = Math.Atan2(point.Y - y1, point.X - x1) - asrc;
+                            while (delta <= -Math.PI) delta += 2 * Math.PI;
+                            while (delta > Math.PI) delta -= 2 * Math.PI;
+                            if (Math.Abs(delta) * r < 2)
+                            {
+                                path.Data = null;
+                            }
+                            else
+                            {
+                                PathFigure f = new PathFigure();
+                                f.StartPoint = new Point(x1 + r * Math.Cos(asrc), y1 + r * Math.Sin(asrc));
+                                ArcSegment ar = new ArcSegment();
+                                ar.Point = new Point(x1 + r * Math.Cos(asrc + delta), y1 + r * Math.Sin(asrc + delta));
+                                ar.SweepDirection = delta > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
+                                ar.Size = new Size(r, r);
+                                f.Segments.Add(ar);
+                                PathGeometry p = new PathGeometry();
+                                p.Figures.Add(f);
+                                path.Data = p;
+                            }
                         }
                         break;
                     case 50:
@@ -1308,6 +1339,8 @@ namespace SylaTra
                 pCenterY = Canvas.GetTop(RulerAngle_Border);
                 pWindth = RulerAngle_Border.Width;
                 pAngle = RulerAngle_Rotate.Angle;
+                path.Data = null;
+                path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(RulerAngle_Dial);
                 TrunToFront(RulerAngle_Border);

@@ -124,6 +124,16 @@ namespace SylaTra
             BtnTimer.IsChecked = false;
             BtnCountDown.IsChecked = true;
         }
+
+        private void BtnReset_Click(object sender, RoutedEventArgs e)
+        {
+            ((TimerModel)Resources["TimerModel"]).Reset();
+        }
+
+        private void BtnCountDownReset_Click(object sender, RoutedEventArgs e)
+        {
+            ((TimerModel)Resources["CountDownModel"]).Reset();
+        }
         #endregion
     }
 }

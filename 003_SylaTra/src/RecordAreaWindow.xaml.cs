@@ -10,7 +10,7 @@ namespace SylaTra
     public partial class RecordAreaWindow : Window
     {
         /// <summary>
-        /// Window with an empty layout; it holds no state of its own.
+        /// The 1 px frame drawn just outside the recorded area; it holds no state of its own.
         /// </summary>
         public RecordAreaWindow()
         {

@@ -1999,8 +1999,6 @@ namespace SylaTra
                 return;
             }
 
-            RecordOption = 0;
-
             string filename = System.IO.Path.GetTempPath() + "video.avi";
             try
             {
@@ -2929,6 +2927,15 @@ namespace SylaTra
         private void MenuItemEmptyBoard_Click(object sender, RoutedEventArgs e)
         {
             AddPageAndNext(SylaTraPageType.BoardPage, Document.IndexOfActivePage() + 1, null);
+        }
+
+        /// <summary>
+        /// A new board page, then the camera window over it, so its snapshot lands on that page.
+        /// </summary>
+        private void MenuItemCamera_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItemEmptyBoard_Click(sender, e);
+            RBtnZhanTai.IsChecked = true;
         }
 
         private void MenuItemDelCurrentPage_Click(object sender, RoutedEventArgs e)
