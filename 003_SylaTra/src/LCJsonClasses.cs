@@ -42,6 +42,16 @@ namespace SylaTra
     }
     #endregion
 
+    #region Upgrade
+    public class LCUpgradeJson
+    {
+        public int ret { get; set; }
+        public string msg { get; set; }
+        public int version { get; set; }
+        public string url { get; set; }
+    }
+    #endregion
+
     #region Document
     public class LCUploadJson
     {

@@ -72,6 +72,11 @@ namespace SylaTra
         /// </summary>
         public static string AllAppsAddress = "/getappinfo";
 
+        /// <summary>
+        /// 检查更新的URL子地址
+        /// </summary>
+        public static string UpgradeAddress = "/getupgrade";
+
         #endregion
         #region 注册表数据处理
         /// <summary>
@@ -646,6 +651,30 @@ namespace SylaTra
                 byte[] responseBytes = client.UploadData(url, "POST", postBytes);
                 string data = Encoding.UTF8.GetString(responseBytes);
                 LCLogoutJson json = JsonConvert.DeserializeObject<LCLogoutJson>(data);
+                return json;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region 检查更新
+        /// <summary>
+        /// Web请求，获取最新的升级版本及其下载地址
+        /// </summary>
+        /// <returns>升级信息，失败时为null</returns>
+        public LCUpgradeJson GetUpgrade()
+        {
+            try
+            {
+                string url = ServerAddress + UpgradeAddress;
+                System.Net.WebClient client = new System.Net.WebClient();
+                client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                byte[] responseBytes = client.UploadData(url, "POST", new byte[0]);
+                string data = Encoding.UTF8.GetString(responseBytes);
+                LCUpgradeJson json = JsonConvert.DeserializeObject<LCUpgradeJson>(data);
                 return json;
             }
             catch (Exception)

@@ -3302,6 +3302,13 @@ namespace SylaTra
 
         private void OnUpdate(object sender, RoutedEventArgs e)
         {
+            LCUpgradeJson json = LCServer.GetInstance().GetUpgrade();
+            if (json == null || json.ret != 0)
+                MessageBox.Show(this, "检查更新失败！", "提示");
+            else if (json.version <= App.APP_UPGRADE_VERSION)
+                MessageBox.Show(this, "当前已是最新版本。", "提示");
+            else if (MessageBox.Show(this, "发现新版本，是否下载？", "提示", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                LCServer.OpenLink(json.url);
         }
 
         private void OnAbout(object sender, RoutedEventArgs e)

@@ -3,7 +3,8 @@
 // It answers on http://127.0.0.1:<port>/, so SylaTra's ServerAddress is "http://127.0.0.1:<port>".
 // The data folder holds users.txt (one "account,password" a line, password in plain text; the server
 // compares its MD5 with the one the client sends), storage/ (uploads, a folder per account with an
-// index.json), recommend/ (recommended resources, sub-folders are subjects) and apps/ (app zip files);
+// index.json), recommend/ (recommended resources, sub-folders are subjects), apps/ (app zip files) and
+// upgrade/ (setup files named by their version number, e.g. 150301.exe; the highest is the newest);
 // "x.png" next to "x.<ext>" in recommend/ or apps/ is that item's picture.
 using System;
 using System.Collections.Generic;
@@ -34,7 +35,7 @@ namespace CloudServer
         static string data, prefix;
         static readonly Dictionary<string, (string account, long id)> tokens = new();
         static readonly JsonSerializerOptions json = new() { Encoder = JavaScriptEncoder.Create(UnicodeRanges.All) };
-        static readonly string[] served = { "storage", "recommend", "apps" };
+        static readonly string[] served = { "storage", "recommend", "apps", "upgrade" };
 
         public static void Main(string[] args)
         {
@@ -80,6 +81,7 @@ namespace CloudServer
                 // app_id is the zip's place in name order; the client installs an app into App<app_id>.
                 "/getappinfo" => new { ret = 0, msg = "成功", list = Listing("apps").Select((a, i) => new {
                     app_id = i + 1, app_name = Path.GetFileNameWithoutExtension(a.file), app_url = Url(a.file), app_picurl = a.pic }) },
+                "/getupgrade" => Upgrade(),
                 _ => null
             };
             if (answer == null) { ctx.Response.StatusCode = 404; return; }
@@ -123,6 +125,14 @@ namespace CloudServer
             if (folderId != "0") return new { ret = 4, msg = "文件夹不存在" };
             var files = Docs(account).Select(d => new { d.id, file_org_name = Path.GetFileNameWithoutExtension(d.origin_name), d.create_at, type_id = 1, file_path = Url(Path.Combine(data, d.path)), file_type = d.type });
             return new { ret = 0, msg = "成功", folderlist = Array.Empty<object>(), filelist = files };
+        }
+
+        static object Upgrade()
+        {
+            var files = Directory.GetFiles(Path.Combine(data, "upgrade")).Where(f => int.TryParse(Path.GetFileNameWithoutExtension(f), out _)).ToList();
+            if (files.Count == 0) return new { ret = 1, msg = "没有升级文件" };
+            string newest = files.MaxBy(f => int.Parse(Path.GetFileNameWithoutExtension(f)));
+            return new { ret = 0, msg = "成功", version = int.Parse(Path.GetFileNameWithoutExtension(newest)), url = Url(newest) };
         }
 
         static List<Doc> Docs(string account)
