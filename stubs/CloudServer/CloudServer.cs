@@ -129,10 +129,12 @@ namespace CloudServer
 
         static object Upgrade()
         {
-            var files = Directory.GetFiles(Path.Combine(data, "upgrade")).Where(f => int.TryParse(Path.GetFileNameWithoutExtension(f), out _)).ToList();
+            var files = Directory.GetFiles(Path.Combine(data, "upgrade"))
+                .Select(f => (file: f, version: int.TryParse(Path.GetFileNameWithoutExtension(f), out int v) ? v : (int?)null))
+                .Where(u => u.version != null).ToList();
             if (files.Count == 0) return new { ret = 1, msg = "没有升级文件" };
-            string newest = files.MaxBy(f => int.Parse(Path.GetFileNameWithoutExtension(f)));
-            return new { ret = 0, msg = "成功", version = int.Parse(Path.GetFileNameWithoutExtension(newest)), url = Url(newest) };
+            var newest = files.MaxBy(u => u.version);
+            return new { ret = 0, msg = "成功", newest.version, url = Url(newest.file) };
         }
 
         static List<Doc> Docs(string account)
