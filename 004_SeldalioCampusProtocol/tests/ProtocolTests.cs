@@ -58,6 +58,15 @@ public class ProtocolTests
         Assert.Equal(new[] { "SA", "0042", P("CARD9", 18), "20240102030405", "1", "0011RS00010" }, new[] { p.Head.Fno, p.Head.Seqno, a.CardID, a.Start_Time, a.Opt_type, left });
     }
 
+    [Fact]
+    public void ConBody_cuts_multibyte_text_in_bytes()
+    {
+        string msg = new Package { Body = new BClassDel { DownNum = "5", ClassName = "班级" } }.LsString() + "0011RS00010";
+        var p = new Package();
+        Assert.True(p.ConBody(msg, out string left));
+        Assert.Equal(new[] { "班级" + new string(' ', 25), "0011RS00010" }, new[] { ((BClassDel)p.Body).ClassName, left });
+    }
+
     [Theory] // the other reply kinds; an unknown function number and a buffer shorter than its stated length give false
     [InlineData("AU", 26, 0, typeof(BAuthentic))]
     [InlineData("DS", 108, 0, typeof(RDeviceStatus))]
@@ -91,11 +100,13 @@ public class ProtocolTests
         Assert.Equal("0B01", hex);
     }
 
-    [Theory] // too short (untouched), no start byte, a frame of 3 bytes or fewer (skipped), an incomplete frame (kept)
+    [Theory] // too short (untouched), no start byte, a frame of 3 bytes or fewer (skipped), incomplete frames and a start byte without its header (kept)
     [InlineData("0B0112AABB", "0B0112AABB")]
     [InlineData("FFFFFFFFFFFFFF", "")]
     [InlineData("0B0103AABBCCDD", "DD")]
     [InlineData("EE0B0110AABBCCDD0011", "0B0110AABBCCDD0011")]
+    [InlineData("EEEEEEEE0B0103AA", "0B0103AA")]
+    [InlineData("EEEEEEEEEE0B01", "0B01")]
     public void Trans_returns_null(string hex, string left)
     {
         Assert.Null(TransData.Trans(ref hex));

@@ -18,13 +18,15 @@ namespace Seldalio.Campus.Protocol.Com.Obrino
             string str1 = "";
 
             // Hex pairs are dropped until the start byte "0B", so any leading text is discarded
-            // from the caller's string; with no start byte null is returned.
+            // from the caller's string; with no start byte null is returned, and so it is while
+            // the start byte has fewer than 6 characters of header with it.
             while (s != "0B")
             {
                 str = str.Substring(2);
                 if (str.Length < 2) return null;
                 s = str.Substring(0, 2);
             }
+            if (str.Length < 6) return null;
 
             sLd.Head = s;
             sLd.Addr = str.Substring(2, 2);
@@ -33,9 +35,11 @@ namespace Seldalio.Campus.Protocol.Com.Obrino
             // "0A" gives 20.
             int l = Convert.ToInt32(sLd.Len, 16) * 2;
 
-            // A frame of three bytes or fewer is skipped and null is returned.
+            // A frame of three bytes or fewer is skipped and null is returned; until it is whole it
+            // is kept like an incomplete frame.
             if (l <= 6)
             {
+                if (str.Length < l + 6) return null;
                 str = str.Substring(6);
                 str = str.Substring(l);
                 return null;

@@ -47,8 +47,8 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                 // so a value assigned beforehand is kept.
                 if (string.IsNullOrEmpty(Head.Func_no.Value))
                     Head.Func_no.Value = BaseParam.FNo(this.Body.GetType().ToString());
-                // ConsLs appends to ls without clearing it, and the output string is built from
-                // everything ls holds.
+                // ls is emptied first, so a second call builds the same string again.
+                this.ls.Clear();
                 this.ConsLs(this.Body);
             }
 
@@ -268,13 +268,16 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
             int ReceiveMsgLen = 0;
             int Len = 0;
             leftmsg = "";
+            // The stated length counts Encoding.Default bytes, as GetPropertyString writes it, so
+            // the message is measured and cut in those bytes.
+            byte[] bytes = Encoding.Default.GetBytes(receivemsg);
             // The first Head.Length.Len characters give the total message length, including this
             // field. int.Parse throws if they are not numeric.
             Head.Length.Value = receivemsg.Substring(BodyPosition, Head.Length.Len).Trim();
             BodyPosition += Head.Length.Len;
             Len = int.Parse(Head.Length.Value);
 
-            ReceiveMsgLen = receivemsg.Length;
+            ReceiveMsgLen = bytes.Length;
             // When the buffer is shorter than the stated length, false is returned with leftmsg
             // empty, and the caller still holds the whole input.
             if (Len > ReceiveMsgLen)
@@ -284,8 +287,9 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
             else
             {
                 //剩余报文段
-                leftmsg = receivemsg.Substring(Len);
-                receivemsg = receivemsg.Substring(0, Len);
+                leftmsg = Encoding.Default.GetString(bytes, Len, ReceiveMsgLen - Len);
+                Array.Resize(ref bytes, Len);
+                receivemsg = Encoding.Default.GetString(bytes);
                 //取出功能号
                 Head.Func_no.Value = receivemsg.Substring(BodyPosition, this.Head.Func_no.Len).Trim();
                 BodyPosition += Head.Func_no.Len;
@@ -308,9 +312,9 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                 for (int i = 0; i < FieldInfos.Length; i++)
                 {
                     Property p = (Property)FieldInfos[i].GetValue(obj);
-                    // Fields are cut one after another at their declared widths and kept
-                    // untrimmed. Substring throws if the message is shorter than the fields need.
-                    p.Value = receivemsg.Substring(BodyPosition, p.Len);
+                    // Fields are cut one after another at their declared widths in bytes and kept
+                    // untrimmed. GetString throws if the message is shorter than the fields need.
+                    p.Value = Encoding.Default.GetString(bytes, BodyPosition, p.Len);
                     BodyPosition += p.Len;
                     FieldInfos[i].SetValue(obj, p);
                 }
