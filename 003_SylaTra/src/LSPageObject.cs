@@ -152,15 +152,15 @@ namespace SylaTra {
 				if (!IsContains(rect.X, rect.Y, rect.Right, rect.Bottom, pt.X, pt.Y)) {
 					return false;
 				}
-				pt.X = RectX + RectW;
+				pt = rt.Transform(new Point(RectX + RectW, RectY));
 				if (!IsContains(rect.X, rect.Y, rect.Right, rect.Bottom, pt.X, pt.Y)) {
 					return false;
 				}
-				pt.Y = RectY + RectH;
+				pt = rt.Transform(new Point(RectX + RectW, RectY + RectH));
 				if (!IsContains(rect.X, rect.Y, rect.Right, rect.Bottom, pt.X, pt.Y)) {
 					return false;
 				}
-				pt.X = RectX;
+				pt = rt.Transform(new Point(RectX, RectY + RectH));
 				if (!IsContains(rect.X, rect.Y, rect.Right, rect.Bottom, pt.X, pt.Y)) {
 					return false;
 				}
