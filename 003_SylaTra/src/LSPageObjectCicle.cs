@@ -33,9 +33,10 @@ namespace SylaTra
 
 		public override bool ReceiveDownPoint(double x, double y)
 		{
-			// Both points start at the press, so drags only ever replace index 1.
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
+			// Both points start at the press, so drags only ever replace index 1. Inserting at the
+			// front shifts back any points left from an earlier press.
+			PointList.Insert(0, new Point(x, y));
+			PointList.Insert(1, new Point(x, y));
 			RectA = 0;
 			RectX = x - node_R / 2;
 			RectY = y - node_R / 2;
@@ -110,6 +111,7 @@ namespace SylaTra
 			LSPageObjectCicle copy = new LSPageObjectCicle();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 

@@ -14,8 +14,8 @@ namespace SylaTra
 	{
 		public override bool ReceiveDownPoint(double x, double y)
 		{
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
+			PointList.Insert(0, new Point(x, y));
+			PointList.Insert(1, new Point(x, y));
 			RectA = 0;
 			RectX = x - node_R / 2;
 			RectY = y - node_R / 2;
@@ -81,6 +81,7 @@ namespace SylaTra
 			LSPageObjectRhombus copy = new LSPageObjectRhombus();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 

@@ -15,8 +15,8 @@ namespace SylaTra
 	{
 		public override bool ReceiveDownPoint(double x, double y)
 		{
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
+			PointList.Insert(0, new Point(x, y));
+			PointList.Insert(1, new Point(x, y));
 			RectA = 0;
 			RectX = x - node_R / 2;
 			RectY = y - node_R / 2;
@@ -76,6 +76,7 @@ namespace SylaTra
 			LSPageObjectSquare copy = new LSPageObjectSquare();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 
