@@ -59,8 +59,8 @@ namespace SylaTra
 			double scaleY = ((double)RectH - 20) / geo.Bounds.Height;
 
 			TransformGroup transformGroup = new TransformGroup();
-			transformGroup.Children.Add(new RotateTransform(RectA, translateX, translateY));
-			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY));
+			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY, pathOriginCentorPointX, pathOriginCentorPointY));
+			transformGroup.Children.Add(new RotateTransform(RectA, pathOriginCentorPointX, pathOriginCentorPointY));
 			transformGroup.Children.Add(new TranslateTransform(translateX, translateY));
 
 			geo.Transform = transformGroup;
@@ -73,6 +73,7 @@ namespace SylaTra
 			LSPageObjectPath copy = new LSPageObjectPath(geometry);
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 
