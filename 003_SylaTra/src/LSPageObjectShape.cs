@@ -160,7 +160,7 @@ namespace SylaTra {
 				double k = (ptB.Y - ptA.Y) / (ptB.X - ptA.X);
 				d[0] = ptB.Y - ptA.Y;
 				d[1] = ptA.X - ptB.X;
-				d[2] = ptP.Y - k * ptP.X;
+				d[2] = (ptB.X - ptA.X) * (ptP.Y - k * ptP.X);
 			}
 			return d;
 		}
