@@ -1598,8 +1598,8 @@ namespace SylaTra
         {
             double minx = double.PositiveInfinity;
             double miny = double.PositiveInfinity;
-            double maxx = 0;
-            double maxy = 0;
+            double maxx = double.NegativeInfinity;
+            double maxy = double.NegativeInfinity;
             foreach (LSPageObject obj in this._objectes)
             {
                 if (obj.IsSelected)
