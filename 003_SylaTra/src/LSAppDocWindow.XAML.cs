@@ -112,7 +112,7 @@ namespace SylaTra {
                             da.Width = DocWnd.Document.InkHighlighterAttri.Thickness;
                             da.Height = DocWnd.Document.InkHighlighterAttri.Thickness;
                             da.StylusTip = StylusTip.Rectangle;
-                            da.IsHighlighter = false;
+                            da.IsHighlighter = true;
                             DocWnd.PageInkCanvas.PenDA = da;
                         }
                         break;

@@ -125,10 +125,10 @@ namespace SylaTra {
                     PageInkCanvas.EditingMode = InkCanvasEditingMode.EraseByPoint;
                     break;
                 case DocEditMode.Mode4:		// 对象擦除模式
-                    // The eraser cursor bitmap is not disposed here, unlike the other cursor
-                    // bitmaps.
+                    // As with the other cursor bitmaps, it is disposed once the cursor is built.
                     System.Drawing.Bitmap bmp = SylaTra.Properties.Resources.cursor_eraser;    // 橡皮擦状光标
                     PageInkCanvas.ObjectEraseCursor = BitmapCursor.CreateBmpCursor(bmp);
+                    bmp.Dispose();
                     PageInkCanvas.EditingMode = InkCanvasEditingMode.EraseByStroke;
                     break;
                 case DocEditMode.Mode5:		// 页面偏移
@@ -208,7 +208,7 @@ namespace SylaTra {
                         // The highlighter uses a rectangular tip with the same thickness for width
                         // and height.
                         da.StylusTip = StylusTip.Rectangle;
-                        da.IsHighlighter = false;
+                        da.IsHighlighter = true;
                         PageInkCanvas.PenDA = da;
                         System.Drawing.Bitmap curbmp = SylaTra.Properties.Resources.cursor_highlight;    // 荧光笔状光标
                         PageInkCanvas.PenCursor = BitmapCursor.CreateBmpCursor(curbmp);
@@ -436,7 +436,7 @@ namespace SylaTra {
             PagesPreview.Items.Clear();
 
             // 进入编辑模式时，只显示激活的页
-            PageInkCanvas.NotePage = _document.ActivePage;
+            PageInkCanvas.NotePage = _document != null ? _document.ActivePage : null;
         }
 
         /// <summary>
