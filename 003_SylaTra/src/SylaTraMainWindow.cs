@@ -2834,38 +2834,16 @@
 
                 try
                 {
-                    Stream file = SaveDlg.OpenFile();
-
-                    // 生成临时图片文件
-                    ImageSource[] pages = new ImageSource[Document.PageCount];
-                    SylaTraPageView sylaTraPageView = new SylaTraPageView();
-
-                    int width = (int)SystemParameters.PrimaryScreenWidth;
-                    int heigth = (int)SystemParameters.PrimaryScreenHeight;
-
-                    sylaTraPageView.Width = width;
-                    sylaTraPageView.Height = heigth;
-
-                    for (Int32 i = 0; i < Document.PageCount; i++)
+                    // 生成临时图片文件，再按所选类型写入所选文件
+                    String[] imgFiles = LSDocumentConverter.DocumentToImages(Document, null);
+                    if (!(SaveDlg.FilterIndex == 2 ? LSDocumentConverter.ImagesToPpt(imgFiles, SaveDlg.FileName) : LSDocumentConverter.ImagesToDoc(imgFiles, SaveDlg.FileName)))
                     {
-                        SylaTraPage page = Document.GetPage(i);
-
-                        RenderTargetBitmap rtb = new RenderTargetBitmap(width, heigth, 96, 96, PixelFormats.Pbgra32);
-                        rtb.Render(sylaTraPageView);
-
-                        pages[i] = rtb; //转成Imagesource,就是在UI上显示的图片格式
-
-                        FileStream fs = new FileStream(@"E:\img" + i + ".png", FileMode.Create); //将文件保存到E盘
-                        PngBitmapEncoder encoder = new PngBitmapEncoder();
-
-                        encoder.Interlace = PngInterlaceOption.On;
-                        encoder.Frames.Add(BitmapFrame.Create((BitmapSource)rtb));
-                        encoder.Save(fs);
+                        MessageBox.Show("导出失败！");
                     }
-
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show("导出失败！");
                 }
             }
 
