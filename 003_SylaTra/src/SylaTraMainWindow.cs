@@ -869,9 +869,9 @@
                   }
                   else if (result == MessageBoxResult.Yes)
                   {
-                      // A failed save cancels the close. A cancelled Save As dialog counts as
-                      // success, so the window still closes.
-                      if (!SaveDocument())
+                      // A failed save cancels the close, and so does a cancelled Save As
+                      // dialog, which leaves the document unsaved.
+                      if (!SaveDocument() || !IsSaved)
                       {
                           e.Cancel = true;
                           
@@ -2413,6 +2413,9 @@
                     {
                         if (!SaveDocument())
                             return false;
+                        // A cancelled Save As dialog keeps the current document.
+                        if (!IsSaved)
+                            return true;
                     }
                 }
 
@@ -2448,6 +2451,9 @@
                     {
                         if (!SaveDocument())
                             return false;
+                        // A cancelled Save As dialog keeps the current document.
+                        if (!IsSaved)
+                            return true;
                     }
                 }
 
@@ -2556,8 +2562,8 @@
                 SaveDlg.FilterIndex = 1;
                 SaveDlg.RestoreDirectory = true;
                 SaveDlg.AddExtension = true;
-                // A cancelled dialog returns true, so callers carry on and no failure message
-                // appears. IsSaved stays false.
+                // A cancelled dialog returns true, so no failure message appears. IsSaved stays
+                // false, and callers about to close or replace the document check it.
                 if (SaveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return true;

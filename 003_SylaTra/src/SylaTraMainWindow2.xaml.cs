@@ -2242,6 +2242,11 @@ namespace SylaTra
                     {
                         return false;
                     }
+                    // A cancelled Save As dialog keeps the current document.
+                    if(!IsSaved)
+                    {
+                        return true;
+                    }
                 }
             }
             Document = new SylaTraDocument();
@@ -2275,6 +2280,11 @@ namespace SylaTra
                     if (!SaveDocument())
                     {
                         return false;
+                    }
+                    // A cancelled Save As dialog keeps the current document.
+                    if (!IsSaved)
+                    {
+                        return true;
                     }
                 }
             }
@@ -2363,8 +2373,9 @@ namespace SylaTra
         }
 
         /// <summary>
-        /// Cancelling the dialog returns true, which callers treat as success. With FilterIndex 1,
-        /// AddExtension appends .lsn when the name has no extension.
+        /// Cancelling the dialog returns true with IsSaved still false, which callers about to
+        /// replace the document check. With FilterIndex 1, AddExtension appends .lsn when the name
+        /// has no extension.
         /// </summary>
         private bool SaveAsDocument()
         {
