@@ -338,9 +338,8 @@
                   return;
               }
 
-              // Each start begins with option 0. Only agreeing to record without a microphone
-              // below moves it to 1.
-              RecordOption = 0;
+              // RecordOption comes from the sound setting read by RecStartBtn_Click. Agreeing to
+              // record without a microphone below moves it to 1.
 
               // The temporary video always has the same name in the temp folder. RecordStop
               // combines from this same path.
@@ -435,6 +434,10 @@
               }
               catch (Exception err)
               {
+                  // A failed stop or combine still ends this recording, so a later start records
+                  // again.
+                  RecordFlag = -1;
+                  MessageBox.Show("生成微视频失败。");
                   return;
               }
               RecordFlag = -1;
@@ -470,11 +473,13 @@
               try
               {
                   // If the name has characters that are illegal in a path, Path.Combine throws and
-                  // RecordFileName keeps its earlier value.
+                  // no recording starts.
                   RecordFileName = Path.Combine(savePath, name + "." + ext);
               }
               catch (Exception)
               {
+                  MessageBox.Show("文件名无效。");
+                  return;
               }
 
               String option = pref.GetOption(OptionEnum.HasAudio);

@@ -2066,7 +2066,7 @@ namespace SylaTra
         private void RecordStop()
         {
             // Does nothing unless recording. StopRec ends capture before the temp video is
-            // combined into RecordFileName. The flag returns to -1 only when neither call threw.
+            // combined into RecordFileName. The flag returns to -1 even when either call threw.
             if (RecordFlag < 0)
             {
                 return;
@@ -2091,6 +2091,8 @@ namespace SylaTra
                 }
             }catch(Exception)
             {
+                RecordFlag = -1;
+                MessageBox.Show("生成微视频失败。");
                 return;
             }
             RecordFlag = -1;
@@ -2124,7 +2126,8 @@ namespace SylaTra
                 RecordFileName = System.IO.Path.Combine(folder, fileName + "."+format);
             }catch(Exception)
             {
-
+                MessageBox.Show("文件名无效。");
+                return;
             }
             var optVal = config.GetOption(OptionEnum.HasAudio);
             RecordOption = optVal.Equals("false") ? 1 : 0;
