@@ -195,6 +195,7 @@ namespace SylaTra
             }
             finally
             {
+                d.Close();
                 if (imgms != null)
                 {
                     foreach (MemoryStream m in imgms)
@@ -506,6 +507,7 @@ namespace SylaTra
             }
             finally
             {
+                d.Close();
                 if (ms != null)
                 {
                     foreach (MemoryStream m in ms)
@@ -566,6 +568,7 @@ namespace SylaTra
             }
             finally
             {
+                d.Close();
                 if (ms != null)
                 {
                     foreach (MemoryStream m in ms)
