@@ -33,6 +33,8 @@ namespace SylaTra
             InitializeComponent();
             Mp4FileName = FileName;
             myTimerCombine.Tick += new EventHandler(myTimerCombineTick);
+            // Closing the window before the merge finishes stops the polling.
+            this.Closed += (s, e) => myTimerCombine.Stop();
         }
 
         private void myTimerCombineTick(Object sender, EventArgs e)
