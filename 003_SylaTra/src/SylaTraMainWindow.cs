@@ -2485,8 +2485,10 @@
                     {
                         try
                         {
-                            Stream file = OpenDlg.OpenFile();
-                            Document = new SylaTraDocument(file);
+                            using (Stream file = OpenDlg.OpenFile())
+                            {
+                                Document = new SylaTraDocument(file);
+                            }
                             _docFilePath = OpenDlg.FileName;
                             // IsSaved is set after the swap, so the freshly loaded document counts
                             // as saved.
@@ -2533,8 +2535,11 @@
                         // Otherwise bytes from a longer old file would remain after the new
                         // content.
                         File.Delete(_docFilePath);
-                        Stream file = File.OpenWrite(_docFilePath);
-                        Document.SaveDocument(file);
+                        using (Stream file = File.OpenWrite(_docFilePath))
+                        {
+                            if (!Document.SaveDocument(file))
+                                return false;
+                        }
                         IsSaved = true;
                         return true;
                     }
@@ -2576,8 +2581,11 @@
 
                 try
                 {
-                    Stream file = SaveDlg.OpenFile();
-                    Document.SaveDocument(file);
+                    using (Stream file = SaveDlg.OpenFile())
+                    {
+                        if (!Document.SaveDocument(file))
+                            return false;
+                    }
                     // The path is taken only after a successful write.
                     _docFilePath = SaveDlg.FileName;
                     IsSaved = true;
