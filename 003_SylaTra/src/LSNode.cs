@@ -170,6 +170,8 @@ namespace SylaTra
                 }
                 catch (Exception)
                 {
+                    if (client != null)
+                        client.Close();
                     client = null;
                 }
                 finally
@@ -186,8 +188,10 @@ namespace SylaTra
             {
                 IPEndPoint EndPt = new IPEndPoint(IPAddress.Broadcast, PortUdp);
                 Byte[] byte_m = Encoding.UTF8.GetBytes(msg);
-                UdpClient client = new UdpClient();
-                client.Send(byte_m, byte_m.Length, EndPt);
+                using (UdpClient client = new UdpClient())
+                {
+                    client.Send(byte_m, byte_m.Length, EndPt);
+                }
             }
             catch(Exception)
             {
@@ -214,6 +218,8 @@ namespace SylaTra
                 }
                 catch (Exception)
                 {
+                    if (client != null)
+                        client.Close();
                     client = null;
                 }
             }
