@@ -138,7 +138,7 @@ namespace SylaTra
         //退出
         public void Quit()
         {
-            Status = NodeStatus.Alone;
+            Close();
           
             IsCheck = false;
             IsBroadcast = false;
@@ -604,7 +604,8 @@ namespace SylaTra
                 {
                     TcpClient sharer = Listener.AcceptTcpClient();
                     NetworkStream s1 = sharer.GetStream();
-                    if (!s1.DataAvailable)
+                    //等数据到达或连接关闭，关闭而无数据才是共享端退出
+                    if (sharer.Client.Poll(-1, SelectMode.SelectRead) && sharer.Available == 0)
                     {
                         s1.Close();
                         sharer.Close();
@@ -655,7 +656,7 @@ namespace SylaTra
             }
             catch (Exception)
             {
-                Status = NodeStatus.Alone;
+                Close();
                 return;
             }
             finally
@@ -688,7 +689,6 @@ namespace SylaTra
             catch (Exception)
             {
                 Status = NodeStatus.Alone;
-                return;
             }
             finally
             {
