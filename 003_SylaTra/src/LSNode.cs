@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.Net.Sockets;
+using System.IO;
 using System.Windows.Threading;
 using System.Threading;
 using System.Windows;
@@ -469,8 +470,13 @@ namespace SylaTra
                         }
                         else if (items[1].Equals("comd"))
                         {
+                            //命令可长于缓冲区或含换行，读到查看端关闭连接为止
+                            MemoryStream all = new MemoryStream();
+                            all.Write(buffer, 0, length);
+                            s1.CopyTo(all);
+                            String comd = Encoding.UTF8.GetString(all.ToArray()).Split(new char[] { '\n' }, 3)[2];
                             if (DealCommand != null && Viewers.Contains(items[0]))
-                                DealCommand(items[0], items[2]);
+                                DealCommand(items[0], comd);
                         }
                         else if (items[1].Equals("quit"))
                         {
@@ -510,11 +516,16 @@ namespace SylaTra
             if (Status != NodeStatus.Sharer)
                 return;
             NodeInf ninf;
+            bool known;
             lock (Viewers)
             {
                 foreach (String f in Viewers)
                 {
-                    if (NodesDict.TryGetValue(f, out ninf))
+                    lock (NodesDict)
+                    {
+                        known = NodesDict.TryGetValue(f, out ninf);
+                    }
+                    if (known)
                     {
                         try
                         {
