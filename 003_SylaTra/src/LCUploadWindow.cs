@@ -43,17 +43,19 @@ namespace SylaTra
         {
             lsDocument = doc;
             lcServer = server;
+
+            this.ShowDialog();
         }
 
         private void DoUploadWork(object sender, DoWorkEventArgs e)
         {
-            bool re = lcServer.UserUpload(lsDocument,e.Argument.ToString() ,"lsn") == 0;
+            bool re = lcServer.UserUpload(lsDocument ?? new MemoryStream(File.ReadAllBytes(Path)),e.Argument.ToString() ,"lsn") == 0;
             e.Result = re;
         }
 
         private void DoUploadWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            bool? res = e.Result as bool?;
+            bool? res = e.Error == null ? e.Result as bool? : null;
             if (res.HasValue && res.Value)
             {
                 Succeed = true;
