@@ -34,6 +34,8 @@ namespace SylaTra
             }
 
             this.uploadTask.Clear();
+            // Clear raises Reset without the old items, so the slots are given back here.
+            this.uploadCount = 0;
         }
 
         public void StopUpload(LSUploadFileTask task)
@@ -63,6 +65,10 @@ namespace SylaTra
                         foreach (var task in e.OldItems)
                         {
                             LSUploadFileTask temp = task as LSUploadFileTask;
+                            // A task removed while uploading gives back its slot here; a succeeded
+                            // one gives it back in OnUploadTaskPropertyChanged.
+                            if (temp.Status == LSUploadFileTask.TaskStatus.Uploading)
+                                this.uploadCount--;
                             temp.StopUpload();
                             temp.PropertyChanged -= this.OnUploadTaskPropertyChanged;
                         }
@@ -70,18 +76,21 @@ namespace SylaTra
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
-                    // The new task may start before the replaced one is stopped.
-                    this.RunUpload();
-
+                    // The replaced task gives back its slot if it was uploading, and the new task
+                    // may then start.
                     if (e.OldItems != null)
                     {
                         foreach (var task in e.OldItems)
                         {
                             LSUploadFileTask temp = task as LSUploadFileTask;
+                            if (temp.Status == LSUploadFileTask.TaskStatus.Uploading)
+                                this.uploadCount--;
                             temp.StopUpload();
                             temp.PropertyChanged -= this.OnUploadTaskPropertyChanged;
                         }
                     }
+
+                    this.RunUpload();
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
