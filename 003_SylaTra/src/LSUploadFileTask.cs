@@ -486,10 +486,6 @@ namespace SylaTra
 
             if (e.Cancel) return;
 
-            //构造文件流
-            FileStream fs = new FileStream(file_path, FileMode.Open, FileAccess.Read);
-            BinaryReader r = new BinaryReader(fs);
-
             //创建httpwebrequest
             HttpWebRequest webrequest = (HttpWebRequest)WebRequest.Create(new Uri(upload_url));
             webrequest.Method = "POST";
@@ -503,6 +499,11 @@ namespace SylaTra
             // Effectively no timeout while waiting on the request.
             webrequest.Timeout = int.MaxValue;
             webrequest.ContentType = "multipart/form-data; boundary=" + boundary;
+
+            // Opened after the request is built, so a bad address or header leaves no file open.
+            //构造文件流
+            FileStream fs = new FileStream(file_path, FileMode.Open, FileAccess.Read);
+            BinaryReader r = new BinaryReader(fs);
 
             //获取文件长度等信息
             long length = fs.Length + formDataBytes.Length + boundaryBytes.Length;  //文件总大小
@@ -555,6 +556,7 @@ namespace SylaTra
                     if (helperBW.CancellationPending)
                     {
                         e.Cancel = true;
+                        webrequest.Abort();
                         return;
                     }
 
@@ -598,7 +600,8 @@ namespace SylaTra
             catch
             {
                 // Every exception lands here, so network failures arrive as result 202 rather than
-                // as e.Error.
+                // as e.Error. The half-sent request is aborted so its connection is released.
+                webrequest.Abort();
                 e.Result = 202; //网络出错
             }
             finally
@@ -618,7 +621,9 @@ namespace SylaTra
             TimeSpan timeSpan = DateTime.Now - tmp_time2;
             tmp_time2 = DateTime.Now;
             //速度
-            Speed = (long)(((double)e.ProgressPercentage * 0.01 - Progress) * TotalSize / timeSpan.TotalSeconds);
+            // Reports within one clock tick give no interval; the speed then stays as it was.
+            if (timeSpan.TotalSeconds > 0)
+                Speed = (long)(((double)e.ProgressPercentage * 0.01 - Progress) * TotalSize / timeSpan.TotalSeconds);
             Progress = (double)e.ProgressPercentage * 0.01;
             // An estimate from the percentage, not the exact count of bytes sent.
             DoneSize = (long)(TotalSize * Progress);
