@@ -174,7 +174,7 @@ namespace SylaTra
             }
             catch (Exception e)
             {
-                if (e.GetType().ToString() != "System.ComponentModel.Win32Exception")
+                if (e.GetType().ToString() == "System.ComponentModel.Win32Exception")
                 {
                     try
                     {
@@ -611,7 +611,7 @@ namespace SylaTra
         {
             try
             {
-                string tStr = String.Format("account={0}&password={1}&term_manufacturer={2}", name, LCServer.GetMD5(pswd), "Microsoft");
+                string tStr = String.Format("account={0}&password={1}&term_manufacturer={2}", Uri.EscapeDataString(name), LCServer.GetMD5(pswd), "Microsoft");
                 byte[] postBytes = Encoding.UTF8.GetBytes(tStr);
 
                 string url = ServerAddress + LoginAddress;
@@ -693,6 +693,7 @@ namespace SylaTra
         /// <returns>是否成功上传</returns>
         private LCUploadJson Upload(string token, string contentType, string filePath)
         {
+            FileStream fs = null;
             try
             {
                 string url = ServerAddress + UploadAddress;
@@ -709,7 +710,7 @@ namespace SylaTra
                 string TT = url2 + url3 + url4;
                 byte[] bytes = Encoding.UTF8.GetBytes(TT);
                 
-                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 BinaryReader b = new BinaryReader(fs);
 
                 byte[] postData = new byte[10240]; //x * YB 的大小无所谓，只要不为0就行
@@ -752,6 +753,10 @@ namespace SylaTra
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (fs != null) fs.Close();
             }
         }
 

@@ -169,12 +169,12 @@ namespace CloudServer
             fs.CopyTo(resp.OutputStream);
         }
 
-        // The client writes "a=1&b=2" without URL encoding, so the values are taken as they are.
+        // The client writes "a=1&b=2" with URL-encoded values, decoded here as a form parser does.
         static Dictionary<string, string> Form(byte[] body)
         {
             var form = new Dictionary<string, string>();
             foreach (string[] p in Encoding.UTF8.GetString(body).Split('&').Select(p => p.Split('=', 2)).Where(p => p.Length == 2))
-                form[p[0]] = p[1];
+                form[WebUtility.UrlDecode(p[0])] = WebUtility.UrlDecode(p[1]);
             return form;
         }
 
