@@ -185,6 +185,7 @@ namespace SylaTra
             }
             catch (Exception e)
             {
+                IsDownloading = false;
             }
         }
 
@@ -198,7 +199,7 @@ namespace SylaTra
         {
             string zipfile = e.UserState.ToString();
 
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 try
                 {
@@ -211,7 +212,13 @@ namespace SylaTra
             else if (e.Error == null)
             {
                 DownloadProgress = 100;
-                UnZipFile(zipfile);
+                try
+                {
+                    UnZipFile(zipfile);
+                }
+                catch (Exception ex)
+                {
+                }
                 try
                 {
                     File.Delete(zipfile);
@@ -323,20 +330,21 @@ namespace SylaTra
         }
         #region "获取应用列表"
         private delegate LCAppListJson LoadDelegate(string token);
-        public void StartLoad(string token)
+        public bool StartLoad(string token)
         {
             IsDownloading = true;
-            items.Clear();
 
             LCAppListJson res = LoadFunc(token);
             if (res != null && res.list != null)
             {
+                items.Clear();
                 foreach (LCAppItem item in res.list)
                 {
                     items.Add(item);
                 }
             }
             IsDownloading = false;
+            return res != null && res.list != null;
         }
 
         private LCAppListJson LoadFunc(string token)
