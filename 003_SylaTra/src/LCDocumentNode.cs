@@ -232,11 +232,10 @@ namespace SylaTra
             OwnerToken = parent.OwnerToken;
         }
 
-        public void StartLoadChildren()
+        public bool StartLoadChildren()
         {
             if (Type != 0)
-                return;
-            Children.Clear();
+                return false;
 
             LCDocNodeJson res;
             try
@@ -256,11 +255,12 @@ namespace SylaTra
             }
             catch (Exception e)
             {
-                return;
+                return false;
             }
 
-            if (res.ret != 0) return;
+            if (res == null || res.ret != 0) return false;
 
+            Children.Clear();
             foreach (LCFolder f in res.folderlist)
             {
                 Children.Add(new LCDocumentNode(this, f));
@@ -270,6 +270,7 @@ namespace SylaTra
             {
                 Children.Add(new LCDocumentNode(this, f));
             }
+            return true;
         }
         
         #region 开始下载文件
@@ -304,7 +305,7 @@ namespace SylaTra
 
         private void DownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
                 try
                 {
