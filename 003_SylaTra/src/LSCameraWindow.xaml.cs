@@ -130,6 +130,15 @@ namespace SylaTra
 
         private void cb1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The previous device is stopped and unhooked before the newly selected one starts.
+            if (vsp.VideoSource != null)
+            {
+                vsp.SignalToStop();
+                vsp.WaitForStop();
+                vsp.VideoSource = null;
+                videoDevice.NewFrame -= new NewFrameEventHandler(videoDevice_SnapshotFrame);
+            }
+
             if (videoDevices.Count != 0)
             {
                 videoDevice = new VideoCaptureDevice(videoDevices[this.cb1.SelectedIndex].MonikerString);
@@ -196,8 +205,9 @@ namespace SylaTra
             }
         }
         /// <summary>
-        /// Set by the snapshot button and cleared on the UI thread once a frame is sent. Invoke
-        /// blocks the capture thread until then, so one click yields one snapshot.
+        /// Set by the snapshot button and cleared on the capture thread when a frame is taken, so
+        /// one click yields one snapshot. The frame is sent with BeginInvoke, so the capture thread
+        /// never waits for the UI thread, which may be waiting for it to stop.
         /// </summary>
         bool flag;
 
@@ -210,14 +220,15 @@ namespace SylaTra
         {
             if (flag == true)
             {
+                flag = false;
                 Console.WriteLine(eventArgs.Frame.Size);
                 // The frame belongs to the video source and is only valid during this handler, so
                 // a copy is handed to the UI thread.
                 Bitmap bmp = (Bitmap)(eventArgs.Frame.Clone());
-                this.Dispatcher.Invoke(new Action(() =>
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    flag = false;
                     NotifyListenerOnSnapshot(BitmapHelper.ToBitmapSource(bmp));
+                    bmp.Dispose();
                 }));
             }
 
