@@ -54,6 +54,7 @@ namespace SylaTra
                 if (FileInfoStream != null)
                 {
                     FileInfoStream.Close();
+                    FileInfoStream = null;
                 }
             }
             catch (Exception) { }

@@ -71,7 +71,9 @@ namespace SylaTra
             g.Flush();
             g.Dispose();
             p.Dispose();
-            return CreateBmpCursor(adjustBmp);
+            System.Windows.Input.Cursor cursor = CreateBmpCursor(adjustBmp);
+            adjustBmp.Dispose();
+            return cursor;
         }
 
         // Create a custom cursor from a bitmap

@@ -187,7 +187,7 @@ namespace SylaTra
 
             Canvas.SetLeft(RectRight, AreaRight);
             Canvas.SetTop(RectRight, AreaTop);
-            RectRight.Width = ActualWidth - AreaLeft;
+            RectRight.Width = ActualWidth - AreaRight;
             RectRight.Height = AreaBottom - AreaTop;
 
             //坐标Text

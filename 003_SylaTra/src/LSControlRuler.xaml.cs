@@ -56,6 +56,8 @@ namespace SylaTra
             int hResolution = GetDeviceCaps(hdc, 4); // 4:HORZSIZE
             int vResolution = GetDeviceCaps(hdc, 8); // 8:HORZRES
             graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
+            panel.Dispose();
             return (double)vResolution / (double)hResolution * (double)length;
         }
 

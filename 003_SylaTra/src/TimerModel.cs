@@ -37,11 +37,12 @@ namespace SylaTra
         {
             get
             {
-                // Example: 1 h 2 min 3.456 s shows as "1:02:03.46". Hours is only the 0–23
+                // Example: 1 h 2 min 3.456 s shows as "1:02:03.45"; hundredths are cut, not
+                // rounded, so 59.999 s never shows as 60.00. Hours is only the 0–23
                 // component, so whole days are not shown.
                 return String.Format("{0:#0}:{1:00}:{2:00.00}",
                                    time.Hours, time.Minutes, time.Seconds +
-                            time.Milliseconds / 1000.0);
+                            time.Milliseconds / 10 / 100.0);
             }
         }
 
