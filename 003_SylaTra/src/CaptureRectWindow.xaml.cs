@@ -422,11 +422,11 @@ namespace SylaTra
                     {
                         AreaTop = (int)ActualHeight;
                     }
-                    // This keeps the height from reaching zero when the top meets the bottom. The
-                    // bottom-edge branch pushes the bottom down instead.
-                    if (AreaTop == AreaBottom)
+                    // This keeps the height from reaching zero or below when the top meets or passes
+                    // the bottom. The bottom-edge branch pushes the bottom down instead.
+                    if (AreaTop >= AreaBottom)
                     {
-                        AreaTop -= 1;
+                        AreaTop = AreaBottom - 1;
                     }
                 }
 
@@ -443,9 +443,9 @@ namespace SylaTra
                     {
                         AreaLeft = (int)ActualWidth;
                     }
-                    if (AreaLeft == AreaRight)
+                    if (AreaLeft >= AreaRight)
                     {
-                        AreaLeft -= 1;
+                        AreaLeft = AreaRight - 1;
                     }
                 }
 
@@ -462,9 +462,9 @@ namespace SylaTra
                     {
                         AreaRight = (int)ActualWidth;
                     }
-                    if (AreaLeft == AreaRight)
+                    if (AreaRight <= AreaLeft)
                     {
-                        AreaRight += 1;
+                        AreaRight = AreaLeft + 1;
                     }
                 }
 
@@ -481,9 +481,9 @@ namespace SylaTra
                     {
                         AreaBottom = (int)ActualHeight;
                     }
-                    if (AreaTop == AreaBottom)
+                    if (AreaBottom <= AreaTop)
                     {
-                        AreaBottom += 1;
+                        AreaBottom = AreaTop + 1;
                     }
                 }
 
