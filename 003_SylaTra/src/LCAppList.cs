@@ -330,7 +330,7 @@ namespace SylaTra
         }
         #region "获取应用列表"
         private delegate LCAppListJson LoadDelegate(string token);
-        public bool StartLoad(string token)
+        public void StartLoad(string token)
         {
             IsDownloading = true;
 
@@ -344,7 +344,6 @@ namespace SylaTra
                 }
             }
             IsDownloading = false;
-            return res != null && res.list != null;
         }
 
         private LCAppListJson LoadFunc(string token)

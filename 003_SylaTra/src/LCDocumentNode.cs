@@ -232,10 +232,10 @@ namespace SylaTra
             OwnerToken = parent.OwnerToken;
         }
 
-        public bool StartLoadChildren()
+        public void StartLoadChildren()
         {
             if (Type != 0)
-                return false;
+                return;
 
             LCDocNodeJson res;
             try
@@ -255,10 +255,10 @@ namespace SylaTra
             }
             catch (Exception e)
             {
-                return false;
+                return;
             }
 
-            if (res == null || res.ret != 0) return false;
+            if (res == null || res.ret != 0) return;
 
             Children.Clear();
             foreach (LCFolder f in res.folderlist)
@@ -270,7 +270,6 @@ namespace SylaTra
             {
                 Children.Add(new LCDocumentNode(this, f));
             }
-            return true;
         }
         
         #region 开始下载文件
