@@ -69,6 +69,7 @@ namespace SylaTra
 			LSPageObjectEllipse copy = new LSPageObjectEllipse();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 

@@ -124,6 +124,7 @@ namespace SylaTra
         {
             LSPageObjectParallelogram o = new LSPageObjectParallelogram();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)

@@ -170,6 +170,7 @@ namespace SylaTra
         {
             LSPageObjectPolygon o = new LSPageObjectPolygon();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)

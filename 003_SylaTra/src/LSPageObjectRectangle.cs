@@ -116,6 +116,7 @@ namespace SylaTra
 			LSPageObjectRectangle copy = new LSPageObjectRectangle();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 

@@ -90,6 +90,7 @@ namespace SylaTra
         {
             LSPageObjectTrapezium1 o = new LSPageObjectTrapezium1();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)

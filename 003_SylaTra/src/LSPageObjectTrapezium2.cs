@@ -87,6 +87,7 @@ namespace SylaTra
         {
             LSPageObjectTrapezium2 o = new LSPageObjectTrapezium2();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)

@@ -132,6 +132,7 @@ namespace SylaTra
 			LSPageObjectTriangle copy = new LSPageObjectTriangle();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 
@@ -234,6 +235,7 @@ namespace SylaTra
 			LSPageObjectTriangle1 copy = new LSPageObjectTriangle1();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 
@@ -360,6 +362,7 @@ namespace SylaTra
 			LSPageObjectTriangle2 copy = new LSPageObjectTriangle2();
 
 			copy.ShapeStroke = ShapeStroke;
+			copy.ShapeFill = ShapeFill;
 			copy.ShapeStrokeThickness = ShapeStrokeThickness;
 			copy.ShapeStrokeDashArray = ShapeStrokeDashArray;
 

@@ -99,6 +99,7 @@ namespace SylaTra
         {
             LSPageObjectZ5B o = new LSPageObjectZ5B();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)

@@ -102,6 +102,7 @@ namespace SylaTra
         {
             LSPageObjectZ6B o = new LSPageObjectZ6B();
             o.ShapeStroke = this.ShapeStroke;
+            o.ShapeFill = this.ShapeFill;
             o.ShapeStrokeThickness = this.ShapeStrokeThickness;
             o.ShapeStrokeDashArray = this.ShapeStrokeDashArray;
             for (int i = 0; i < this.PointList.Count; i++)
