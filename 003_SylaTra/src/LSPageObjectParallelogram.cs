@@ -52,11 +52,12 @@ namespace SylaTra
 
         override public bool ReceiveDownPoint(double x, double y)
         {
-            // Four identical points, so indexes 1 to 3 exist before the first drag.
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
+            // Four identical points, so indexes 1 to 3 exist before the first drag. Inserting at
+            // the front shifts back any points left from an earlier press.
+            this.PointList.Insert(0, new Point(x, y));
+            this.PointList.Insert(1, new Point(x, y));
+            this.PointList.Insert(2, new Point(x, y));
+            this.PointList.Insert(3, new Point(x, y));
             this.RectA = 0;
             this.RectX = x - 5f;
             this.RectY = y - 5f;

@@ -52,11 +52,12 @@ namespace SylaTra
 
 		public override bool ReceiveDownPoint(double x, double y)
 		{
-			// Four copies of the press so that drags can overwrite indices 1 to 3.
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
-			PointList.Add(new Point(x, y));
+			// Four copies of the press so that drags can overwrite indices 1 to 3. Inserting at the
+			// front shifts back any points left from an earlier press.
+			PointList.Insert(0, new Point(x, y));
+			PointList.Insert(1, new Point(x, y));
+			PointList.Insert(2, new Point(x, y));
+			PointList.Insert(3, new Point(x, y));
 			RectA = 0;
 			RectX = x - node_R / 2;
 			RectY = y - node_R / 2;

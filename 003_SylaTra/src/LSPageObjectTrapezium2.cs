@@ -15,10 +15,10 @@ namespace SylaTra
         /// </summary>
         override public bool ReceiveDownPoint(double x, double y)
         {
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
-            this.PointList.Add(new Point(x, y));
+            this.PointList.Insert(0, new Point(x, y));
+            this.PointList.Insert(1, new Point(x, y));
+            this.PointList.Insert(2, new Point(x, y));
+            this.PointList.Insert(3, new Point(x, y));
             this.RectA = 0;
             this.RectX = x - 5f;
             this.RectY = y - 5f;
