@@ -1110,7 +1110,9 @@ namespace SylaTra
 
         /// <summary>
         /// Can be raised off the UI thread, so building and adding the text object is posted to the
-        /// dispatcher. Results whose status is not NoError are dropped.
+        /// dispatcher. Results whose status is not NoError are dropped. Either way the context and
+        /// its ink are then released by a second posting, which the dispatcher runs after the first
+        /// has read the result, and outside this event, where the context must not be touched.
         /// </summary>
         private void TextRecognition(object sender,
                 Microsoft.Ink.RecognizerContextRecognitionWithAlternatesEventArgs e)
@@ -1145,6 +1147,15 @@ namespace SylaTra
                 Dispatcher.BeginInvoke(a);
                 
             }
+            Microsoft.Ink.RecognizerContext context = (Microsoft.Ink.RecognizerContext)sender;
+            Action release = () =>
+            {
+                Microsoft.Ink.Ink ink = context.Strokes.Ink;
+                context.RecognitionWithAlternates -= TextRecognition;
+                context.Dispose();
+                ink.Dispose();
+            };
+            Dispatcher.BeginInvoke(release);
         }
 
         /// <summary>

@@ -8,11 +8,11 @@ using System.Windows.Ink;
 
 namespace Microsoft.Ink
 {
-    public class Ink
+    public class Ink : IDisposable
     {
         public Ink()
         {
-            Strokes = new Strokes(new StrokeCollection());
+            Strokes = new Strokes(this, new StrokeCollection());
         }
 
         public Strokes Strokes { get; private set; }
@@ -24,17 +24,30 @@ namespace Microsoft.Ink
         {
             using (MemoryStream stream = new MemoryStream(inkdata))
             {
-                Strokes = new Strokes(new StrokeCollection(stream));
+                Strokes = new Strokes(this, new StrokeCollection(stream));
             }
+        }
+
+        /// <summary>
+        /// The strokes here are managed objects, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
     public class Strokes
     {
-        internal Strokes(StrokeCollection strokes)
+        internal Strokes(Ink ink, StrokeCollection strokes)
         {
+            Ink = ink;
             Items = strokes;
         }
+
+        /// <summary>
+        /// The Ink object that holds these strokes.
+        /// </summary>
+        public Ink Ink { get; private set; }
 
         internal StrokeCollection Items { get; private set; }
     }
@@ -58,7 +71,7 @@ namespace Microsoft.Ink
         }
     }
 
-    public class RecognizerContext
+    public class RecognizerContext : IDisposable
     {
         public Strokes Strokes { get; set; }
 
@@ -77,6 +90,13 @@ namespace Microsoft.Ink
                     handler(this, new RecognizerContextRecognitionWithAlternatesEventArgs(
                         customData, null, RecognitionStatus.ProcessFailed));
             });
+        }
+
+        /// <summary>
+        /// With no recognition engine there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
