@@ -145,6 +145,7 @@ namespace SylaTra
 			copy.RectY = RectY;
 			copy.RectW = RectW;
 			copy.RectH = RectH;
+			copy.RectA = RectA;
 
 			copy.Update();
 
@@ -247,6 +248,7 @@ namespace SylaTra
 			copy.RectY = RectY;
 			copy.RectW = RectW;
 			copy.RectH = RectH;
+			copy.RectA = RectA;
 
 			copy.Update();
 
@@ -374,6 +376,7 @@ namespace SylaTra
 			copy.RectY = RectY;
 			copy.RectW = RectW;
 			copy.RectH = RectH;
+			copy.RectA = RectA;
 
 			copy.Update();
 
