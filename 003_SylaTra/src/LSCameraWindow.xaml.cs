@@ -111,6 +111,17 @@ namespace SylaTra
         /// <param name="e"></param>
         private void Window_Closed(object sender, EventArgs e)
         {
+            StopVideoSource();
+
+            NotifyListenerOnClosed();
+
+        }
+
+        /// <summary>
+        /// Stops the shown device, on close and before another device is chosen.
+        /// </summary>
+        private void StopVideoSource()
+        {
             // Wait for the capture thread to stop before detaching the source from the player.
             if (vsp.VideoSource != null)
             {
@@ -119,25 +130,15 @@ namespace SylaTra
 
                 // 必须先断开连接， 否则会出现 object has been deleted 错误
                 vsp.VideoSource = null;
-                // Unhook the frame handler so the device holds no reference to this window after
-                // close.
+                // Unhook the frame handler so the stopped device holds no reference to this window.
                 videoDevice.NewFrame -= new NewFrameEventHandler(videoDevice_SnapshotFrame);
             }
-
-            NotifyListenerOnClosed();
-
         }
 
         private void cb1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The previous device is stopped and unhooked before the newly selected one starts.
-            if (vsp.VideoSource != null)
-            {
-                vsp.SignalToStop();
-                vsp.WaitForStop();
-                vsp.VideoSource = null;
-                videoDevice.NewFrame -= new NewFrameEventHandler(videoDevice_SnapshotFrame);
-            }
+            StopVideoSource();
 
             if (videoDevices.Count != 0)
             {

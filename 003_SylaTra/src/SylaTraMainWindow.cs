@@ -434,11 +434,9 @@
               }
               catch (Exception err)
               {
-                  // A failed stop or combine still ends this recording, so a later start records
-                  // again.
-                  RecordFlag = -1;
+                  // A failed stop or combine still ends this recording below, so a later start
+                  // records again.
                   MessageBox.Show("生成微视频失败。");
-                  return;
               }
               RecordFlag = -1;
           }

@@ -2091,9 +2091,7 @@ namespace SylaTra
                 }
             }catch(Exception)
             {
-                RecordFlag = -1;
                 MessageBox.Show("生成微视频失败。");
-                return;
             }
             RecordFlag = -1;
         }
