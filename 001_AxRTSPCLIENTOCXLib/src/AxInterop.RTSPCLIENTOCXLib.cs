@@ -4,7 +4,6 @@ namespace AxRTSPCLIENTOCXLib
   using System.ComponentModel;
   using System.Windows.Forms;
   using System.Runtime.InteropServices;
-  using System.Runtime.InteropServices.ComTypes;
 
   /// <summary>
   /// COM sees only the event interface on this class. It is the sink object that CreateSink
@@ -53,8 +52,7 @@ namespace AxRTSPCLIENTOCXLib
         throw new InvalidActiveXStateException("PlayURL", ActiveXInvokeKind.MethodInvoke);
       
       // The control's int result is returned unchecked; callers interpret it.
-      int res = ocx.PlayURL(url);
-      return res;
+      return ocx.PlayURL(url);
     }
 
     // Wraps ocx.TearDown() method
@@ -62,8 +60,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("TearDown", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.TearDown();
-      return res;
+      return ocx.TearDown();
     }
 
     // Wraps ocx.PlayURLS() method
@@ -71,8 +68,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("PlayURLS", ActiveXInvokeKind.MethodInvoke);
-        int res = ocx.PlayURLS(localurl, upnpurl, stunurl, stunip, stunport);
-        return res;
+      return ocx.PlayURLS(localurl, upnpurl, stunurl, stunip, stunport);
     }
 
     /// <summary>
@@ -82,16 +78,14 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("FastPaly", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.FastPaly(scale);
-      return res;
+      return ocx.FastPaly(scale);
     }
 
     public virtual int SetRequestTimeout(int t)
     {
       if (this.ocx == null)
         throw new InvalidActiveXStateException("SetRequestTimeout", ActiveXInvokeKind.MethodInvoke);
-      int res = this.ocx.SetRequestTimeout(t);
-      return res;
+      return this.ocx.SetRequestTimeout(t);
     }
 
     // Wraps ocx.Pause() method
@@ -99,8 +93,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("Pause", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.Pause();
-      return res;
+      return ocx.Pause();
     }
 
     // Wraps ocx.Replay() method
@@ -108,16 +101,14 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
         throw new InvalidActiveXStateException("Replay", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.Replay();
-      return res;
+      return ocx.Replay();
     }
 
     public virtual int Snap(string filename)
     {
       if (ocx == null)
         throw new InvalidActiveXStateException("Snap", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.Snap(filename);
-      return res;
+      return ocx.Snap(filename);
     }
 
     // Wraps ocx.StartRecord() method    
@@ -125,8 +116,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("StartRecord", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.StartRecord(filename);
-      return res;
+      return ocx.StartRecord(filename);
     }
 
     // Wraps ocx.StopRecord() method
@@ -134,8 +124,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("StopRecord", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.StopRecord();
-      return res;
+      return ocx.StopRecord();
     }
 
     // Wraps ocx.PlayFile() method
@@ -143,8 +132,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	      throw new InvalidActiveXStateException("PlayFile", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.PlayFile(filename);
-      return res;
+      return ocx.PlayFile(filename);
     }
 
     // Wraps ocx.StopPlayFile() method
@@ -152,8 +140,7 @@ namespace AxRTSPCLIENTOCXLib
     {
       if (ocx == null)
 	throw new InvalidActiveXStateException("StopPlayFile", ActiveXInvokeKind.MethodInvoke);
-      int res = ocx.StopPlayFile();
-      return res;
+      return ocx.StopPlayFile();
     }
 
     // Wraps ocx.SetupAudio() method
