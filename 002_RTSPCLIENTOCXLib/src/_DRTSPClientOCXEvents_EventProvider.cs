@@ -1,20 +1,23 @@
 namespace RTSPCLIENTOCXLib {
-#pragma warning disable CS0465 // Finalize is a plain method here, called by Dispose; the class has no destructor
-    internal sealed partial class _DRTSPClientOCXEvents_EventProvider {
-        // Called by Dispose: unadvises every sink that was advised on the connection point and
-        // releases the connection point, which stays null until Init has run.
-        private void Finalize() {
-            lock (this) {
-                if (this.m_ConnectionPoint == null) {
-                    return;
-                }
-                foreach (_DRTSPClientOCXEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers) {
-                    this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
-                }
-                this.m_aEventSinkHelpers.Clear();
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
-                this.m_ConnectionPoint = null;
-            }
+    internal sealed partial class _DRTSPClientOCXEvents_EventProvider : _DRTSPClientOCXEvents_Event , System.IDisposable {
+        private System.Runtime.InteropServices.ComTypes.IConnectionPointContainer m_ConnectionPointContainer;
+        private System.Collections.ArrayList m_aEventSinkHelpers;
+        private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
+        private void Init() {
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint pConnectionPoint = null;
+            // The IID of the event interface, used to look up its connection point.
+            System.Guid iid = typeof(_DRTSPClientOCXEvents).GUID;
+            // Uses the container set by the constructor, so Init only works after construction.
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref iid, out pConnectionPoint);
+            this.m_ConnectionPoint = pConnectionPoint;
+            this.m_aEventSinkHelpers = new System.Collections.ArrayList();
+        }
+        public _DRTSPClientOCXEvents_EventProvider(object container) {
+            // The cast throws InvalidCastException if the object lacks IConnectionPointContainer.
+            this.m_ConnectionPointContainer = ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(container));
+        }
+        public void Dispose() {
+            this.ReleaseConnectionPoint();
         }
     }
 }
