@@ -61,30 +61,30 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
         /// <returns></returns>
         public List<Property> GetPropertyInfoArray()
         {
-            List<Property> lsX = new List<Property>();
+            List<Property> properties = new List<Property>();
             try
             {
                 Type type = this.GetType();
-                FieldInfo[] fis = type.GetFields();
-                for (int i = 0; i < fis.Length; i++)
+                FieldInfo[] fields = type.GetFields();
+                for (int i = 0; i < fields.Length; i++)
                 {
-                    object obj = fis[i].GetValue(this);
-                    Type t = obj.GetType();
-                    FieldInfo[] fisP = t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                    for (int ii = 0; ii < fisP.Length; ii++)
+                    object part = fields[i].GetValue(this);
+                    Type partType = part.GetType();
+                    FieldInfo[] partFields = partType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                    for (int ii = 0; ii < partFields.Length; ii++)
                     {
-                        Property p = (Property)fisP[ii].GetValue(obj);
-                        lsX.Add(p);
+                        Property p = (Property)partFields[ii].GetValue(part);
+                        properties.Add(p);
                     }
 
                 }
 
-                lsX.Sort();
+                properties.Sort();
             }
             catch (Exception e)
             {
             }
-            return lsX;
+            return properties;
         }
 
 
@@ -99,8 +99,8 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
             int len;
             eType type;
             string str = "";
-            int l1, l2, lsub;
-            List<string[]> lsG = new List<string[]>();
+            int byteCount, charCount, extraBytes;
+            List<string[]> gathered = new List<string[]>();
             // Fields are emitted in ls order, which is the reflection order of the body's fields.
             for (int i = 0; i < ls.Count; i++)
             {
@@ -108,9 +108,9 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                 val = p.Value;
                 len = p.Len;
                 type = p.Type;
-                l1 = 0;
-                l2 = 0;
-                lsub = 0;
+                byteCount = 0;
+                charCount = 0;
+                extraBytes = 0;
                 // A field whose value is null adds nothing at all, not even padding, so every
                 // later field shifts left.
                 if (val != null)
@@ -124,11 +124,11 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                             // characters: 7 bytes plus 24 spaces. Len may exceed the value by at
                             // most 35 characters before Substring throws.
                             str = val + "                                   ";
-                            l2 = val.Length;
-                            l1 = Encoding.Default.GetByteCount(val);
-                            lsub = l1 - l2;
-                            if (lsub > 0)
-                                len -= lsub;
+                            charCount = val.Length;
+                            byteCount = Encoding.Default.GetByteCount(val);
+                            extraBytes = byteCount - charCount;
+                            if (extraBytes > 0)
+                                len -= extraBytes;
                             rs += str.Substring(0,len);
                             break;
                         case eType.Integer:
@@ -146,88 +146,88 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                         case eType.LString:
                             // Each comma-separated item is padded to Len bytes on its own and
                             // appended in place.
-                            string[] lsl = val.Split(',');
-                            string sl="";
-                            for (int ii = 0; ii < lsl.Length; ii++)
+                            string[] listItems = val.Split(',');
+                            string listItem="";
+                            for (int ii = 0; ii < listItems.Length; ii++)
                             {
                                 int slen = len;
-                                sl = lsl[ii].ToString();
-                                str = sl + "                                   ";
-                                l2 = sl.Length;
-                                l1 = Encoding.Default.GetByteCount(sl);
-                                lsub = l1 - l2;
-                                if (lsub > 0)
-                                    slen -= lsub;
+                                listItem = listItems[ii].ToString();
+                                str = listItem + "                                   ";
+                                charCount = listItem.Length;
+                                byteCount = Encoding.Default.GetByteCount(listItem);
+                                extraBytes = byteCount - charCount;
+                                if (extraBytes > 0)
+                                    slen -= extraBytes;
                                 rs += str.Substring(0, slen);
                             }
                             break;
                         case eType.Gather_S:
                             // Gathered items are not appended here. They are stored as a column in
-                            // lsG and written after all other fields.
-                            string[] lsig = val.Split(',');
-                            string sss="";
-                            string[] lss = new string[lsig.Length];
+                            // gathered and written after all other fields.
+                            string[] stringItems = val.Split(',');
+                            string stringItem="";
+                            string[] stringColumn = new string[stringItems.Length];
                             
-                            for (int ii = 0; ii < lsig.Length; ii++)
+                            for (int ii = 0; ii < stringItems.Length; ii++)
                             {
                                 int slen = len;
-                                sss = lsig[ii].ToString();
-                                str = sss + "                                                                          ";
-                                l2 = sss.Length;
-                                l1 = Encoding.Default.GetByteCount(sss);
-                                lsub = l1 - l2;
-                                if (lsub > 0)
-                                    slen -= lsub;
-                                lss[ii] = str.Substring(0, slen);
-                                if (ii == (lsig.Length - 1))
-                                    lsG.Add(lss);
+                                stringItem = stringItems[ii].ToString();
+                                str = stringItem + "                                                                          ";
+                                charCount = stringItem.Length;
+                                byteCount = Encoding.Default.GetByteCount(stringItem);
+                                extraBytes = byteCount - charCount;
+                                if (extraBytes > 0)
+                                    slen -= extraBytes;
+                                stringColumn[ii] = str.Substring(0, slen);
+                                if (ii == (stringItems.Length - 1))
+                                    gathered.Add(stringColumn);
                             }
                             break;
                         case eType.Gather_I:
                             // Same as Gather_S, but each item is zero-padded on the left like
                             // Integer.
-                            string[] lsgi = val.Split(',');
-                            string sgi="";
-                            string[] lgi = new string[lsgi.Length];
+                            string[] intItems = val.Split(',');
+                            string intItem="";
+                            string[] intColumn = new string[intItems.Length];
 
-                            for (int ii = 0; ii < lsgi.Length; ii++)
+                            for (int ii = 0; ii < intItems.Length; ii++)
                             {
-                                sgi = lsgi[ii].ToString();
-                                str = "0000000000000000000000000000000000000000000" + sgi;
-                                lgi[ii] = str.Substring(str.Length - len, len);
-                                if (ii == (lsgi.Length - 1))
-                                    lsG.Add(lgi);
+                                intItem = intItems[ii].ToString();
+                                str = "0000000000000000000000000000000000000000000" + intItem;
+                                intColumn[ii] = str.Substring(str.Length - len, len);
+                                if (ii == (intItems.Length - 1))
+                                    gathered.Add(intColumn);
                             }
                             break;
                     }
                 }
             }
-            int count = lsG.Count;
-            string send = "";
+            int count = gathered.Count;
+            string gatheredText = "";
             if (count > 0)
             {
                 // Gathered columns are interleaved row by row. The row count comes from the first
                 // gathered field, so every other gathered field needs at least that many items.
                 // For example, "a,b" and "c,d" give a c b d.
-                int len2=lsG[0].Length ;
-                for (int i = 0; i < len2; i++)
+                int rowCount=gathered[0].Length ;
+                for (int i = 0; i < rowCount; i++)
                 {
                     for (int ii = 0; ii < count;ii++ )
                     {
-                        string[] el = lsG[ii];
-                        send += el[i];
+                        string[] column = gathered[ii];
+                        gatheredText += column[i];
                     }
                 }
             }
-            rs += send;
+            rs += gatheredText;
             // The header is prepended as stored, without padding to the declared widths: function
             // number, then sequence number, then length.
             rs = Head.Seq_no.Value + rs;
             rs = Head.Func_no.Value + rs;
             // The length counts the bytes of the function number, sequence number and body, plus 4
             // for the length field itself. For example, 2 + 4 + 10 bytes gives "0020".
-            int len3 = Encoding.Default.GetByteCount(rs) + 4;
-            str = "0000" + len3.ToString();
+            int totalLength = Encoding.Default.GetByteCount(rs) + 4;
+            str = "0000" + totalLength.ToString();
             rs = str.Substring(str.Length - 4, 4) + rs;
             return rs;
         }
@@ -241,15 +241,15 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
 
             if (body != null)
             {
-                Type typeC = body.GetType();
+                Type bodyType = body.GetType();
 
                 // Only non-public instance fields are taken, which includes internal ones. Each
                 // must hold a Property.
-                FieldInfo[] fis1 = typeC.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                FieldInfo[] fields = bodyType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
                 object obj1 = body;
-                for (int i1 = 0; i1 < fis1.Length; i1++)
+                for (int i = 0; i < fields.Length; i++)
                 {
-                    Property p1 = (Property)fis1[i1].GetValue(obj1);
+                    Property p1 = (Property)fields[i].GetValue(obj1);
                     ls.Add(p1);
                 }
             }
