@@ -73,15 +73,14 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                     FieldInfo[] partFields = partType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
                     for (int ii = 0; ii < partFields.Length; ii++)
                     {
-                        Property p = (Property)partFields[ii].GetValue(part);
-                        properties.Add(p);
+                        properties.Add((Property)partFields[ii].GetValue(part));
                     }
 
                 }
 
                 properties.Sort();
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
             return properties;
@@ -151,7 +150,7 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                             for (int ii = 0; ii < listItems.Length; ii++)
                             {
                                 int slen = len;
-                                listItem = listItems[ii].ToString();
+                                listItem = listItems[ii];
                                 str = listItem + "                                   ";
                                 charCount = listItem.Length;
                                 byteCount = Encoding.Default.GetByteCount(listItem);
@@ -171,7 +170,7 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                             for (int ii = 0; ii < stringItems.Length; ii++)
                             {
                                 int slen = len;
-                                stringItem = stringItems[ii].ToString();
+                                stringItem = stringItems[ii];
                                 str = stringItem + "                                                                          ";
                                 charCount = stringItem.Length;
                                 byteCount = Encoding.Default.GetByteCount(stringItem);
@@ -192,7 +191,7 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
 
                             for (int ii = 0; ii < intItems.Length; ii++)
                             {
-                                intItem = intItems[ii].ToString();
+                                intItem = intItems[ii];
                                 str = "0000000000000000000000000000000000000000000" + intItem;
                                 intColumn[ii] = str.Substring(str.Length - len, len);
                                 if (ii == (intItems.Length - 1))
@@ -246,11 +245,9 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
                 // Only non-public instance fields are taken, which includes internal ones. Each
                 // must hold a Property.
                 FieldInfo[] fields = bodyType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                object obj1 = body;
                 for (int i = 0; i < fields.Length; i++)
                 {
-                    Property p1 = (Property)fields[i].GetValue(obj1);
-                    ls.Add(p1);
+                    ls.Add((Property)fields[i].GetValue(body));
                 }
             }
         }
