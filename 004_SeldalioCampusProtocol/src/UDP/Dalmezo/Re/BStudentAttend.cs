@@ -1,5 +1,3 @@
-using System;
-
 namespace Seldalio.Campus.Protocol.UDP.Dalmezo.Re
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using Seldalio.Campus.Protocol.UDP.Dalmezo.Body;
 
 namespace Seldalio.Campus.Protocol.UDP.Dalmezo.Re
