@@ -11,85 +11,85 @@ namespace Seldalio.Campus.Protocol.Com.Obrino
             // under 12 characters returns null untouched.
             if (str.Length < 12) return null;
 
-            StuLsData sLd = new StuLsData();
+            StuLsData frame = new StuLsData();
 
             //判断报文头 开始报文 0B
-            string s = str.Substring(0, 2);
-            string str1 = "";
+            string startByte = str.Substring(0, 2);
+            string payload = "";
 
             // Hex pairs are dropped until the start byte "0B", so any leading text is discarded
             // from the caller's string; with no start byte null is returned, and so it is while
             // the start byte has fewer than 6 characters of header with it.
-            while (s != "0B")
+            while (startByte != "0B")
             {
                 str = str.Substring(2);
                 if (str.Length < 2) return null;
-                s = str.Substring(0, 2);
+                startByte = str.Substring(0, 2);
             }
             if (str.Length < 6) return null;
 
-            sLd.Head = s;
-            sLd.Addr = str.Substring(2, 2);
-            sLd.Len = str.Substring(4, 2);
+            frame.Head = startByte;
+            frame.Addr = str.Substring(2, 2);
+            frame.Len = str.Substring(4, 2);
             // The length byte counts bytes, so it is doubled into hex characters. For example,
             // "0A" gives 20.
-            int l = Convert.ToInt32(sLd.Len, 16) * 2;
+            int payloadLength = Convert.ToInt32(frame.Len, 16) * 2;
 
             // A frame of three bytes or fewer is skipped and null is returned; until it is whole it
             // is kept like an incomplete frame.
-            if (l <= 6)
+            if (payloadLength <= 6)
             {
-                if (str.Length < l + 6) return null;
+                if (str.Length < payloadLength + 6) return null;
                 str = str.Substring(6);
-                str = str.Substring(l);
+                str = str.Substring(payloadLength);
                 return null;
             }
             // An incomplete frame returns null, with only the junk before the start byte removed.
-            if (str.Length < l + 6) return null;
+            if (str.Length < payloadLength + 6) return null;
 
             str = str.Substring(6);
-            str1 = str.Substring(0, l);
-            str = str.Substring(l);
+            payload = str.Substring(0, payloadLength);
+            str = str.Substring(payloadLength);
 
-            sLd.Status = str1.Substring(0, 2);
-            str1 = str1.Substring(2);
-            sLd.TagCount = str1.Substring(0, 2);
-            str1 = str1.Substring(2);
+            frame.Status = payload.Substring(0, 2);
+            payload = payload.Substring(2);
+            frame.TagCount = payload.Substring(0, 2);
+            payload = payload.Substring(2);
 
 
-            List<StuData> sda = new List<StuData>();
+            List<StuData> stuDatas = new List<StuData>();
             // Each record is 30 hex characters: a 4-byte card code, a 1-byte topic type and 10
             // answer bytes. The loop runs only while more than 30 remain, so a final block of
             // exactly 30 stays undecoded.
-            while (str1.Length > 30)
+            while (payload.Length > 30)
             {
-                string da = str1.Substring(0, 30);
-                str1 = str1.Substring(30);
+                string record = payload.Substring(0, 30);
+                payload = payload.Substring(30);
 
                 StuData sd = new StuData();
-                sd.CardCode = da.Substring(0, 8);
-                sd.TopicType = da.Substring(8, 2);
-                List<Data> lt = new List<Data>();
-                string s2 = da.Substring(10);
-                int il = 0;
-                while (s2.Length >= 2)
+                sd.CardCode = record.Substring(0, 8);
+                sd.TopicType = record.Substring(8, 2);
+                List<Data> datas = new List<Data>();
+                string answers = record.Substring(10);
+                int question = 0;
+                while (answers.Length >= 2)
                 {
-                    il++;
-                    string sd1 = s2.Substring(0, 2);
-                    s2 = s2.Substring(2);
-                    Data dta = new Data();
+                    question++;
+                    string answer = answers.Substring(0, 2);
+                    answers = answers.Substring(2);
+                    Data data = new Data();
                     // Question numbers run from 1 upward within each record.
-                    dta.Ask = il.ToString();
-                    dta.Ans = GetAns(sd1);
-                    lt.Add(dta);
+                    data.Ask = question.ToString();
+                    data.Ans = GetAns(answer);
+                    datas.Add(data);
                 }
 
-                sd.Datas = lt;
-                sda.Add(sd);
+                sd.Datas = datas;
+                stuDatas.Add(sd);
             }
 
-            sLd.StuDatas = sda;
-            return sLd;
+            frame.StuDatas = stuDatas;
+            return frame;
         }
 
         /// <summary>
