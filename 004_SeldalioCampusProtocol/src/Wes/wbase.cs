@@ -10,7 +10,7 @@ namespace Seldalio.Campus.Protocol.Wes
         public string name = "";
         public wbase()
         {
-            name = Seldalio.Common.Tool.Str.GetClassName(this.GetType().ToString());
+            name = Str.GetClassName(this.GetType().ToString());
         }
         /// <summary>
         /// Loads name + ".dll" and the type "Seldalio." + name, so the DLL and the type must both
@@ -19,11 +19,10 @@ namespace Seldalio.Campus.Protocol.Wes
         public object RunMethod(string MethodName, object[] i_args)
         {
             Assembly asm = Assembly.LoadFrom(name+".dll");
-            Type obj = asm.GetType("Seldalio." + name);
-            object inst = Activator.CreateInstance(obj);
-            MethodInfo method = obj.GetMethod(MethodName);
-            object result = method.Invoke(inst, i_args);
-            return result;
+            Type type = asm.GetType("Seldalio." + name);
+            object inst = Activator.CreateInstance(type);
+            MethodInfo method = type.GetMethod(MethodName);
+            return method.Invoke(inst, i_args);
         }
     }
     

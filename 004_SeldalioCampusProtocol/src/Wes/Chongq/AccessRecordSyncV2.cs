@@ -13,8 +13,7 @@ namespace  Seldalio.Campus.Protocol.Wes.Chongq
         /// </summary>
         public CardRecordSyncResult CardRecordSyncV2(object[] i_args)
         {
-            object o_result=RunMethod("CardRecordSyncV2",i_args);
-            return ConsResult(o_result);
+            return ConsResult(RunMethod("CardRecordSyncV2",i_args));
         }
         /// <summary>
         /// 构造返回结果
@@ -26,8 +25,8 @@ namespace  Seldalio.Campus.Protocol.Wes.Chongq
             // The DLL path is relative, so LoadFrom resolves it against the current working
             // directory.
             Assembly asm = Assembly.LoadFrom("AccessRecordSyncV2.dll");
-            Type Obj = asm.GetType("Seldalio.CardRecordSyncResult");
-            PropertyInfo[] pros = Obj.GetProperties();
+            Type resultType = asm.GetType("Seldalio.CardRecordSyncResult");
+            PropertyInfo[] pros = resultType.GetProperties();
             foreach (PropertyInfo pro in pros)
             {
                 switch (pro.Name)
@@ -60,43 +59,43 @@ namespace  Seldalio.Campus.Protocol.Wes.Chongq
         /// <returns></returns>
         public object ConsArray(List<AccessRecord> AccessRecords)
         {
-            object o_AccessRecord = new object();
+            object recordArray = new object();
             Assembly asm = Assembly.LoadFrom("AccessRecordSyncV2.dll");
-            Type Obj= asm.GetType("Seldalio.AccessRecord");
-            object o_AccessRecord_one =Activator.CreateInstance(Obj);
-            PropertyInfo[] pros = Obj.GetProperties();
-            Type Arr= asm.GetType("Seldalio.AccessRecord[]");
+            Type recordType= asm.GetType("Seldalio.AccessRecord");
+            object record =Activator.CreateInstance(recordType);
+            PropertyInfo[] pros = recordType.GetProperties();
+            Type arrayType= asm.GetType("Seldalio.AccessRecord[]");
             // With CreateInstance the name "Set" is not used. This calls the array constructor and
             // gives an AccessRecord[] of length Count, so an empty list gives an empty array.
-            o_AccessRecord = Arr.InvokeMember("Set", System.Reflection.BindingFlags.CreateInstance, null, o_AccessRecord, new object[] { AccessRecords.Count });
+            recordArray = arrayType.InvokeMember("Set", BindingFlags.CreateInstance, null, recordArray, new object[] { AccessRecords.Count });
             for (int a = 0; a < AccessRecords.Count; a++)
             {
-                AccessRecord AccessRecord = AccessRecords[a];
+                AccessRecord accessRecord = AccessRecords[a];
                 foreach (PropertyInfo pro in pros)
                 {
                     switch (pro.Name)
                     {
                         case "DeviceID":
-                            pro.SetValue(o_AccessRecord_one, AccessRecord.DeviceID, null);
+                            pro.SetValue(record, accessRecord.DeviceID, null);
                             break;
                         case "CardID":
-                            pro.SetValue(o_AccessRecord_one, AccessRecord.CardID, null);
+                            pro.SetValue(record, accessRecord.CardID, null);
                             break;
                         case "CardTime":
-                            pro.SetValue(o_AccessRecord_one, AccessRecord.CardTime, null);
+                            pro.SetValue(record, accessRecord.CardTime, null);
                             break;
                         case "CardType":
-                            pro.SetValue(o_AccessRecord_one, AccessRecord.CardType, null);
+                            pro.SetValue(record, accessRecord.CardType, null);
                             break;
                     }
                 }
                 //每次赋值后 都要重新构造一下 溜到 数组里面
-                Arr.GetMethod("SetValue", new Type[] { Obj, typeof(int) }).Invoke(o_AccessRecord, new object[] { o_AccessRecord_one, a });
+                arrayType.GetMethod("SetValue", new Type[] { recordType, typeof(int) }).Invoke(recordArray, new object[] { record, a });
                 // The array holds a reference, so reusing one instance would leave every slot
                 // pointing at the last record.
-                o_AccessRecord_one = Activator.CreateInstance(Obj);
+                record = Activator.CreateInstance(recordType);
             }
-            return o_AccessRecord;
+            return recordArray;
         }
     }
 }
