@@ -96,17 +96,17 @@ namespace Seldalio.Campus.Protocol.Http.Seldalio.Request
         /// </summary>
         public override void SetProperties(string messageContent)
         {
-            string[] mes = messageContent.Split('@');
+            string[] fields = messageContent.Split('@');
             // int.Parse throws on an empty or non-numeric field. Properties are set one by one, so
             // a failure partway leaves the earlier ones already changed.
-            ButtonNumber = int.Parse(mes[0]);
+            ButtonNumber = int.Parse(fields[0]);
             // A flag is true only for exactly "1"; "0", "true" or an empty field all give false.
-            HasSOS = mes[1] == "1";
-            TerminalType = int.Parse(mes[2]);
-            HasAreaAlarm = mes[3] == "1";
-            HasSetCallNumber = mes[4] == "1";
-            ProtocolVersion = int.Parse(mes[5]);
-            EquipmentModel = mes[6];
+            HasSOS = fields[1] == "1";
+            TerminalType = int.Parse(fields[2]);
+            HasAreaAlarm = fields[3] == "1";
+            HasSetCallNumber = fields[4] == "1";
+            ProtocolVersion = int.Parse(fields[5]);
+            EquipmentModel = fields[6];
         }
 
 

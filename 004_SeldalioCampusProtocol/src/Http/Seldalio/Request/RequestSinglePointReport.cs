@@ -35,18 +35,18 @@ namespace Seldalio.Campus.Protocol.Http.Seldalio.Request
                 // A Location of 10 characters or fewer gives "0"; a null Location throws here.
                 if (this.Location.Length > 10)
                 {
-                    int indexEE = this.Location.IndexOf("E");
-                    if (indexEE < 0)
-                        indexEE = this.Location.IndexOf("W");     //西经是W
+                    int indexEW = this.Location.IndexOf("E");
+                    if (indexEW < 0)
+                        indexEW = this.Location.IndexOf("W");     //西经是W
 
-                    int indexNN = this.Location.IndexOf("S");
-                    if (indexNN <= 0)
-                        indexNN = this.Location.IndexOf("N");     //北纬是N
+                    int indexNS = this.Location.IndexOf("S");
+                    if (indexNS <= 0)
+                        indexNS = this.Location.IndexOf("N");     //北纬是N
 
                     // Text is returned only when the latitude letter comes after the longitude
                     // letter; otherwise the result is "0".
-                    if (indexNN > indexEE)
-                        return this.Location.Substring(indexEE + 1, indexNN - indexEE - 1);
+                    if (indexNS > indexEW)
+                        return this.Location.Substring(indexEW + 1, indexNS - indexEW - 1);
                 }
                 return "0";
             }
@@ -60,15 +60,15 @@ namespace Seldalio.Campus.Protocol.Http.Seldalio.Request
             {
                 if (this.Location.Length > 10)
                 {
-                    int indexEE = this.Location.IndexOf("S");    //南纬是S
-                    if (indexEE <= 0)
-                        indexEE = this.Location.IndexOf("N");    //北纬是N
+                    int indexNS = this.Location.IndexOf("S");    //南纬是S
+                    if (indexNS <= 0)
+                        indexNS = this.Location.IndexOf("N");    //北纬是N
 
-                    int indexNN = this.Location.IndexOf("T");
+                    int indexT = this.Location.IndexOf("T");
                     // For "E116.3N40.2T2008-05-22 09:59:59" this gives "40.2", the text between N
                     // (or S) and T.
-                    if (indexNN > indexEE)
-                        return this.Location.Substring(indexEE + 1, indexNN - indexEE - 1);
+                    if (indexT > indexNS)
+                        return this.Location.Substring(indexNS + 1, indexT - indexNS - 1);
                 }
                 return "0";
             }
@@ -79,11 +79,11 @@ namespace Seldalio.Campus.Protocol.Http.Seldalio.Request
         }
         public override void SetProperties(string messageContent)
         {
-            // Content is "location@type". With fewer than two '@' parts, mes[1] throws; extra
+            // Content is "location@type". With fewer than two '@' parts, parts[1] throws; extra
             // parts are ignored.
-            string[] mes = messageContent.Split('@');
-            this.Location = mes[0];
-            this.ReportType = mes[1];
+            string[] parts = messageContent.Split('@');
+            this.Location = parts[0];
+            this.ReportType = parts[1];
         }
     }
 }
