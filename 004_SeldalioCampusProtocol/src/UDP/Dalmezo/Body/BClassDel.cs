@@ -32,7 +32,7 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo.Body
             _DownNum = new Property(1, eType.Integer, 2);
             // 31 bytes wide; a name containing multibyte characters is padded to 31 bytes, not to
             // 31 characters.
-            _ClassName = new Property(2, eType.String, (20+11));
+            _ClassName = new Property(2, eType.String, 31);
         }
     }
 }
