@@ -261,62 +261,62 @@ namespace Seldalio.Campus.Protocol.UDP.Dalmezo
         public bool ConBody(string receivemsg, out string leftmsg)
         {
             //报文头开始位置
-            int BodyPosition = 0;
-            int ReceiveMsgLen = 0;
-            int Len = 0;
+            int position = 0;
+            int receivedLength = 0;
+            int messageLength = 0;
             leftmsg = "";
             // The stated length counts Encoding.Default bytes, as GetPropertyString writes it, so
             // the message is measured and cut in those bytes.
             byte[] bytes = Encoding.Default.GetBytes(receivemsg);
             // The first Head.Length.Len characters give the total message length, including this
             // field. int.Parse throws if they are not numeric.
-            Head.Length.Value = receivemsg.Substring(BodyPosition, Head.Length.Len).Trim();
-            BodyPosition += Head.Length.Len;
-            Len = int.Parse(Head.Length.Value);
+            Head.Length.Value = receivemsg.Substring(position, Head.Length.Len).Trim();
+            position += Head.Length.Len;
+            messageLength = int.Parse(Head.Length.Value);
 
-            ReceiveMsgLen = bytes.Length;
+            receivedLength = bytes.Length;
             // When the buffer is shorter than the stated length, false is returned with leftmsg
             // empty, and the caller still holds the whole input.
-            if (Len > ReceiveMsgLen)
+            if (messageLength > receivedLength)
             {
                 return false;//报文段不完整
             }
             else
             {
                 //剩余报文段
-                leftmsg = Encoding.Default.GetString(bytes, Len, ReceiveMsgLen - Len);
-                Array.Resize(ref bytes, Len);
+                leftmsg = Encoding.Default.GetString(bytes, messageLength, receivedLength - messageLength);
+                Array.Resize(ref bytes, messageLength);
                 receivemsg = Encoding.Default.GetString(bytes);
                 //取出功能号
-                Head.Func_no.Value = receivemsg.Substring(BodyPosition, this.Head.Func_no.Len).Trim();
-                BodyPosition += Head.Func_no.Len;
+                Head.Func_no.Value = receivemsg.Substring(position, this.Head.Func_no.Len).Trim();
+                position += Head.Func_no.Len;
 
                 //取出流水号
-                Head.Seq_no.Value = receivemsg.Substring(BodyPosition, this.Head.Seq_no.Len).Trim();
-                BodyPosition += Head.Seq_no.Len;
+                Head.Seq_no.Value = receivemsg.Substring(position, this.Head.Seq_no.Len).Trim();
+                position += Head.Seq_no.Len;
 
                 //根据功能号获取报文体类名
-                string ClassName = BaseParam.ClassName(Head.Fno);
+                string className = BaseParam.ClassName(Head.Fno);
                 Assembly assembly = Assembly.Load("Seldalio.Campus.Protocol");
-                Type type = assembly.GetType(ClassName);
+                Type type = assembly.GetType(className);
                 if (type == null)
                 {
                     return false;
                 }
                 object obj = Activator.CreateInstance(type);
                 //取报文各段类型
-                FieldInfo[] FieldInfos = type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                for (int i = 0; i < FieldInfos.Length; i++)
+                FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < fields.Length; i++)
                 {
-                    Property p = (Property)FieldInfos[i].GetValue(obj);
+                    Property p = (Property)fields[i].GetValue(obj);
                     // Fields are cut one after another at their declared widths in bytes and kept
                     // untrimmed. GetString throws if the message is shorter than the fields need.
-                    p.Value = Encoding.Default.GetString(bytes, BodyPosition, p.Len);
-                    BodyPosition += p.Len;
-                    FieldInfos[i].SetValue(obj, p);
+                    p.Value = Encoding.Default.GetString(bytes, position, p.Len);
+                    position += p.Len;
+                    fields[i].SetValue(obj, p);
                 }
                 // A body type with no such fields leaves Body null even though the call succeeds.
-                if (FieldInfos.Length == 0)
+                if (fields.Length == 0)
                     this.Body = null;
                 else
                     this.Body = (Body.IBase)obj;
