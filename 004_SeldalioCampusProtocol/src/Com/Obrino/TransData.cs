@@ -95,27 +95,27 @@ namespace Seldalio.Campus.Protocol.Com.Obrino
         /// <summary>
         /// 转化答案
         /// </summary>
-        /// <param name="Ans"></param>
+        /// <param name="answer"></param>
         /// <returns></returns>
-        private static string GetAns(string Ans)
+        private static string GetAns(string answer)
         {
-            string str = "";
+            string letters = "";
             // Bit 0 maps to A, up to bit 7 for H. For example, 0x05 gives "AC" and 0x00 gives an
             // empty string. Non-hex input throws.
-            int iAns = Convert.ToInt32(Ans, 16);
-            string sAns = Convert.ToString(iAns,2);
-            sAns = sAns.PadLeft(8, '0');
+            int value = Convert.ToInt32(answer, 16);
+            string bits = Convert.ToString(value,2);
+            bits = bits.PadLeft(8, '0');
 
-            if (sAns.Substring(7, 1) == "1") str += "A";
-            if (sAns.Substring(6, 1) == "1") str += "B";
-            if (sAns.Substring(5, 1) == "1") str += "C";
-            if (sAns.Substring(4, 1) == "1") str += "D";
-            if (sAns.Substring(3, 1) == "1") str += "E";
-            if (sAns.Substring(2, 1) == "1") str += "F";
-            if (sAns.Substring(1, 1) == "1") str += "G";
-            if (sAns.Substring(0, 1) == "1") str += "H";
+            if (bits.Substring(7, 1) == "1") letters += "A";
+            if (bits.Substring(6, 1) == "1") letters += "B";
+            if (bits.Substring(5, 1) == "1") letters += "C";
+            if (bits.Substring(4, 1) == "1") letters += "D";
+            if (bits.Substring(3, 1) == "1") letters += "E";
+            if (bits.Substring(2, 1) == "1") letters += "F";
+            if (bits.Substring(1, 1) == "1") letters += "G";
+            if (bits.Substring(0, 1) == "1") letters += "H";
 
-            return str;
+            return letters;
         }
     }
 }
