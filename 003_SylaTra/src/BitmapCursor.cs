@@ -1,15 +1,10 @@
 using System;
-using System.Linq;
-using System.Windows.Input;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 
 namespace SylaTra
 {
     using System.Drawing;
-    using Microsoft.Win32.SafeHandles;
-    using System.Runtime.ConstrainedExecution;
-    using System.Security.Permissions;
 
     /// <summary>
     /// SafeHandle over the HICON made by Bitmap.GetHicon. -1 marks an invalid handle, and the icon

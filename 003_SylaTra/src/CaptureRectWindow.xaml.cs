@@ -4,9 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Controls.Primitives;
-using System.Windows.Media.Effects;
-using System.Windows.Interop;
 
 namespace SylaTra
 {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using AForge.Video.DirectShow;
 using AForge.Video;
 using System.Drawing;
-using System.ServiceModel;
 
 namespace SylaTra
 {

@@ -1,9 +1,3 @@
-using AForge.Video.DirectShow;
-using AForge.Video;
-using AForge.Controls;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Forms;
 using System.Windows.Media.Imaging;
 
 namespace SylaTra

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
-using System.IO;
 
 namespace SylaTra
 {
