@@ -19,7 +19,7 @@ namespace SylaTra
         /// </summary>
         public int AreaX { get { return AreaLeft; } }
         public int AreaY { get { return AreaTop; } }
-        public int AreaWindth { get { return AreaRight - AreaLeft; } }
+        public int AreaWidth { get { return AreaRight - AreaLeft; } }
         public int AreaHeight { get { return AreaBottom - AreaTop; } }
         
         /// <summary>
@@ -33,9 +33,9 @@ namespace SylaTra
         /// <summary>
         /// 设置文件名
         /// </summary>
-        public void SetFileName(String aa)
+        public void SetFileName(String fileName)
         {
-            FileNameTB.Text = aa;
+            FileNameTB.Text = fileName;
         }
 
         /// <summary>
@@ -70,9 +70,7 @@ namespace SylaTra
                     try
                     {
                         // 分割
-                        System.Windows.Int32Rect tmprect = new System.Windows.Int32Rect(AreaLeft, AreaTop, AreaRight - AreaLeft, AreaBottom - AreaTop);
-
-                        return BitmapHelper.SplitImage(bitmapSource, tmprect);
+                        return BitmapHelper.SplitImage(bitmapSource, new System.Windows.Int32Rect(AreaLeft, AreaTop, AreaRight - AreaLeft, AreaBottom - AreaTop));
 
                     }
                     catch (Exception)
@@ -313,8 +311,7 @@ namespace SylaTra
                 // 如果按下了可操作的元素，记录初始状态
                 if (tempRect != null)
                 {
-                    Point pt = e.GetPosition(canvas);
-                    tempPoint = pt;
+                    tempPoint = e.GetPosition(canvas);
                     tempLeft = AreaLeft;
                     tempRight = AreaRight;
                     tempTop = AreaTop;
