@@ -26,12 +26,12 @@ namespace SylaTra
 
             List<FileInfo> flist = new List<FileInfo>();
             AppConfig config = AppConfig.GetInstanse();
-            string tempDir = config.GetOption(OptionEnum.VideoPath);
+            string videoDir = config.GetOption(OptionEnum.VideoPath);
             // A missing or unreadable folder leaves the list empty instead of stopping the window
             // from opening.
             try
             {
-                DirectoryInfo dirInfo = new DirectoryInfo(tempDir);
+                DirectoryInfo dirInfo = new DirectoryInfo(videoDir);
 
                 foreach (FileInfo item in dirInfo.GetFiles())
                 {
@@ -98,15 +98,14 @@ namespace SylaTra
                 // The wait window has no cancel button; only the upload thread closes it.
                 waitwindow.CancelBtn.Visibility = System.Windows.Visibility.Hidden;
                 int ret = 0;
-                bool woin = true;
+                bool uploading = true;
                 Thread thr = new Thread(() =>
                 {
                     // ret starts at -1 and becomes 0 only when UserUpload returns 0. An exception
                     // counts as a failure.
                     ret = -1;
                     try { 
-                    int ret2 = server.UserUpload(finfo.FullName);                    
-                    if (ret2 == 0)
+                    if (server.UserUpload(finfo.FullName) == 0)
                     {
                         ret = 0;
                         
@@ -123,12 +122,12 @@ namespace SylaTra
                         waitwindow = null;
                         }));
                     }
-                    woin = false;
+                    uploading = false;
                 });
                 thr.Start();
                 // If the worker has already finished, the dialog is skipped. Otherwise ShowDialog
                 // blocks until the worker closes it.
-                if (woin)
+                if (uploading)
                 {
                     waitwindow.ShowDialog();
                 }
@@ -173,10 +172,10 @@ namespace SylaTra
         private void OpenDirBtn_Click(object sender, RoutedEventArgs e)
         {
             AppConfig config = AppConfig.GetInstanse();
-            string tempDir = config.GetOption(OptionEnum.VideoPath);            
+            string videoDir = config.GetOption(OptionEnum.VideoPath);            
             try
             {
-                Process.Start(tempDir);
+                Process.Start(videoDir);
             }
             catch (Exception) { }
         }
