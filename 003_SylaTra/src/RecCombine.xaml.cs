@@ -52,13 +52,13 @@ namespace SylaTra
             else
             {
                 iOldProgress = iCurrentProgress;
-                double tmpValue = (double)iCurrentProgress;
+                double barValue = iCurrentProgress;
                 // The bar's Maximum is 100, so larger readings are clamped.
-                if (tmpValue > 100.0)
+                if (barValue > 100.0)
                 {
-                    tmpValue = 100.0;
+                    barValue = 100.0;
                 }
-                ProgreeBar1.Value = System.Convert.ToDouble(tmpValue);
+                ProgreeBar1.Value = barValue;
             }
         }
 
