@@ -27,14 +27,14 @@ namespace SylaTra
         /// Drag mode: 0 is none, 1 moves, 2 resizes, 3 changes darkness. It is set on mouse down
         /// and cleared on mouse up.
         /// </summary>
-        private int flag = 0;
-        private double xx, yy;
+        private int dragMode = 0;
+        private double lastX, lastY;
 
         /// <summary>
         /// Center, radius, pointer distance from the center and grade as they were at mouse down.
         /// Resize and darkness drags are measured from these, so they do not add up errors.
         /// </summary>
-        private double pcx, pcy, pcr, rr, pg;
+        private double pressCenterX, pressCenterY, pressRadius, pressDistance, pressGrade;
 
         public LSControlSpotlight()
         {
@@ -47,18 +47,16 @@ namespace SylaTra
             H = 500;
             // ActualWidth is 0 before layout, so an earlier Reset would put the circle at
             // -250,-250. The Loaded handler runs it after layout.
-            double w = this.LayoutRoot.ActualWidth;
-            double h = this.LayoutRoot.ActualHeight;
-            X = 0.5 * (w - W);
-            Y = 0.5 * (h - H);
+            X = 0.5 * (this.LayoutRoot.ActualWidth - W);
+            Y = 0.5 * (this.LayoutRoot.ActualHeight - H);
             Grade = 0.95;
 
             Update();
         }
 
-        private void SetGrade(double a)
+        private void SetGrade(double grade)
         {
-            Grade = a;
+            Grade = grade;
             if ( Grade < MinGrade )
             {
                 Grade = MinGrade;
@@ -107,36 +105,36 @@ namespace SylaTra
             {
                 if ( reference == PART_Area )
                 {
-                    flag = 1;
+                    dragMode = 1;
                     Point pt = e.GetPosition(LayoutRoot);
-                    xx = pt.X;
-                    yy = pt.Y;
+                    lastX = pt.X;
+                    lastY = pt.Y;
                     // Capture keeps move events arriving after the pointer leaves the element.
                     Mouse.Capture(PART_Area);
                 }
                 else if ( reference == PART_Side )
                 {
-                    flag = 2;
+                    dragMode = 2;
                     Point pt = e.GetPosition(LayoutRoot);
-                    pcx = X + 0.5 * W;
-                    pcy = Y + 0.5 * H;
-                    pcr = 0.5 * W;
-                    rr = Math.Sqrt((pt.X - pcx) * (pt.X - pcx) + (pt.Y - pcy) * (pt.Y - pcy));
+                    pressCenterX = X + 0.5 * W;
+                    pressCenterY = Y + 0.5 * H;
+                    pressRadius = 0.5 * W;
+                    pressDistance = Math.Sqrt((pt.X - pressCenterX) * (pt.X - pressCenterX) + (pt.Y - pressCenterY) * (pt.Y - pressCenterY));
 
 
                     Mouse.Capture(PART_Side);
                 }
                 else if ( reference == LayoutRoot )
                 {
-                    flag = 3;
+                    dragMode = 3;
                     Point pt = e.GetPosition(LayoutRoot);
-                    xx = pt.X;
-                    yy = pt.Y;
-                    pcx = X + 0.5 * W;
-                    pcy = Y + 0.5 * H;
-                    pcr = 0.5 * W;
-                    rr = Math.Sqrt((pt.X - pcx) * (pt.X - pcx) + (pt.Y - pcy) * (pt.Y - pcy));
-                    pg = Grade;
+                    lastX = pt.X;
+                    lastY = pt.Y;
+                    pressCenterX = X + 0.5 * W;
+                    pressCenterY = Y + 0.5 * H;
+                    pressRadius = 0.5 * W;
+                    pressDistance = Math.Sqrt((pt.X - pressCenterX) * (pt.X - pressCenterX) + (pt.Y - pressCenterY) * (pt.Y - pressCenterY));
+                    pressGrade = Grade;
 
                     Mouse.Capture(LayoutRoot);
 
@@ -152,17 +150,17 @@ namespace SylaTra
         {
             if ( e.LeftButton == MouseButtonState.Pressed )
             {
-                switch (flag)
+                switch (dragMode)
                 {
                     case 1:
                     {
                         Point pt = e.GetPosition(LayoutRoot);
                         // The offset is incremental, so the reference point advances on every
                         // move.
-                        X = X + pt.X - xx;
-                        Y = Y + pt.Y - yy;
-                        xx = pt.X;
-                        yy = pt.Y;
+                        X = X + pt.X - lastX;
+                        Y = Y + pt.Y - lastY;
+                        lastX = pt.X;
+                        lastY = pt.Y;
                         Update();
                         break;
                     }
@@ -170,17 +168,18 @@ namespace SylaTra
                     case 2:
                     {
                         Point pt = e.GetPosition(LayoutRoot);
-                        double r = Math.Sqrt((pt.X - pcx) * (pt.X - pcx) + (pt.Y - pcy) * (pt.Y - pcy));
+                        double r = Math.Sqrt((pt.X - pressCenterX) * (pt.X - pressCenterX) + (pt.Y - pressCenterY) * (pt.Y - pressCenterY));
                         // The center stays fixed. The radius grows by how much farther out the
-                        // pointer is than where the rim was grabbed. With pcr 250, rr 252 and r
-                        // 300 the radius is 298. The minimum radius is 50, a width of 100.
-                        double c = pcr + r - rr;
+                        // pointer is than where the rim was grabbed. With pressRadius 250,
+                        // pressDistance 252 and r 300 the radius is 298. The minimum radius is 50,
+                        // a width of 100.
+                        double c = pressRadius + r - pressDistance;
                         if (c < 50)
                         {
                             c = 50;
                         }
-                        X = pcx - c;
-                        Y = pcy - c;
+                        X = pressCenterX - c;
+                        Y = pressCenterY - c;
                         W = H = c * 2;
                         Update();
                         break;
@@ -191,13 +190,11 @@ namespace SylaTra
                     {
                         Point pt = e.GetPosition(LayoutRoot);
 
-                        double r = Math.Sqrt((pt.X - pcx) * (pt.X - pcx) + (pt.Y - pcy) * (pt.Y - pcy));
+                        double r = Math.Sqrt((pt.X - pressCenterX) * (pt.X - pressCenterX) + (pt.Y - pressCenterY) * (pt.Y - pressCenterY));
                         // Moving 100 px farther out than the press point lowers opacity by 0.1,
-                        // and moving inward raises it. With pg 0.95, 300 px out gives 0.65, which
-                        // SetGrade then clamps.
-                        double d0 = r - rr;
-                        double g = pg - d0 / 1000;
-                        SetGrade(g);
+                        // and moving inward raises it. With pressGrade 0.95, 300 px out gives 0.65,
+                        // which SetGrade then clamps.
+                        SetGrade(pressGrade - (r - pressDistance) / 1000);
                         Update();
                         break;
                     }
@@ -211,7 +208,7 @@ namespace SylaTra
 
         private void LayoutRoot_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            flag = 0;
+            dragMode = 0;
             Mouse.Capture(null);
             e.Handled = true;
         }
