@@ -20,7 +20,7 @@ namespace SylaTra
         private double Y;
 
         bool isDrag;
-        Point pt;
+        Point lastPoint;
 
         #region Event
 
@@ -38,8 +38,7 @@ namespace SylaTra
         }
         private void RaiseClosingEvent()
         {
-            RoutedEventArgs a = new RoutedEventArgs(LSControlMagnifier.ClosingEvent);
-            RaiseEvent(a);
+            RaiseEvent(new RoutedEventArgs(LSControlMagnifier.ClosingEvent));
         }
         #endregion
 
@@ -85,7 +84,7 @@ namespace SylaTra
         private void PART_Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isDrag = true;
-            pt = e.GetPosition(LayoutRoot);
+            lastPoint = e.GetPosition(LayoutRoot);
             // Capture keeps move events arriving after the pointer leaves the lens.
             Mouse.Capture(PART_Grid);
             e.Handled = true;
@@ -96,9 +95,9 @@ namespace SylaTra
             if (e.LeftButton == MouseButtonState.Pressed && isDrag)
             {
                 Point currentPt = e.GetPosition(LayoutRoot);
-                X = X + currentPt.X - pt.X;
-                Y = Y + currentPt.Y - pt.Y;
-                pt = currentPt;
+                X = X + currentPt.X - lastPoint.X;
+                Y = Y + currentPt.Y - lastPoint.Y;
+                lastPoint = currentPt;
                 Update();
             }
         }

@@ -9,11 +9,11 @@ namespace SylaTra
     public partial class LSControlTimer : UserControl
     {
         /// <summary>
-        /// pt is the last mouse position in canvas coordinates. Each move shifts the border by the
-        /// change since then.
+        /// lastPoint is the last mouse position in canvas coordinates. Each move shifts the border
+        /// by the change since then.
         /// </summary>
         bool isDrag;
-        Point pt;
+        Point lastPoint;
 
         #region Event
 
@@ -31,8 +31,7 @@ namespace SylaTra
         }
         private void RaiseClosingEvent()
         {
-            RoutedEventArgs a = new RoutedEventArgs(LSControlTimer.ClosingEvent);
-            RaiseEvent(a);
+            RaiseEvent(new RoutedEventArgs(LSControlTimer.ClosingEvent));
         }
         #endregion
 
@@ -57,7 +56,7 @@ namespace SylaTra
         private void LayoutRoot_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isDrag = true;
-            pt = e.GetPosition(canvas);
+            lastPoint = e.GetPosition(canvas);
             // A null background is not hit-testable. A transparent one makes the whole canvas
             // receive moves while dragging.
             canvas.Background = this.TransparentBg;
@@ -73,11 +72,11 @@ namespace SylaTra
                 Point currentPt = e.GetPosition(canvas);
                 // Needs Canvas.Left/Top set on LayoutRoot, which the XAML sets to 0; otherwise
                 // these read NaN. A move from (10,10) to (15,12) shifts it by (5,2).
-                double left = currentPt.X - pt.X + Canvas.GetLeft(LayoutRoot);
-                double top = currentPt.Y - pt.Y + Canvas.GetTop(LayoutRoot);
+                double left = currentPt.X - lastPoint.X + Canvas.GetLeft(LayoutRoot);
+                double top = currentPt.Y - lastPoint.Y + Canvas.GetTop(LayoutRoot);
                 Canvas.SetLeft(LayoutRoot, left);
                 Canvas.SetTop(LayoutRoot, top);
-                pt = currentPt;
+                lastPoint = currentPt;
             }
         }
 
