@@ -37,7 +37,7 @@ namespace SylaTra
         /// Day last announced for Date. Comparing the day number alone is enough, because two
         /// consecutive dates never share it.
         /// </summary>
-        private int dFlag = DateTime.Now.Day;
+        private int lastDay = DateTime.Now.Day;
 
         public DateModel()
         {
@@ -47,10 +47,9 @@ namespace SylaTra
                     {
                         // Raised on every tick, even when the displayed second has not changed.
                         this.NotifyPropertyChanged("Time");
-                        DateTime dt = DateTime.Now;
-                        if (dt.Day != dFlag)
+                        if (DateTime.Now.Day != lastDay)
                         {
-                            dFlag = DateTime.Now.Day;
+                            lastDay = DateTime.Now.Day;
                             this.NotifyPropertyChanged("Date");
                         }
                     };
