@@ -27,7 +27,7 @@ namespace SylaTra
             InitializeComponent();
         }
 
-        #region ListerManage
+        #region ListenerManage
         /// <summary>
         /// Null and duplicate listeners are ignored on add, so each listener is notified at most
         /// once per event.
@@ -42,7 +42,7 @@ namespace SylaTra
             }
         }
 
-        public void RemoveListerner(LSCameraWindowListener listener)
+        public void RemoveListener(LSCameraWindowListener listener)
         {
             if (listener != null)
             {
@@ -182,10 +182,10 @@ namespace SylaTra
             {
                 videoCapabilities = videoDevice.VideoCapabilities;
 
-                foreach (VideoCapabilities capabilty in videoCapabilities)
+                foreach (VideoCapabilities capability in videoCapabilities)
                 {
                     cb2.Items.Add(string.Format("{0} x {1}",
-                        capabilty.FrameSize.Width, capabilty.FrameSize.Height));
+                        capability.FrameSize.Width, capability.FrameSize.Height));
                 }
 
                 if (videoCapabilities.Length == 0)
@@ -207,7 +207,7 @@ namespace SylaTra
         /// one click yields one snapshot. The frame is sent with BeginInvoke, so the capture thread
         /// never waits for the UI thread, which may be waiting for it to stop.
         /// </summary>
-        bool flag;
+        bool snapshotRequested;
 
         /// <summary>
         /// 回抓视频图片，用来截图用
@@ -216,9 +216,9 @@ namespace SylaTra
         /// <param name="eventArgs"></param>
         private void videoDevice_SnapshotFrame(object sender, NewFrameEventArgs eventArgs)
         {
-            if (flag == true)
+            if (snapshotRequested)
             {
-                flag = false;
+                snapshotRequested = false;
                 Console.WriteLine(eventArgs.Frame.Size);
                 // The frame belongs to the video source and is only valid during this handler, so
                 // a copy is handed to the UI thread.
@@ -234,7 +234,7 @@ namespace SylaTra
 
         private void btn1_Click(object sender, RoutedEventArgs e)
         {
-            flag = true;
+            snapshotRequested = true;
         }
 
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -256,28 +256,28 @@ namespace SylaTra
             {
                 double w;
                 double h;
-                double frameW1 = videoCapabilities[cb2.SelectedIndex].FrameSize.Width;
-                double frameH1 = videoCapabilities[cb2.SelectedIndex].FrameSize.Height;
+                double frameWidth = videoCapabilities[cb2.SelectedIndex].FrameSize.Width;
+                double frameHeight = videoCapabilities[cb2.SelectedIndex].FrameSize.Height;
                 // Area wider than the frame: fit the height. For example, area 800x400 with a
                 // 640x480 frame gives h = 400 and w = 640/480*400 = 533.3. For an area of 400x800,
                 // w = 400 and h = 480/640*400 = 300.
-                if (width / height > frameW1 / frameH1)
+                if (width / height > frameWidth / frameHeight)
                 {
                     h = height;
-                    w = frameW1 / frameH1 * height;
+                    w = frameWidth / frameHeight * height;
                 }
                 else
                 {
                     w = width;
-                    h = frameH1 / frameW1 * width;
+                    h = frameHeight / frameWidth * width;
                 }
-                this.host.Width = (w);
-                this.host.Height = (h);
+                this.host.Width = w;
+                this.host.Height = h;
             }
             else
             {
-                this.host.Width = (width);
-                this.host.Height = (height);
+                this.host.Width = width;
+                this.host.Height = height;
             }
         }
     }
