@@ -55,9 +55,9 @@ namespace SylaTra
         {
             get
             {
-                FontSizeListItem ffItem = SizeCombobox.SelectedItem as FontSizeListItem;
+                FontSizeListItem sizeItem = SizeCombobox.SelectedItem as FontSizeListItem;
                 // Reports 0 when no size is selected, which is not one of the listed sizes.
-                return ffItem != null ? ffItem.Value() : 0;
+                return sizeItem != null ? sizeItem.Value() : 0;
             }
             set
             {
@@ -73,7 +73,7 @@ namespace SylaTra
         public System.Windows.Media.Color TextColor
         {
             get { return ColorPicker.SelectedColor; }
-            set { ColorPicker.SelectedColor = (System.Windows.Media.Color)value; }
+            set { ColorPicker.SelectedColor = value; }
         }
 
         /// <summary>
@@ -142,9 +142,9 @@ namespace SylaTra
             AlignLeftBtn.IsChecked = true;
 
             // Build font-sizes combo box
-            foreach (int u in UsedFontSizes)
+            foreach (int size in UsedFontSizes)
             {
-                SizeCombobox.Items.Add(new FontSizeListItem(u));
+                SizeCombobox.Items.Add(new FontSizeListItem(size));
             }
 
             InitializeFontFamilyList();
@@ -162,13 +162,13 @@ namespace SylaTra
         /// </summary>
         private void InitializeFontFamilyList()
         {
-            ICollection<FontFamily> familiesC = Fonts.SystemFontFamilies;
+            ICollection<FontFamily> systemFamilies = Fonts.SystemFontFamilies;
             // The array is sized from Count and filled in a single pass, so every slot is set
             // before sorting.
-            var families = new FontFamilyListItem[familiesC.Count];
+            var families = new FontFamilyListItem[systemFamilies.Count];
             int i = 0;
 
-            foreach (FontFamily family in familiesC)
+            foreach (FontFamily family in systemFamilies)
             {
                 families[i++] = new FontFamilyListItem(family);
             }
@@ -213,16 +213,15 @@ namespace SylaTra
 
         private void ColBtn_Click(object sender, RoutedEventArgs e)
         {
-            Button b = sender as Button;
-            if (b != null)
+            Button button = sender as Button;
+            if (button != null)
             {
-                System.Windows.Media.Brush ss = b.Background;
-                SolidColorBrush ssc = ss as SolidColorBrush;
-                if (ssc != null)
+                SolidColorBrush swatchBrush = button.Background as SolidColorBrush;
+                if (swatchBrush != null)
                 {
                     // Keeps the picker's current alpha and takes only red, green and blue from the
                     // swatch; e.g. alpha 128 with Red gives (128, 255, 0, 0).
-                    ColorPicker.SelectedColor = System.Windows.Media.Color.FromArgb(ColorPicker.SelectedColor.A, ssc.Color.R, ssc.Color.G, ssc.Color.B);
+                    ColorPicker.SelectedColor = System.Windows.Media.Color.FromArgb(ColorPicker.SelectedColor.A, swatchBrush.Color.R, swatchBrush.Color.G, swatchBrush.Color.B);
                     // Colours the "A" button with the colour just set so it previews the choice.
                     ColorBtn.Foreground = new SolidColorBrush(ColorPicker.SelectedColor);
                     NotifyPropertyChanged("TextColor");

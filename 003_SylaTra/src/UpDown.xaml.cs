@@ -14,7 +14,7 @@ namespace SylaTra
         /// </summary>
         public static readonly DependencyProperty ValueProperty
             = DependencyProperty.Register("Value", typeof(int), typeof(UpDown),
-                      new PropertyMetadata((int)0, new PropertyChangedCallback(UpDown.ValueChanged)));
+                      new PropertyMetadata(0, new PropertyChangedCallback(UpDown.ValueChanged)));
 
         public int Value
         {
