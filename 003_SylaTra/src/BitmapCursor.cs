@@ -17,14 +17,14 @@ namespace SylaTra
         {
             int hotX = hotPoint.X;
             int hotY = hotPoint.Y;
-            Bitmap curosrBitmap = new Bitmap(cursor.Width * 2 - hotX, cursor.Height * 2 - hotY);
-            Graphics g = Graphics.FromImage(curosrBitmap);
+            Bitmap cursorBitmap = new Bitmap(cursor.Width * 2 - hotX, cursor.Height * 2 - hotY);
+            Graphics g = Graphics.FromImage(cursorBitmap);
             g.Clear(Color.FromArgb(0, 0, 0, 0));
             g.DrawImage(cursor, cursor.Width - hotX, cursor.Height - hotY, cursor.Width, cursor.Height);
 
             System.Windows.Input.Cursor ret = null;
             g.Dispose();
-            curosrBitmap.Dispose();
+            cursorBitmap.Dispose();
             return ret;
         }
 
@@ -76,10 +76,10 @@ namespace SylaTra
         {
             // GetHicon makes a separate icon handle; this wrapper owns it and frees it in
             // ReleaseHandle. The bitmap stays with the caller.
-            BitmapCursor saveCurosr = new BitmapCursor(cursorBitmap);
+            BitmapCursor safeCursor = new BitmapCursor(cursorBitmap);
             // Create the cursor from a new instance of the class and return it. Cursor object references the cursor
             // handle (which references the bitmap) directly to avoid the overhand of copying the actual bitmap.
-            return CursorInteropHelper.Create(saveCurosr);
+            return CursorInteropHelper.Create(safeCursor);
         }
 
         [DllImport("user32")]
@@ -103,13 +103,13 @@ namespace SylaTra
         // Once the Cursor object is completely though with our custom cursor, it calls this method to free unmanaged resources.
         protected override bool ReleaseHandle()
         {
-            bool destoyed = DestroyIcon(this.handle);
+            bool destroyed = DestroyIcon(this.handle);
 
             // Set the handle to -1 (indicating invalid) so Cursor object dispose does not try to destroy it again. This is harmless and may not be necessary.
             this.handle = new IntPtr(-1);
 
             // Return whether the icon was destroyed
-            return destoyed;
+            return destroyed;
         }
 
     }

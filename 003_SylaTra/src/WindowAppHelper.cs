@@ -45,11 +45,11 @@ namespace SylaTra
             {
                 // Process names come without ".exe" and are compared case-sensitively, so only an
                 // exact "calc" match reuses a running instance.
-                foreach (Process path in Process.GetProcesses())
+                foreach (Process running in Process.GetProcesses())
                 {
-                    if (path.ProcessName.Equals("calc"))
+                    if (running.ProcessName.Equals("calc"))
                     {
-                        SetForegroundWindow(path.MainWindowHandle);
+                        SetForegroundWindow(running.MainWindowHandle);
                         // Stop at the first match so a running instance is brought forward rather
                         // than a second one being started.
                         return;
@@ -57,11 +57,11 @@ namespace SylaTra
                 }
 
                 {
-                    Process path1 = new Process();
-                    path1.StartInfo.Arguments = "";
-                    path1.StartInfo.FileName = "calc.exe";
-                    path1.Start();
-                    SetForegroundWindow(path1.MainWindowHandle);
+                    Process process = new Process();
+                    process.StartInfo.Arguments = "";
+                    process.StartInfo.FileName = "calc.exe";
+                    process.Start();
+                    SetForegroundWindow(process.MainWindowHandle);
                 }
             }
             catch (Exception)
@@ -74,11 +74,11 @@ namespace SylaTra
         {
             try
             {
-                foreach (Process path in Process.GetProcesses())
+                foreach (Process running in Process.GetProcesses())
                 {
-                    if (path.ProcessName.Equals("osk"))
+                    if (running.ProcessName.Equals("osk"))
                     {
-                        SetForegroundWindow(path.MainWindowHandle);
+                        SetForegroundWindow(running.MainWindowHandle);
                         return;
                     }
                 }
@@ -88,11 +88,11 @@ namespace SylaTra
 				string file=System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"osk.exe");
 				
                 {
-                    Process path1 = new Process();
-                    path1.StartInfo.Arguments = "";
-                    path1.StartInfo.FileName = file;
-                    path1.Start();
-                    SetForegroundWindow(path1.MainWindowHandle);
+                    Process process = new Process();
+                    process.StartInfo.Arguments = "";
+                    process.StartInfo.FileName = file;
+                    process.Start();
+                    SetForegroundWindow(process.MainWindowHandle);
                 }
             }
             catch (Exception ee)
@@ -122,11 +122,11 @@ namespace SylaTra
                             // Start throws and the catch below reports it.
                             path = path.Replace(" (x86)", "");
                         }
-                        Process path1 = new Process();
-                        path1.StartInfo.Arguments = "";
-                        path1.StartInfo.FileName = path;
-                        path1.Start();
-                        SetForegroundWindow(path1.MainWindowHandle);
+                        Process process = new Process();
+                        process.StartInfo.Arguments = "";
+                        process.StartInfo.FileName = path;
+                        process.Start();
+                        SetForegroundWindow(process.MainWindowHandle);
                     }
                 }
             }
