@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using WATERMARK;
-using System.Windows.Ink;
 using System.Windows.Markup;
 using System.IO;
 

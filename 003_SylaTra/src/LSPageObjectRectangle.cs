@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using WATERMARK;
-using System.Windows.Ink;
 
 namespace SylaTra
 {

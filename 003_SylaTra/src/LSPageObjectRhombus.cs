@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using WATERMARK;
-using System.Windows.Ink;
 
 namespace SylaTra
 {

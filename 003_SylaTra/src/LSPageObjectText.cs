@@ -4,14 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows;
-using System.Windows.Ink;
 using System.IO;
 using System.Windows.Markup;
-using System.Windows.Xps.Packaging;
-using System.Windows.Xps.Serialization;
-using System.Printing;
-using System.Linq;
-using System.Collections.Concurrent;
 
 namespace SylaTra
 {
