@@ -55,7 +55,7 @@ namespace SylaTra
             graphics.ReleaseHdc(hdc);
             graphics.Dispose();
             panel.Dispose();
-            return (double)vResolution / (double)hResolution * (double)length;
+            return (double)vResolution / hResolution * length;
         }
 
         public bool Ruler180Visible

@@ -58,10 +58,10 @@ namespace SylaTra
 			// + node_R.
 			double dist = Math.Sqrt(dPx * dPx + dPy * dPy);
 
-			RectX = centerX - (double)dist * 0.5 - node_R / 2;
-			RectY = centerY - (double)dist * 0.5 - node_R / 2;
-			RectW = (double)dist + node_R;
-			RectH = (double)dist + node_R;
+			RectX = centerX - dist * 0.5 - node_R / 2;
+			RectY = centerY - dist * 0.5 - node_R / 2;
+			RectW = dist + node_R;
+			RectH = dist + node_R;
 
 			Update();
 
@@ -79,10 +79,10 @@ namespace SylaTra
 
 			double dist = Math.Sqrt(dPx * dPx + dPy * dPy);
 
-			RectX = centerX - (double)dist * 0.5 - node_R / 2;
-			RectY = centerY - (double)dist * 0.5 - node_R / 2;
-			RectW = (double)dist + node_R;
-			RectH = (double)dist + node_R;
+			RectX = centerX - dist * 0.5 - node_R / 2;
+			RectY = centerY - dist * 0.5 - node_R / 2;
+			RectW = dist + node_R;
+			RectH = dist + node_R;
 
 			Update();
 

@@ -54,8 +54,8 @@ namespace SylaTra
 			EllipseGeometry geometryEllipse = new EllipseGeometry();
 			// Example: press (10,10) and drag to (50,30) give RectW = 40 + node_R, so RadiusX = 20
 			// and RadiusY = 10.
-			geometryEllipse.RadiusX = (double)RectW * 0.5 - node_R / 2;
-			geometryEllipse.RadiusY = (double)RectH * 0.5 - node_R / 2;
+			geometryEllipse.RadiusX = RectW * 0.5 - node_R / 2;
+			geometryEllipse.RadiusY = RectH * 0.5 - node_R / 2;
 			geometryEllipse.Center = new Point(RectX + 0.5 * RectW, RectY + 0.5 * RectH);
 			// RectA rotates the ellipse about its centre while the box itself stays unrotated.
 			geometryEllipse.Transform = new RotateTransform(RectA, geometryEllipse.Center.X, geometryEllipse.Center.Y);

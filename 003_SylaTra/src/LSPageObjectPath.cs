@@ -53,8 +53,8 @@ namespace SylaTra
 
 			// Box size less the 20-unit margin, relative to the source size. This is 1 while the
 			// box is unchanged.
-			double scaleX = ((double)RectW - 20) / geo.Bounds.Width;
-			double scaleY = ((double)RectH - 20) / geo.Bounds.Height;
+			double scaleX = (RectW - 20) / geo.Bounds.Width;
+			double scaleY = (RectH - 20) / geo.Bounds.Height;
 
 			TransformGroup transformGroup = new TransformGroup();
 			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY, pathOriginCentorPointX, pathOriginCentorPointY));

@@ -132,16 +132,16 @@ namespace SylaTra
 
             if (this.Document == null)
             {
-                stream.Write((Boolean)false);
+                stream.Write(false);
             }
             else
             {
-                stream.Write((Boolean)true);
+                stream.Write(true);
                 System.IO.MemoryStream docms = new System.IO.MemoryStream();
                 XamlWriter.Save(this.Document, docms);
                 byte[] docdata = docms.ToArray();
-                stream.Write((Int32)(docdata.Length));
-                stream.Write((byte[])docdata);
+                stream.Write(docdata.Length);
+                stream.Write(docdata);
             }
         }
 
@@ -152,7 +152,7 @@ namespace SylaTra
             if (stream.ReadBoolean() == true)
             {
                 Int32 docdataLength = stream.ReadInt32();
-                byte[] docdata = stream.ReadBytes((Int32)docdataLength);
+                byte[] docdata = stream.ReadBytes(docdataLength);
                 System.IO.MemoryStream docms = new System.IO.MemoryStream(docdata);
                 this.Document = XamlReader.Load(docms) as FlowDocument;
             }

@@ -182,8 +182,8 @@ namespace SylaTra
 			PointList[2] = new Point((2) * PointList[0].X - x, y);
 
 			// The base ends span the width; apex and base span the height.
-			RectX = Math.Min(PointList[1].X, PointList[2].X) - (double)node_R / 2;
-			RectY = Math.Min(PointList[0].Y, PointList[1].Y) - (double)node_R / 2;
+			RectX = Math.Min(PointList[1].X, PointList[2].X) - node_R / 2;
+			RectY = Math.Min(PointList[0].Y, PointList[1].Y) - node_R / 2;
 			RectW = Math.Abs(PointList[1].X - PointList[2].X) + node_R;
 			RectH = Math.Abs(PointList[0].Y - PointList[1].Y) + node_R;
 
@@ -196,8 +196,8 @@ namespace SylaTra
 		{
 			PointList[1] = new Point(x, y);
 			PointList[2] = new Point((2) * PointList[0].X - x, y);
-			RectX = Math.Min(PointList[1].X, PointList[2].X) - (double)node_R / 2;
-			RectY = Math.Min(PointList[0].Y, PointList[1].Y) - (double)node_R / 2;
+			RectX = Math.Min(PointList[1].X, PointList[2].X) - node_R / 2;
+			RectY = Math.Min(PointList[0].Y, PointList[1].Y) - node_R / 2;
 			RectW = Math.Abs(PointList[1].X - PointList[2].X) + node_R;
 			RectH = Math.Abs(PointList[0].Y - PointList[1].Y) + node_R;
 
