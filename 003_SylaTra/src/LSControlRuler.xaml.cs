@@ -50,12 +50,12 @@ namespace SylaTra
             System.Windows.Forms.Panel panel = new System.Windows.Forms.Panel();
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(panel.Handle);
             IntPtr hdc = graphics.GetHdc();
-            int hResolution = GetDeviceCaps(hdc, 4); // 4:HORZSIZE
-            int vResolution = GetDeviceCaps(hdc, 8); // 8:HORZRES
+            int widthMm = GetDeviceCaps(hdc, 4); // 4:HORZSIZE
+            int widthPx = GetDeviceCaps(hdc, 8); // 8:HORZRES
             graphics.ReleaseHdc(hdc);
             graphics.Dispose();
             panel.Dispose();
-            return (double)vResolution / hResolution * length;
+            return (double)widthPx / widthMm * length;
         }
 
         public bool Ruler180Visible
@@ -169,11 +169,11 @@ namespace SylaTra
 
                         // The foreground binds to the tool's BorderBrush, so colour changes from
                         // the setter window reach the labels without a redraw.
-                        Binding binging = new Binding("BorderBrush");
-                        binging.Source = Ruler180_Border;
-                        binging.Mode = BindingMode.OneWay;
+                        Binding binding = new Binding("BorderBrush");
+                        binding.Source = Ruler180_Border;
+                        binding.Mode = BindingMode.OneWay;
 
-                        label.SetBinding(Label.ForegroundProperty, binging);
+                        label.SetBinding(Label.ForegroundProperty, binding);
                         label.VerticalContentAlignment = VerticalAlignment.Center;
 
                         if (n == 0)
@@ -209,11 +209,10 @@ namespace SylaTra
 
             Ruler180_Ticks.Data = g;
 
-            var p  = Ruler180_Ticks;
             // Clear also removes the tick path declared in markup, so it is added back first,
             // keeping it below the labels. Labels are rebuilt on every size change.
             Ruler180_Dial.Children.Clear();
-            Ruler180_Dial.Children.Add(p);
+            Ruler180_Dial.Children.Add(Ruler180_Ticks);
             foreach (Label l in list_label)
             {
                 Ruler180_Dial.Children.Add(l);            
@@ -246,11 +245,11 @@ namespace SylaTra
 
                         label.FontFamily = new FontFamily("Segoe UI");
 
-                        Binding binging = new Binding("BorderBrush");
-                        binging.Source = Ruler30_Border;
-                        binging.Mode = BindingMode.OneWay;
+                        Binding binding = new Binding("BorderBrush");
+                        binding.Source = Ruler30_Border;
+                        binding.Mode = BindingMode.OneWay;
 
-                        label.SetBinding(Label.ForegroundProperty, binging);
+                        label.SetBinding(Label.ForegroundProperty, binding);
                         label.VerticalContentAlignment = VerticalAlignment.Center;
 
                         if (n == 0)
@@ -286,9 +285,8 @@ namespace SylaTra
 
             Ruler30_Ticks.Data = g;
 
-            var p = Ruler30_Ticks;
             Ruler30_Dial.Children.Clear();
-            Ruler30_Dial.Children.Add(p);
+            Ruler30_Dial.Children.Add(Ruler30_Ticks);
             foreach (Label l in list_label)
             {
                 Ruler30_Dial.Children.Add(l);
@@ -322,11 +320,11 @@ namespace SylaTra
 
                         label.FontFamily = new FontFamily("Segoe UI");
 
-                        Binding binging = new Binding("BorderBrush");
-                        binging.Source = Ruler45_Border;
-                        binging.Mode = BindingMode.OneWay;
+                        Binding binding = new Binding("BorderBrush");
+                        binding.Source = Ruler45_Border;
+                        binding.Mode = BindingMode.OneWay;
 
-                        label.SetBinding(Label.ForegroundProperty, binging);
+                        label.SetBinding(Label.ForegroundProperty, binding);
                         label.VerticalContentAlignment = VerticalAlignment.Center;
 
                         if (n == 0)
@@ -362,9 +360,8 @@ namespace SylaTra
 
             Ruler45_Ticks.Data = g;
 
-            var p = Ruler45_Ticks;
             Ruler45_Dial.Children.Clear();
-            Ruler45_Dial.Children.Add(p);
+            Ruler45_Dial.Children.Add(Ruler45_Ticks);
             foreach (Label l in list_label)
             {
                 Ruler45_Dial.Children.Add(l);
@@ -423,11 +420,11 @@ namespace SylaTra
 
                         label.FontFamily = new FontFamily("Segoe UI");
 
-                        Binding binging = new Binding("BorderBrush");
-                        binging.Source = RulerAngle_Border;
-                        binging.Mode = BindingMode.OneWay;
+                        Binding binding = new Binding("BorderBrush");
+                        binding.Source = RulerAngle_Border;
+                        binding.Mode = BindingMode.OneWay;
 
-                        label.SetBinding(Label.ForegroundProperty, binging);
+                        label.SetBinding(Label.ForegroundProperty, binding);
                         label.VerticalContentAlignment = VerticalAlignment.Center;
 
                         label.HorizontalContentAlignment = HorizontalAlignment.Center;
@@ -478,9 +475,8 @@ namespace SylaTra
             g.Freeze();
             RulerAngle_Ticks.Data = g;
 
-            var p = RulerAngle_Ticks;
             RulerAngle_Dial.Children.Clear();
-            RulerAngle_Dial.Children.Add(p);
+            RulerAngle_Dial.Children.Add(RulerAngle_Ticks);
             foreach (Label l in list_label)
             {
                 RulerAngle_Dial.Children.Add(l);
@@ -506,19 +502,19 @@ namespace SylaTra
         /// rotate and 3 draw along the edge. For the compass it means 0 move, 1 spread the legs, 2
         /// rotate, 3 change the height and 5 draw an arc. -1 means no gesture.
         /// </summary>
-        private int _flag = -1;
+        private int _gesture = -1;
 
-        private int PFlag
+        private int Gesture
         {
-            get { return _flag; }
+            get { return _gesture; }
             // While a listed gesture runs, the canvas gets a transparent brush so its empty area
             // is hit-testable. With a null background, WPF does not hit-test the empty canvas, so
             // clicks there go to whatever lies beneath. Setting the same value returns early.
             set
             {
-                if (_flag == value) return;
-                _flag = value;
-                switch (_flag)
+                if (_gesture == value) return;
+                _gesture = value;
+                switch (_gesture)
                 {
                     case 10:
                     case 11:
@@ -558,16 +554,16 @@ namespace SylaTra
             }
         }
 
-        private Double pPressX;
+        private double pPressX;
         private double pPressY;
 
-        private double pCenterX;
-        private double pCenterY;
-        private double pWindth;
+        private double pLeft;
+        private double pTop;
+        private double pWidth;
         private double pHeight;
         private double pAngle;
 
-        private double angle;
+        private double sweepAngle;
         private double markX;
         private double markY;
 
@@ -580,7 +576,7 @@ namespace SylaTra
         /// </summary>
         private void PART_BG_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            PFlag = -1;
+            Gesture = -1;
         }
 
         private void PART_BG_MouseUp(object sender, MouseButtonEventArgs e)
@@ -588,7 +584,7 @@ namespace SylaTra
             // Only draw gestures hand a shape over. The shape is passed before path.Data is
             // cleared, because NotifyShapeCreated reads it. A null Data, as left by a drag under 2
             // px, is not passed on. Every release resets the gesture and releases capture.
-            switch (PFlag)
+            switch (Gesture)
             {
                 case 10:
                     break;
@@ -650,7 +646,7 @@ namespace SylaTra
                     path.Data = null;
                     break;
             }
-            PFlag = -1;
+            Gesture = -1;
             Mouse.Capture(null);
         }
 
@@ -662,14 +658,14 @@ namespace SylaTra
             {
                 Point point = e.GetPosition(PART_BG);
 
-                switch (PFlag)
+                switch (Gesture)
                 {
                     case 10:
                         {
                             // New position is the position at press plus total mouse travel.
                             // Canvas.Left/Top are unrotated, so rotation does not affect moving.
-                            double dx = pCenterX + point.X - pPressX;
-                            double dy = pCenterY + point.Y - pPressY;
+                            double dx = pLeft + point.X - pPressX;
+                            double dy = pTop + point.Y - pPressY;
                             Canvas.SetLeft(Ruler180_Border, dx);
                             Canvas.SetTop(Ruler180_Border, dy);
                         }
@@ -686,7 +682,7 @@ namespace SylaTra
                             double asrc = Math.Atan2(ey, ex);
                             asrc -= pAngle * Math.PI / 180;
                             double newdx = pPressX + Math.Cos(asrc) * L;
-                            double dW = pWindth + newdx - pPressX;
+                            double dW = pWidth + newdx - pPressX;
                             if (dW < Ruler180_Border.MinWidth)
                                 dW = Ruler180_Border.MinWidth;
                             Ruler180_Border.Width = dW;
@@ -701,11 +697,11 @@ namespace SylaTra
                             // pivot, between press and now, added to the angle at press. The pivot
                             // (5, 0) is the left end of the drawing edge. The angle is not wrapped
                             // and may pass 360.
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double a = Math.Atan2(dzy, dzx) - asrc;
                             Ruler180_Rotate.CenterX = x0;
                             Ruler180_Rotate.CenterY = y0;
@@ -724,10 +720,10 @@ namespace SylaTra
                             // point slides along the top edge. Nothing clamps the projection, so
                             // the line can run past the ends of the tool.
                             double ang = Math.PI * pAngle / 180;
-                            double x0 = pCenterX + 5;
-                            double y0 = pCenterY + 0;
-                            double x1 = x0 + pWindth * Math.Cos(ang);
-                            double y1 = y0 + pWindth * Math.Sin(ang);
+                            double x0 = pLeft + 5;
+                            double y0 = pTop + 0;
+                            double x1 = x0 + pWidth * Math.Cos(ang);
+                            double y1 = y0 + pWidth * Math.Sin(ang);
                             double x = point.X;
                             double y = point.Y;
                             //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -760,8 +756,8 @@ namespace SylaTra
                         break;
                     case 20:
                         {
-                            double dx = pCenterX + point.X - pPressX;
-                            double dy = pCenterY + point.Y - pPressY;
+                            double dx = pLeft + point.X - pPressX;
+                            double dy = pTop + point.Y - pPressY;
                             Canvas.SetLeft(Ruler30_Border, dx);
                             Canvas.SetTop(Ruler30_Border, dy);
                         }
@@ -777,7 +773,7 @@ namespace SylaTra
                             // Same along-axis resize, clamped to MinWidth..MaxWidth. Height is
                             // width/√3, which keeps the 30°/60° angles; 400 gives 230.94, as
                             // declared in the markup.
-                            double dw = pWindth + newdx - pPressX;
+                            double dw = pWidth + newdx - pPressX;
                             if (dw < Ruler30_Border.MinWidth)
                                 dw = Ruler30_Border.MinWidth;
                             else if (dw > Ruler30_Border.MaxWidth)
@@ -790,11 +786,11 @@ namespace SylaTra
                         {
                             double x0 = 5;
                             double y0 = 0;
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double a = Math.Atan2(dzy, dzx) - asrc;
                             Ruler30_Rotate.CenterX = x0;
                             Ruler30_Rotate.CenterY = y0;
@@ -806,10 +802,10 @@ namespace SylaTra
                             // Same projection as the straight ruler, with the edge starting 5 px
                             // right of the tool's left side.
                             double ang = Math.PI * pAngle / 180;
-                            double x0 = pCenterX + 5;
-                            double y0 = pCenterY + 0;
-                            double x1 = x0 + pWindth * Math.Cos(ang);
-                            double y1 = y0 + pWindth * Math.Sin(ang);
+                            double x0 = pLeft + 5;
+                            double y0 = pTop + 0;
+                            double x1 = x0 + pWidth * Math.Cos(ang);
+                            double y1 = y0 + pWidth * Math.Sin(ang);
                             double x = point.X;
                             double y = point.Y;
                             //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -837,8 +833,8 @@ namespace SylaTra
                         break;
                     case 30:
                         {
-                            double dx = pCenterX + point.X - pPressX;
-                            double dy = pCenterY + point.Y - pPressY;
+                            double dx = pLeft + point.X - pPressX;
+                            double dy = pTop + point.Y - pPressY;
                             Canvas.SetLeft(Ruler45_Border, dx);
                             Canvas.SetTop(Ruler45_Border, dy);
                         }
@@ -853,7 +849,7 @@ namespace SylaTra
                             double newdx = pPressX + Math.Cos(asrc) * L;
                             // Height is half the width, so the apex at (h, h) sits under the
                             // middle of the top edge and both top angles are 45°.
-                            double dw = pWindth + newdx - pPressX;
+                            double dw = pWidth + newdx - pPressX;
                             if (dw < Ruler45_Border.MinWidth)
                                 dw = Ruler45_Border.MinWidth;
                             else if (dw > Ruler45_Border.MaxWidth)
@@ -867,11 +863,11 @@ namespace SylaTra
                             // This tool pivots at (50, 0), where its ticks and drawing edge begin.
                             double x0 = 50;
                             double y0 = 0;
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double a = Math.Atan2(dzy, dzx) - asrc;
                             Ruler45_Rotate.CenterX = x0;
                             Ruler45_Rotate.CenterY = y0;
@@ -883,10 +879,10 @@ namespace SylaTra
                             // Same projection, with the edge starting 50 px in, where this tool's
                             // pivot and first tick sit.
                             double ang = Math.PI * pAngle / 180;
-                            double x0 = pCenterX + 50;
-                            double y0 = pCenterY + 0;
-                            double x1 = x0 + pWindth * Math.Cos(ang);
-                            double y1 = y0 + pWindth * Math.Sin(ang);
+                            double x0 = pLeft + 50;
+                            double y0 = pTop + 0;
+                            double x1 = x0 + pWidth * Math.Cos(ang);
+                            double y1 = y0 + pWidth * Math.Sin(ang);
                             double x = point.X;
                             double y = point.Y;
                             //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -914,8 +910,8 @@ namespace SylaTra
                         break;
                     case 40:
                         {
-                            double dx = pCenterX + point.X - pPressX;
-                            double dy = pCenterY + point.Y - pPressY;
+                            double dx = pLeft + point.X - pPressX;
+                            double dy = pTop + point.Y - pPressY;
                             Canvas.SetLeft(RulerAngle_Border, dx);
                             Canvas.SetTop(RulerAngle_Border, dy);
                         }
@@ -946,11 +942,11 @@ namespace SylaTra
                             // the same point the dial's ticks radiate from.
                             double x0 = RulerAngle_Border.ActualWidth / 2;
                             double y0 = RulerAngle_Border.ActualHeight - 10;
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double a = Math.Atan2(dzy, dzx) - asrc;
                             RulerAngle_Rotate.Angle = pAngle + a * 180 / Math.PI;
                             RulerAngle_Rotate.CenterX = x0;
@@ -962,8 +958,8 @@ namespace SylaTra
                             // An arc along the curved edge: centre the base-line centre, radius
                             // height − 10, from the direction of the press point to that of the
                             // mouse. The turn is wrapped into (-π, π], as the dial is a semicircle.
-                            double x1 = pCenterX + RulerAngle_Border.ActualWidth / 2;
-                            double y1 = pCenterY + RulerAngle_Border.ActualHeight - 10;
+                            double x1 = pLeft + RulerAngle_Border.ActualWidth / 2;
+                            double y1 = pTop + RulerAngle_Border.ActualHeight - 10;
                             double r = RulerAngle_Border.ActualHeight - 10;
                             double asrc = Math.Atan2(pPressY - y1, pPressX - x1);
                             double delta = Math.Atan2(point.Y - y1, point.X - x1) - asrc;
@@ -990,8 +986,8 @@ namespace SylaTra
                         break;
                     case 50:
                         {
-                            double dx = pCenterX + point.X - pPressX;
-                            double dy = pCenterY + point.Y - pPressY;
+                            double dx = pLeft + point.X - pPressX;
+                            double dy = pTop + point.Y - pPressY;
                             Canvas.SetLeft(RulerCompass_Border, dx);
                             Canvas.SetTop(RulerCompass_Border, dy);
                         }
@@ -1012,7 +1008,7 @@ namespace SylaTra
                             double asrc = Math.Atan2(ey, ex);
                             asrc -= pAngle * Math.PI / 180;
                             double newdx = pPressX + Math.Cos(asrc) * L;
-                            double dw = pWindth + newdx - pPressX;
+                            double dw = pWidth + newdx - pPressX;
                             double dh;
                             if (dw < 2 * 60)
                             {
@@ -1035,7 +1031,7 @@ namespace SylaTra
                             // Shifting the top by the change in height keeps the bottom edge, and
                             // the tips near it, in place. The rotation centre follows so it stays
                             // 40 px above the bottom.
-                            Canvas.SetTop(RulerCompass_Border, pCenterY - dh + pHeight);
+                            Canvas.SetTop(RulerCompass_Border, pTop - dh + pHeight);
                             RulerCompass_Rotate.CenterY = dh - 40;
                         }
                         break;
@@ -1048,12 +1044,12 @@ namespace SylaTra
                             // in [0, 360).
                             double y0 = RulerCompass_Border.ActualHeight - 40;
                             ////从坐标落点指向坐标原点的向量(x0,y0),(dzxsrc,dzysrc)
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
                             ////移动后从(x,y)指向坐标原点(x0,y0)的向量
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double angle = Math.Atan2(dzy, dzx) - asrc;
                             // Kept in [0, 360) so the stored angle stays bounded across many
                             // turns.
@@ -1092,7 +1088,7 @@ namespace SylaTra
                                 dh = minH;
 
                             RulerCompass_Border.Height = dh;
-                            Canvas.SetTop(RulerCompass_Border, pCenterY - dh + pHeight);
+                            Canvas.SetTop(RulerCompass_Border, pTop - dh + pHeight);
                             RulerCompass_Rotate.CenterY = dh - 40;
                         }
                         break;
@@ -1104,12 +1100,12 @@ namespace SylaTra
                             double x0 = 60;
                             double y0 = RulerCompass_Border.ActualHeight - 40;
                             ////从坐标落点指向坐标原点的向量(x0,y0),(dzxsrc,dzysrc)
-                            double dzxsrc = pPressX - pCenterX - x0;
-                            double dzysrc = pPressY - pCenterY - y0;
+                            double dzxsrc = pPressX - pLeft - x0;
+                            double dzysrc = pPressY - pTop - y0;
                             double asrc = Math.Atan2(dzysrc, dzxsrc);
                             ////移动后从(x,y)指向坐标原点(x0,y0)的向量
-                            double dzx = point.X - pCenterX - x0;
-                            double dzy = point.Y - pCenterY - y0;
+                            double dzx = point.X - pLeft - x0;
+                            double dzy = point.Y - pTop - y0;
                             double rotAngle = Math.Atan2(dzy, dzx) - asrc;
                             rotAngle = pAngle + rotAngle * 180 / Math.PI;
                             while (rotAngle < 0) rotAngle += 360;
@@ -1119,13 +1115,13 @@ namespace SylaTra
                             RulerCompass_Rotate.CenterY = y0;
 
                             // The pivot (x0, y0) is the rotation centre, so its canvas point
-                            // pCenterX + x0, pCenterY + y0 does not move while the compass turns,
-                            // and it serves as the arc centre. r = pWindth - 120 is the gap
+                            // pLeft + x0, pTop + y0 does not move while the compass turns,
+                            // and it serves as the arc centre. r = pWidth - 120 is the gap
                             // between the two leg tips, which the size handler places at x = 60
                             // and x = width - 60.
-                            double x1 = pCenterX + x0;
-                            double y1 = pCenterY + y0;
-                            double r = pWindth - 120;
+                            double x1 = pLeft + x0;
+                            double y1 = pTop + y0;
+                            double r = pWidth - 120;
 
                             //圆心(x1,y1)
 
@@ -1138,13 +1134,13 @@ namespace SylaTra
                             double dest = Math.Atan2(dzy, dzx); //目标方向向量的弧度
                             // Each move adds only the short turn between the last mouse direction
                             // and the current one, wrapped into (-π, π]. Crossing the ±π seam of
-                            // Atan2 therefore never jumps by a full turn. Summed into the field
-                            // angle, this gives the total sweep of the stroke, which can exceed
+                            // Atan2 therefore never jumps by a full turn. Summed into
+                            // sweepAngle, this gives the total sweep of the stroke, which can exceed
                             // one turn; three quarter-turn moves give 3π/2.
                             double delta = dest - asrc;
                             while (delta <= -Math.PI) delta += 2 * Math.PI;
                             while (delta > Math.PI) delta -= 2 * Math.PI;
-                            angle += delta;
+                            sweepAngle += delta;
                             markX = point.X;
                             markY = point.Y;
 
@@ -1164,11 +1160,11 @@ namespace SylaTra
                             // counterclockwise and a positive one clockwise. The large-arc flag is
                             // set past half a turn so ArcSegment picks the longer of its two
                             // possible arcs.
-                            if (angle < -2 * Math.PI)
+                            if (sweepAngle < -2 * Math.PI)
                             {
                                 path.Data = new EllipseGeometry(new Point(x1, y1), r, r);
                             }
-                            else if (angle < 0)
+                            else if (sweepAngle < 0)
                             {
                                 PathFigure f = new PathFigure();
                                 f.IsClosed = true;
@@ -1176,16 +1172,16 @@ namespace SylaTra
                                 f.Segments.Add(new LineSegment(new Point(ptStartX, ptStartY), true));
                                 ArcSegment ar = new ArcSegment();
                                 ar.Point = new Point(ptEndX, ptEndY);
-                                ar.RotationAngle = angle;
+                                ar.RotationAngle = sweepAngle;
                                 ar.SweepDirection = SweepDirection.Counterclockwise;
-                                ar.IsLargeArc = angle < -Math.PI;
+                                ar.IsLargeArc = sweepAngle < -Math.PI;
                                 ar.Size = new Size(r, r);
                                 f.Segments.Add(ar);
                                 PathGeometry p = new PathGeometry();
                                 p.Figures.Add(f);
                                 path.Data = p;
                             }
-                            else if (angle < 2 * Math.PI)
+                            else if (sweepAngle < 2 * Math.PI)
                             {
                                 PathFigure f = new PathFigure();
                                 f.IsClosed = true;
@@ -1193,9 +1189,9 @@ namespace SylaTra
                                 f.Segments.Add(new LineSegment(new Point(ptStartX, ptStartY), true));
                                 ArcSegment ar = new ArcSegment();
                                 ar.Point = new Point(ptEndX, ptEndY);
-                                ar.RotationAngle = angle;
+                                ar.RotationAngle = sweepAngle;
                                 ar.SweepDirection = SweepDirection.Clockwise;
-                                ar.IsLargeArc = angle > Math.PI;
+                                ar.IsLargeArc = sweepAngle > Math.PI;
                                 ar.Size = new Size(r, r);
                                 f.Segments.Add(ar);
                                 PathGeometry p = new PathGeometry();
@@ -1219,22 +1215,22 @@ namespace SylaTra
 
             if (sender == Ruler180_Dial)
             {
-                PFlag = 13;
+                Gesture = 13;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler180_Border);
-                pCenterY = Canvas.GetTop(Ruler180_Border);
-                pWindth = Ruler180_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler180_Border);
+                pTop = Canvas.GetTop(Ruler180_Border);
+                pWidth = Ruler180_Border.Width;
                 pAngle = Ruler180_Rotate.Angle;
 
                 //直线
                 double ang = Math.PI * pAngle / 180;
-                double x0 = pCenterX + 5;
-                double y0 = pCenterY + 0;
-                double x1 = x0 + pWindth * Math.Cos(ang);
-                double y1 = y0 + pWindth * Math.Sin(ang);
+                double x0 = pLeft + 5;
+                double y0 = pTop + 0;
+                double x1 = x0 + pWidth * Math.Cos(ang);
+                double y1 = y0 + pWidth * Math.Sin(ang);
                 double x = p.X;
                 double y = p.Y;
                 //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -1253,26 +1249,26 @@ namespace SylaTra
                 path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(Ruler180_Dial);
-                TrunToFront(Ruler180_Border);
+                BringToFront(Ruler180_Border);
             }
             else if (sender == Ruler30_Dial)
             {
-                PFlag = 23;
+                Gesture = 23;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler30_Border);
-                pCenterY = Canvas.GetTop(Ruler30_Border);
-                pWindth = Ruler30_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler30_Border);
+                pTop = Canvas.GetTop(Ruler30_Border);
+                pWidth = Ruler30_Border.Width;
                 pAngle = Ruler30_Rotate.Angle;
 
                 //直线
                 double ang = Math.PI * pAngle / 180;
-                double x0 = pCenterX + 5;
-                double y0 = pCenterY + 0;
-                double x1 = x0 + pWindth * Math.Cos(ang);
-                double y1 = y0 + pWindth * Math.Sin(ang);
+                double x0 = pLeft + 5;
+                double y0 = pTop + 0;
+                double x1 = x0 + pWidth * Math.Cos(ang);
+                double y1 = y0 + pWidth * Math.Sin(ang);
                 double x = p.X;
                 double y = p.Y;
                 //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -1289,26 +1285,26 @@ namespace SylaTra
                 path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(Ruler30_Dial);
-                TrunToFront(Ruler30_Border);
+                BringToFront(Ruler30_Border);
             }
             else if (sender == Ruler45_Dial)
             {
-                PFlag = 33;
+                Gesture = 33;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler45_Border);
-                pCenterY = Canvas.GetTop(Ruler45_Border);
-                pWindth = Ruler45_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler45_Border);
+                pTop = Canvas.GetTop(Ruler45_Border);
+                pWidth = Ruler45_Border.Width;
                 pAngle = Ruler45_Rotate.Angle;
 
                 //直线
                 double ang = Math.PI * pAngle / 180;
-                double x0 = pCenterX + 50;
-                double y0 = pCenterY + 0;
-                double x1 = x0 + pWindth * Math.Cos(ang);
-                double y1 = y0 + pWindth * Math.Sin(ang);
+                double x0 = pLeft + 50;
+                double y0 = pTop + 0;
+                double x1 = x0 + pWidth * Math.Cos(ang);
+                double y1 = y0 + pWidth * Math.Sin(ang);
                 double x = p.X;
                 double y = p.Y;
                 //向量(x0 - x,y0 - y), (x1 - x0, y1 - y)
@@ -1325,42 +1321,42 @@ namespace SylaTra
                 path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(Ruler45_Dial);
-                TrunToFront(Ruler45_Border);
+                BringToFront(Ruler45_Border);
             }
             else if (sender == RulerAngle_Dial)
             {
-                PFlag = 43;
+                Gesture = 43;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(RulerAngle_Border);
-                pCenterY = Canvas.GetTop(RulerAngle_Border);
-                pWindth = RulerAngle_Border.Width;
+                pLeft = Canvas.GetLeft(RulerAngle_Border);
+                pTop = Canvas.GetTop(RulerAngle_Border);
+                pWidth = RulerAngle_Border.Width;
                 pAngle = RulerAngle_Rotate.Angle;
                 path.Data = null;
                 path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(RulerAngle_Dial);
-                TrunToFront(RulerAngle_Border);
+                BringToFront(RulerAngle_Border);
             }
             else if (sender == RulerCompassFoot2)
             {
                 // This press also bubbles toward Part 2, which contains Foot 2. Marking it handled
                 // below keeps Part 2 from switching the gesture to a spread.
-                PFlag = 55;
+                Gesture = 55;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(RulerCompass_Border);
-                pCenterY = Canvas.GetTop(RulerCompass_Border);
-                pWindth = RulerCompass_Border.Width;
+                pLeft = Canvas.GetLeft(RulerCompass_Border);
+                pTop = Canvas.GetTop(RulerCompass_Border);
+                pWidth = RulerCompass_Border.Width;
                 pHeight = RulerCompass_Border.Height;
                 pAngle = RulerCompass_Rotate.Angle;
-                // angle holds the accumulated sweep in radians and restarts at 0 for every stroke.
-                // markX/markY hold the last mouse point the sweep was measured from.
-                angle = 0;
+                // sweepAngle holds the accumulated sweep in radians and restarts at 0 for every
+                // stroke. markX/markY hold the last mouse point the sweep was measured from.
+                sweepAngle = 0;
                 markX = pPressX;
                 markY = pPressY;
 
@@ -1368,7 +1364,7 @@ namespace SylaTra
                 path.Visibility = Visibility.Visible;
 
                 Mouse.Capture(RulerCompassFoot2);
-                TrunToFront(RulerCompass_Border);
+                BringToFront(RulerCompass_Border);
             }
             // Marking the press handled stops it reaching a parent tool part or PART_BG_MouseDown,
             // which would reset the gesture.
@@ -1380,7 +1376,7 @@ namespace SylaTra
             if (e.LeftButton != MouseButtonState.Pressed) return;
             if (sender == Ruler180_Ctrl)
             {
-                PFlag = 10;
+                Gesture = 10;
                 // Every press handler snapshots the pointer and the tool's position, width, height
                 // and angle. Move steps always work from this snapshot plus total travel, never
                 // from the previous move, so rounding does not build up over a drag.
@@ -1388,58 +1384,58 @@ namespace SylaTra
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler180_Border);
-                pCenterY = Canvas.GetTop(Ruler180_Border);
-                pWindth = Ruler180_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler180_Border);
+                pTop = Canvas.GetTop(Ruler180_Border);
+                pWidth = Ruler180_Border.Width;
                 pAngle = Ruler180_Rotate.Angle;
 
                 Mouse.Capture(Ruler180_Ctrl);
-                TrunToFront(Ruler180_Border);
+                BringToFront(Ruler180_Border);
             }
             else if (sender == Ruler30_Ctrl)
             {
-                PFlag = 20;
+                Gesture = 20;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler30_Border);
-                pCenterY = Canvas.GetTop(Ruler30_Border);
-                pWindth = Ruler30_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler30_Border);
+                pTop = Canvas.GetTop(Ruler30_Border);
+                pWidth = Ruler30_Border.Width;
                 pAngle = Ruler30_Rotate.Angle;
 
                 Mouse.Capture(Ruler30_Ctrl);
-                TrunToFront(Ruler30_Border);
+                BringToFront(Ruler30_Border);
             }
             else if (sender == Ruler45_Ctrl)
             {
-                PFlag = 30;
+                Gesture = 30;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler45_Border);
-                pCenterY = Canvas.GetTop(Ruler45_Border);
-                pWindth = Ruler45_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler45_Border);
+                pTop = Canvas.GetTop(Ruler45_Border);
+                pWidth = Ruler45_Border.Width;
                 pAngle = Ruler45_Rotate.Angle;
 
                 Mouse.Capture(Ruler45_Ctrl);
-                TrunToFront(Ruler45_Border);
+                BringToFront(Ruler45_Border);
             }
             else if (sender == RulerAngle_Ctrl)
             {
-                PFlag = 40;
+                Gesture = 40;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(RulerAngle_Border);
-                pCenterY = Canvas.GetTop(RulerAngle_Border);
-                pWindth = RulerAngle_Border.Width;
+                pLeft = Canvas.GetLeft(RulerAngle_Border);
+                pTop = Canvas.GetTop(RulerAngle_Border);
+                pWidth = RulerAngle_Border.Width;
                 pAngle = RulerAngle_Rotate.Angle;
 
                 Mouse.Capture(RulerAngle_Ctrl);
-                TrunToFront(RulerAngle_Border);
+                BringToFront(RulerAngle_Border);
             }
             e.Handled = true;
         }
@@ -1449,67 +1445,67 @@ namespace SylaTra
             if (e.LeftButton != MouseButtonState.Pressed) return;
             if (sender == Ruler180_ResizeCtrl)
             {
-                PFlag = 11;
+                Gesture = 11;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler180_Border);
-                pCenterY = Canvas.GetTop(Ruler180_Border);
-                pWindth = Ruler180_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler180_Border);
+                pTop = Canvas.GetTop(Ruler180_Border);
+                pWidth = Ruler180_Border.Width;
                 pHeight = RulerAngle_Border.Height;
                 pAngle = Ruler180_Rotate.Angle;
 
                 Mouse.Capture(Ruler180_ResizeCtrl);
-                TrunToFront(Ruler180_Border);
+                BringToFront(Ruler180_Border);
             }
             else if (sender == Ruler30_ResizeCtrl)
             {
-                PFlag = 21;
+                Gesture = 21;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler30_Border);
-                pCenterY = Canvas.GetTop(Ruler30_Border);
-                pWindth = Ruler30_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler30_Border);
+                pTop = Canvas.GetTop(Ruler30_Border);
+                pWidth = Ruler30_Border.Width;
                 pHeight = RulerAngle_Border.Height;
                 pAngle = Ruler30_Rotate.Angle;
 
                 Mouse.Capture(Ruler30_ResizeCtrl);
-                TrunToFront(Ruler30_Border);
+                BringToFront(Ruler30_Border);
             }
             else if (sender == Ruler45_ResizeCtrl)
             {
-                PFlag = 31;
+                Gesture = 31;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(Ruler45_Border);
-                pCenterY = Canvas.GetTop(Ruler45_Border);
-                pWindth = Ruler45_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler45_Border);
+                pTop = Canvas.GetTop(Ruler45_Border);
+                pWidth = Ruler45_Border.Width;
                 pHeight = RulerAngle_Border.Height;
                 pAngle = Ruler45_Rotate.Angle;
 
                 Mouse.Capture(Ruler45_ResizeCtrl);
-                TrunToFront(Ruler45_Border);
+                BringToFront(Ruler45_Border);
             }
             else if (sender == RulerAngle_ResizeCtrl)
             {
-                PFlag = 41;
+                Gesture = 41;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
 
-                pCenterX = Canvas.GetLeft(RulerAngle_Border);
-                pCenterY = Canvas.GetTop(RulerAngle_Border);
-                pWindth = RulerAngle_Border.Width;
+                pLeft = Canvas.GetLeft(RulerAngle_Border);
+                pTop = Canvas.GetTop(RulerAngle_Border);
+                pWidth = RulerAngle_Border.Width;
                 pHeight = RulerAngle_Border.Height;
                 pAngle = RulerAngle_Rotate.Angle;
 
                 Mouse.Capture(RulerAngle_ResizeCtrl);
-                TrunToFront(RulerAngle_Border);
+                BringToFront(RulerAngle_Border);
             }
             e.Handled = true;
         }
@@ -1520,59 +1516,59 @@ namespace SylaTra
 
             if (sender == Ruler180_RotateCtrl)
             {
-                PFlag = 12;
+                Gesture = 12;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
-                pCenterX = Canvas.GetLeft(Ruler180_Border);
-                pCenterY = Canvas.GetTop(Ruler180_Border);
-                pWindth = Ruler180_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler180_Border);
+                pTop = Canvas.GetTop(Ruler180_Border);
+                pWidth = Ruler180_Border.Width;
                 pAngle = Ruler180_Rotate.Angle;
 
                 Mouse.Capture(Ruler180_RotateCtrl);
-                TrunToFront(Ruler180_Border);
+                BringToFront(Ruler180_Border);
             }
             else if (sender == Ruler30_RotateCtrl)
             {
-                PFlag = 22;
+                Gesture = 22;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
-                pCenterX = Canvas.GetLeft(Ruler30_Border);
-                pCenterY = Canvas.GetTop(Ruler30_Border);
-                pWindth = Ruler30_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler30_Border);
+                pTop = Canvas.GetTop(Ruler30_Border);
+                pWidth = Ruler30_Border.Width;
                 pAngle = Ruler30_Rotate.Angle;
 
                 Mouse.Capture(Ruler30_RotateCtrl);
-                TrunToFront(Ruler30_Border);
+                BringToFront(Ruler30_Border);
             }
             else if (sender == Ruler45_RotateCtrl)
             {
-                PFlag = 32;
+                Gesture = 32;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
-                pCenterX = Canvas.GetLeft(Ruler45_Border);
-                pCenterY = Canvas.GetTop(Ruler45_Border);
-                pWindth = Ruler45_Border.Width;
+                pLeft = Canvas.GetLeft(Ruler45_Border);
+                pTop = Canvas.GetTop(Ruler45_Border);
+                pWidth = Ruler45_Border.Width;
                 pAngle = Ruler45_Rotate.Angle;
 
                 Mouse.Capture(Ruler45_RotateCtrl);
-                TrunToFront(Ruler45_Border);
+                BringToFront(Ruler45_Border);
             }
             else if (sender == RulerAngle_RotateCtrl)
             {
-                PFlag = 42;
+                Gesture = 42;
                 Point p = e.GetPosition(PART_BG);
                 pPressX = p.X;
                 pPressY = p.Y;
-                pCenterX = Canvas.GetLeft(RulerAngle_Border);
-                pCenterY = Canvas.GetTop(RulerAngle_Border);
-                pWindth = RulerAngle_Border.Width;
+                pLeft = Canvas.GetLeft(RulerAngle_Border);
+                pTop = Canvas.GetTop(RulerAngle_Border);
+                pWidth = RulerAngle_Border.Width;
                 pAngle = RulerAngle_Rotate.Angle;
 
                 Mouse.Capture(RulerAngle_RotateCtrl);
-                TrunToFront(RulerAngle_Border);
+                BringToFront(RulerAngle_Border);
             }
 
             e.Handled = true;
@@ -1710,7 +1706,7 @@ namespace SylaTra
             }
         }
 
-        private void TrunToFront(UIElement ruler)
+        private void BringToFront(UIElement ruler)
         {
             // Moves the tool to the end of the canvas children, so it draws above the other tools
             // and the preview path. Nothing happens when it is already last.
@@ -1767,76 +1763,76 @@ namespace SylaTra
         {
             // Starts a height change; the hinge handle moves along the compass's own vertical
             // axis.
-            PFlag = 53;
+            Gesture = 53;
             Point p = e.GetPosition(PART_BG);
             pPressX = p.X;
             pPressY = p.Y;
 
-            pCenterX = Canvas.GetLeft(RulerCompass_Border);
-            pCenterY = Canvas.GetTop(RulerCompass_Border);
-            pWindth = RulerCompass_Border.Width;
+            pLeft = Canvas.GetLeft(RulerCompass_Border);
+            pTop = Canvas.GetTop(RulerCompass_Border);
+            pWidth = RulerCompass_Border.Width;
             pHeight = RulerCompass_Border.Height;
             pAngle = RulerCompass_Rotate.Angle;
 
             Mouse.Capture(RulerCompassPart0);
-            TrunToFront(RulerCompass_Border);
+            BringToFront(RulerCompass_Border);
             e.Handled = true;
         }
 
         private void OnMouseDownRulerCompassPart1(object sender, MouseButtonEventArgs e)
         {
             // Starts moving the whole compass.
-            PFlag = 50;
+            Gesture = 50;
             Point p = e.GetPosition(PART_BG);
             pPressX = p.X;
             pPressY = p.Y;
 
-            pCenterX = Canvas.GetLeft(RulerCompass_Border);
-            pCenterY = Canvas.GetTop(RulerCompass_Border);
-            pWindth = RulerCompass_Border.Width;
+            pLeft = Canvas.GetLeft(RulerCompass_Border);
+            pTop = Canvas.GetTop(RulerCompass_Border);
+            pWidth = RulerCompass_Border.Width;
             pHeight = RulerCompass_Border.Height;
             pAngle = RulerCompass_Rotate.Angle;
 
             Mouse.Capture(RulerCompassPart1);
             e.Handled = true;
-            TrunToFront(RulerCompass_Border);
+            BringToFront(RulerCompass_Border);
         }
 
         private void OnMouseDownRulerCompassPart2(object sender, MouseButtonEventArgs e)
         {
             // Starts spreading the legs.
-            PFlag = 51;
+            Gesture = 51;
             Point p = e.GetPosition(PART_BG);
             pPressX = p.X;
             pPressY = p.Y;
 
-            pCenterX = Canvas.GetLeft(RulerCompass_Border);
-            pCenterY = Canvas.GetTop(RulerCompass_Border);
-            pWindth = RulerCompass_Border.Width;
+            pLeft = Canvas.GetLeft(RulerCompass_Border);
+            pTop = Canvas.GetTop(RulerCompass_Border);
+            pWidth = RulerCompass_Border.Width;
             pHeight = RulerCompass_Border.Height;
             pAngle = RulerCompass_Rotate.Angle;
 
             Mouse.Capture(RulerCompassPart2);
-            TrunToFront(RulerCompass_Border);
+            BringToFront(RulerCompass_Border);
             e.Handled = true;
         }
 
         private void OnMouseDownRulerCompassPart3(object sender, MouseButtonEventArgs e)
         {
             // Starts rotating about the tip of leg 1.
-            PFlag = 52;
+            Gesture = 52;
             Point p = e.GetPosition(PART_BG);
             pPressX = p.X;
             pPressY = p.Y;
 
-            pCenterX = Canvas.GetLeft(RulerCompass_Border);
-            pCenterY = Canvas.GetTop(RulerCompass_Border);
-            pWindth = RulerCompass_Border.Width;
+            pLeft = Canvas.GetLeft(RulerCompass_Border);
+            pTop = Canvas.GetTop(RulerCompass_Border);
+            pWidth = RulerCompass_Border.Width;
             pHeight = RulerCompass_Border.Height;
             pAngle = RulerCompass_Rotate.Angle;
 
             Mouse.Capture(RulerCompassPart3);
-            TrunToFront(RulerCompass_Border);
+            BringToFront(RulerCompass_Border);
             e.Handled = true;
         }
 
@@ -1878,7 +1874,7 @@ namespace SylaTra
         /// defaults. Picker changes apply to the tool at once. Ticks and labels bind to
         /// BorderBrush, so they recolour with the border.
         /// </summary>
-        private void func()
+        private void ShowSetterWindow()
         {
             LSRulerSetterWindow window = new LSRulerSetterWindow();
             double left = Canvas.GetLeft(curBorder);
@@ -1925,28 +1921,28 @@ namespace SylaTra
         {
             curBorder = Ruler180_Border;
             curGrid = Ruler180;
-            func();
+            ShowSetterWindow();
         }
 
         private void RulerAngle_SetterCtrl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             curGrid = RulerAngle;
             curBorder = RulerAngle_Border;
-            func();
+            ShowSetterWindow();
         }
 
         private void Ruler30_SetterCtrl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             curGrid = Ruler30;
             curBorder = Ruler30_Border;
-            func();
+            ShowSetterWindow();
         }
 
         private void Ruler45_SetterCtrl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             curGrid = Ruler45;
             curBorder = Ruler45_Border;
-            func();
+            ShowSetterWindow();
         }
         #endregion
     }
