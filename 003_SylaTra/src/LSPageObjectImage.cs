@@ -24,14 +24,14 @@ namespace SylaTra
             this.RectW = 0;
             this.RectH = 0;
 
-            Image _image = new Image();
-            _image.Source = this.img;
-            _image.Stretch = Stretch.Fill;
+            Image image = new Image();
+            image.Source = this.img;
+            image.Stretch = Stretch.Fill;
             // With hit testing off, the Image element itself never receives mouse hits.
-            _image.IsHitTestVisible = false;
-            this.Element = _image;
+            image.IsHitTestVisible = false;
+            this.Element = image;
             this.Element.RenderTransformOrigin = new Point(0.5, 0.5);
-            this.Element.RenderTransform = new RotateTransform(); ;
+            this.Element.RenderTransform = new RotateTransform();
 
             this.Update();
         }
@@ -45,11 +45,11 @@ namespace SylaTra
             this.RectW = w;
             this.RectH = h;
 
-            Image _image = new Image();
-            _image.Source = this.img;
-            _image.Stretch = Stretch.Fill;
-            _image.IsHitTestVisible = false;
-            this.Element = _image;
+            Image image = new Image();
+            image.Source = this.img;
+            image.Stretch = Stretch.Fill;
+            image.IsHitTestVisible = false;
+            this.Element = image;
             this.Element.RenderTransformOrigin = new Point(0.5, 0.5);
             this.Element.RenderTransform = new RotateTransform();
 

@@ -44,12 +44,12 @@ namespace SylaTra
 		{
 			PathGeometry geo = geometry.Clone();
 
-			double pathOriginCentorPointX = geo.Bounds.X + geo.Bounds.Width * 0.5;
-			double pathOriginCentorPointY = geo.Bounds.Y + geo.Bounds.Height * 0.5;
+			double pathOriginCenterX = geo.Bounds.X + geo.Bounds.Width * 0.5;
+			double pathOriginCenterY = geo.Bounds.Y + geo.Bounds.Height * 0.5;
 
 			// Shift that moves the source bounds' centre onto the box centre.
-			double translateX = RectX + RectW * 0.5 - pathOriginCentorPointX;
-			double translateY = RectY + RectH * 0.5 - pathOriginCentorPointY;
+			double translateX = RectX + RectW * 0.5 - pathOriginCenterX;
+			double translateY = RectY + RectH * 0.5 - pathOriginCenterY;
 
 			// Box size less the 20-unit margin, relative to the source size. This is 1 while the
 			// box is unchanged.
@@ -57,8 +57,8 @@ namespace SylaTra
 			double scaleY = (RectH - 20) / geo.Bounds.Height;
 
 			TransformGroup transformGroup = new TransformGroup();
-			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY, pathOriginCentorPointX, pathOriginCentorPointY));
-			transformGroup.Children.Add(new RotateTransform(RectA, pathOriginCentorPointX, pathOriginCentorPointY));
+			transformGroup.Children.Add(new ScaleTransform(scaleX, scaleY, pathOriginCenterX, pathOriginCenterY));
+			transformGroup.Children.Add(new RotateTransform(RectA, pathOriginCenterX, pathOriginCenterY));
 			transformGroup.Children.Add(new TranslateTransform(translateX, translateY));
 
 			geo.Transform = transformGroup;
