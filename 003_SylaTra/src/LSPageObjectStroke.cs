@@ -145,8 +145,7 @@ namespace SylaTra {
 		public override LSPageObject Clone()
 		{
 			// Requires a non-null Stroke.
-			LSPageObjectStroke obj1 = new LSPageObjectStroke(Stroke.Clone());
-			return obj1;
+			return new LSPageObjectStroke(Stroke.Clone());
 		}
 		/// <summary>
 		/// After the base fields come a presence flag, then the length-prefixed Ink Serialized

@@ -21,10 +21,8 @@ namespace SylaTra
 
         public LSPageObjectText()
         {
-            FlowDocument _doc = new FlowDocument();
-
             _textbox = new RichTextBox();
-            _textbox.Document = _doc;
+            _textbox.Document = new FlowDocument();
             _textbox.Background = System.Windows.Media.Brushes.Transparent;
             _textbox.BorderThickness = new Thickness(2);
             _textbox.BorderBrush = System.Windows.Media.Brushes.Transparent;

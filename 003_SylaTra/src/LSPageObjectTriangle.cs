@@ -19,7 +19,7 @@ namespace SylaTra
 			}
 			else
 			{
-				PointList[PointList.Count - 1] = (new Point(x, y));
+				PointList[PointList.Count - 1] = new Point(x, y);
 			}
 
 			double beginX, beginY, endX, endY;
@@ -61,11 +61,11 @@ namespace SylaTra
 			// The drag moves the vertex placed by the latest press.
 			if (PointList.Count < 3)
 			{
-				PointList[PointList.Count - 1] = (new Point(x, y));
+				PointList[PointList.Count - 1] = new Point(x, y);
 			}
 			else
 			{
-				PointList[2] = (new Point(x, y));
+				PointList[2] = new Point(x, y);
 			}
 
 			double beginX, beginY, endX, endY;
@@ -179,7 +179,7 @@ namespace SylaTra
 		{
 			PointList[1] = new Point(x, y);
 			// Example: apex (50,10) and pointer (70,60) give (30,60).
-			PointList[2] = new Point((2) * PointList[0].X - x, y);
+			PointList[2] = new Point(2 * PointList[0].X - x, y);
 
 			// The base ends span the width; apex and base span the height.
 			RectX = Math.Min(PointList[1].X, PointList[2].X) - node_R / 2;
@@ -195,7 +195,7 @@ namespace SylaTra
 		public override bool ReceiveUpPoint(double x, double y)
 		{
 			PointList[1] = new Point(x, y);
-			PointList[2] = new Point((2) * PointList[0].X - x, y);
+			PointList[2] = new Point(2 * PointList[0].X - x, y);
 			RectX = Math.Min(PointList[1].X, PointList[2].X) - node_R / 2;
 			RectY = Math.Min(PointList[0].Y, PointList[1].Y) - node_R / 2;
 			RectW = Math.Abs(PointList[1].X - PointList[2].X) + node_R;
