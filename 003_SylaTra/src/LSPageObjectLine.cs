@@ -6,35 +6,36 @@ using System.Windows.Media;
 
 namespace SylaTra {
 	/// <summary>
-	/// Segment from PointList[0] to PointList[1]. The frame is their box padded by 5 on each side.
+	/// Segment from PointList[0] to PointList[1]. The frame is their box padded by node_R/2 on each
+	/// side.
 	/// </summary>
 	public class LSPageObjectLine : LSPageObjectShape {
 		public override bool ReceiveDownPoint(double x, double y) {
 			// Both ends start at the press point, ahead of any existing points.
 			PointList.Insert(0, new Point(x, y));
 			PointList.Insert(1, new Point(x, y));
-			this.RectX = x - 5;
-			this.RectY = y - 5;
-			this.RectW = 10;
-			this.RectH = 10;
+			this.RectX = x - node_R / 2;
+			this.RectY = y - node_R / 2;
+			this.RectW = node_R;
+			this.RectH = node_R;
 			Update();
 			return false;
 		}
 		public override bool ReceiveDragPoint(double x, double y) {
 			PointList[1] = new Point(x, y);
-			this.RectX = Math.Min(PointList[0].X, PointList[1].X) - 5;
-			this.RectY = Math.Min(PointList[0].Y, PointList[1].Y) - 5;
-			this.RectW = Math.Abs(PointList[1].X - PointList[0].X) + 10;
-			this.RectH = Math.Abs(PointList[1].Y - PointList[0].Y) + 10;
+			this.RectX = Math.Min(PointList[0].X, PointList[1].X) - node_R / 2;
+			this.RectY = Math.Min(PointList[0].Y, PointList[1].Y) - node_R / 2;
+			this.RectW = Math.Abs(PointList[1].X - PointList[0].X) + node_R;
+			this.RectH = Math.Abs(PointList[1].Y - PointList[0].Y) + node_R;
 			Update();
 			return false;
 		}
 		public override bool ReceiveUpPoint(double x, double y) {
 			PointList[1] = new Point(x, y);
-			this.RectX = Math.Min(PointList[0].X, PointList[1].X) - 5;
-			this.RectY = Math.Min(PointList[0].Y, PointList[1].Y) - 5;
-			this.RectW = Math.Abs(PointList[1].X - PointList[0].X) + 10;
-			this.RectH = Math.Abs(PointList[1].Y - PointList[0].Y) + 10;
+			this.RectX = Math.Min(PointList[0].X, PointList[1].X) - node_R / 2;
+			this.RectY = Math.Min(PointList[0].Y, PointList[1].Y) - node_R / 2;
+			this.RectW = Math.Abs(PointList[1].X - PointList[0].X) + node_R;
+			this.RectH = Math.Abs(PointList[1].Y - PointList[0].Y) + node_R;
 			Update();
 			return true;
 		}

@@ -40,12 +40,12 @@ namespace SylaTra
                 Point ptt = PointList[2];
                 PointList[2] = PointList[3];
                 PointList[3] = ptt;
-                // Bounds get a 5-unit margin on every side, hence -5 on the origin and +10 on the
-                // size.
-                this.RectX = l - 5f;
-                this.RectY = t - 5f;
-                this.RectW = r - l + 10f;
-                this.RectH = b - t + 10f;
+                // Bounds get a node_R/2 margin on every side, hence -node_R/2 on the origin and
+                // +node_R on the size.
+                this.RectX = l - node_R / 2;
+                this.RectY = t - node_R / 2;
+                this.RectW = r - l + node_R;
+                this.RectH = b - t + node_R;
                 this.Update();
             }
         }
@@ -59,10 +59,10 @@ namespace SylaTra
             this.PointList.Insert(2, new Point(x, y));
             this.PointList.Insert(3, new Point(x, y));
             this.RectA = 0;
-            this.RectX = x - 5f;
-            this.RectY = y - 5f;
-            this.RectW = 10;
-            this.RectH = 10;
+            this.RectX = x - node_R / 2;
+            this.RectY = y - node_R / 2;
+            this.RectW = node_R;
+            this.RectH = node_R;
             this.Update();
             return false;
         }
@@ -80,10 +80,10 @@ namespace SylaTra
             this.PointList[3] = new Point(x, y);
 
             // Points 1 and 2 lie between points 0 and 3 in x, so those two alone bound the shape.
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             return false;
         }
@@ -97,10 +97,10 @@ namespace SylaTra
             this.PointList[2] = new Point(x + (l - x) * 0.75, y);
             this.PointList[3] = new Point(x, y);
 
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             // Only the release handler returns true.
             return true;

@@ -42,10 +42,10 @@ namespace SylaTra
                 this.PointList.Add(pts[0]);
 
                 this.RectA = 0;
-                this.RectX = l - 5f;
-                this.RectY = t - 5f;
-                this.RectW = r - l + 10f;
-                this.RectH = b - t + 10f;
+                this.RectX = l - node_R / 2;
+                this.RectY = t - node_R / 2;
+                this.RectW = r - l + node_R;
+                this.RectH = b - t + node_R;
                 this.Update();
             }
         }
@@ -99,10 +99,10 @@ namespace SylaTra
                     b = this.PointList[i].Y;
                 }
             }
-            this.RectX = l - 5f;
-            this.RectY = t - 5f;
-            this.RectW = r - l + 10f;
-            this.RectH = b - t + 10f;
+            this.RectX = l - node_R / 2;
+            this.RectY = t - node_R / 2;
+            this.RectW = r - l + node_R;
+            this.RectH = b - t + node_R;
             this.Update();
             return ret;
         }
@@ -135,10 +135,10 @@ namespace SylaTra
                     b = this.PointList[i].Y;
                 }
             }
-            this.RectX = l - 5f;
-            this.RectY = t - 5f;
-            this.RectW = r - l + 10f;
-            this.RectH = b - t + 10f;
+            this.RectX = l - node_R / 2;
+            this.RectY = t - node_R / 2;
+            this.RectW = r - l + node_R;
+            this.RectH = b - t + node_R;
             this.Update();
             return false;
         }

@@ -21,10 +21,10 @@ namespace SylaTra
             this.PointList.Insert(3, new Point(x, y));
             this.PointList.Insert(4, new Point(x, y));
             this.RectA = 0;
-            this.RectX = x - 5f;
-            this.RectY = y - 5f;
-            this.RectW = 10;
-            this.RectH = 10;
+            this.RectX = x - node_R / 2;
+            this.RectY = y - node_R / 2;
+            this.RectW = node_R;
+            this.RectH = node_R;
             this.Update();
             return false;
         }
@@ -43,11 +43,11 @@ namespace SylaTra
             this.PointList[4] = new Point(l + (x - l) * 0.25, t);
 
             // Corners 2 and 3 sit at the anchor's x and the cursor's x, so points 0 and 3 bound
-            // the shape, plus a 5-unit margin.
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            // the shape, plus a node_R/2 margin.
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             return false;
         }
@@ -62,10 +62,10 @@ namespace SylaTra
             this.PointList[3] = new Point(x, y);
             this.PointList[4] = new Point(l + (x - l) * 0.25, t);
 
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             return true;
         }

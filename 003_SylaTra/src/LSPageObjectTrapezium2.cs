@@ -20,10 +20,10 @@ namespace SylaTra
             this.PointList.Insert(2, new Point(x, y));
             this.PointList.Insert(3, new Point(x, y));
             this.RectA = 0;
-            this.RectX = x - 5f;
-            this.RectY = y - 5f;
-            this.RectW = 10;
-            this.RectH = 10;
+            this.RectX = x - node_R / 2;
+            this.RectY = y - node_R / 2;
+            this.RectW = node_R;
+            this.RectH = node_R;
             this.Update();
             return false;
         }
@@ -41,11 +41,11 @@ namespace SylaTra
             this.PointList[3] = new Point(x, y);
 
             // Every corner lies within the x and y range of points 0 and 3, so those two set the
-            // bounds, plus 5 units on each side.
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            // bounds, plus node_R/2 on each side.
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             return false;
         }
@@ -59,10 +59,10 @@ namespace SylaTra
             this.PointList[2] = new Point(l, y);
             this.PointList[3] = new Point(x, y);
 
-            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - 5f;
-            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - 5f;
-            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + 10f;
-            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + 10f;
+            this.RectX = Math.Min(this.PointList[0].X, this.PointList[3].X) - node_R / 2;
+            this.RectY = Math.Min(this.PointList[0].Y, this.PointList[3].Y) - node_R / 2;
+            this.RectW = Math.Abs(this.PointList[3].X - this.PointList[0].X) + node_R;
+            this.RectH = Math.Abs(this.PointList[3].Y - this.PointList[0].Y) + node_R;
             this.Update();
             return true;
         }

@@ -21,10 +21,10 @@ namespace SylaTra
             this.PointList.Insert(5, new Point(x, y));
             this.PointList.Insert(6, new Point(x, y));
             this.RectA = 0;
-            this.RectX = x - 5f;
-            this.RectY = y - 5f;
-            this.RectW = 10;
-            this.RectH = 10;
+            this.RectX = x - node_R / 2;
+            this.RectY = y - node_R / 2;
+            this.RectW = node_R;
+            this.RectH = node_R;
             this.Update();
             return false;
         }
@@ -47,13 +47,13 @@ namespace SylaTra
                 this.PointList[2 + i] = new Point(x, y);
             }
 
-            this.RectX = this.PointList[0].X - r - 5f;
-            this.RectY = this.PointList[0].Y - r - 5f;
-            this.RectW = r * 2 + 10f;
+            this.RectX = this.PointList[0].X - r - node_R / 2;
+            this.RectY = this.PointList[0].Y - r - node_R / 2;
+            this.RectW = r * 2 + node_R;
             // The top vertex is at centre y - r. The lowest two vertices (points 4 and 5) are at
             // centre y + r·sin 54°, about 0.809r, so the height loses r minus that. With r = 100
             // the box is 190.9 high and 210 wide; the width keeps the full 2r.
-            this.RectH = r * 2 - (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.RectH = r * 2 - (this.PointList[0].Y + r - this.PointList[4].Y) + node_R;
             this.Update();
             return false;
         }
@@ -72,10 +72,10 @@ namespace SylaTra
                 this.PointList[2 + i] = new Point(x, y);
             }
 
-            this.RectX = this.PointList[0].X - r - 5f;
-            this.RectY = this.PointList[0].Y - r - 5f;
-            this.RectW = r * 2 + 10f;
-            this.RectH = r * 2 - (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.RectX = this.PointList[0].X - r - node_R / 2;
+            this.RectY = this.PointList[0].Y - r - node_R / 2;
+            this.RectW = r * 2 + node_R;
+            this.RectH = r * 2 - (this.PointList[0].Y + r - this.PointList[4].Y) + node_R;
             this.Update();
             return true;
         }

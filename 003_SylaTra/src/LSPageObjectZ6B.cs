@@ -23,10 +23,10 @@ namespace SylaTra
             this.PointList.Insert(6, new Point(x, y));
             this.PointList.Insert(7, new Point(x, y));
             this.RectA = 0;
-            this.RectX = x - 5f;
-            this.RectY = y - 5f;
-            this.RectW = 10;
-            this.RectH = 10;
+            this.RectX = x - node_R / 2;
+            this.RectY = y - node_R / 2;
+            this.RectW = node_R;
+            this.RectH = node_R;
             this.Update();
             return false;
         }
@@ -49,13 +49,13 @@ namespace SylaTra
                 this.PointList[2 + i] = new Point(x, y);
             }
 
-            this.RectX = this.PointList[0].X - r - 5f;
+            this.RectX = this.PointList[0].X - r - node_R / 2;
             // Points 3 and 4 lie at centre y + r·sin 60°, about 0.866r, and points 6 and 7 mirror
             // them above. The box is therefore trimmed by r minus that at both top and bottom.
             // With r = 100 the box starts 91.6 above the centre and is 183.2 high and 210 wide.
-            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - 5f;
-            this.RectW = r * 2 + 10f;
-            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - node_R / 2;
+            this.RectW = r * 2 + node_R;
+            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + node_R;
             this.Update();
             return false;
         }
@@ -74,10 +74,10 @@ namespace SylaTra
                 this.PointList[2 + i] = new Point(x, y);
             }
 
-            this.RectX = this.PointList[0].X - r - 5f;
-            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - 5f;
-            this.RectW = r * 2 + 10f;
-            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + 10f;
+            this.RectX = this.PointList[0].X - r - node_R / 2;
+            this.RectY = this.PointList[0].Y - r + (this.PointList[0].Y + r - this.PointList[4].Y) - node_R / 2;
+            this.RectW = r * 2 + node_R;
+            this.RectH = r * 2 - 2 * (this.PointList[0].Y + r - this.PointList[4].Y) + node_R;
             this.Update();
             return true;
         }
