@@ -664,10 +664,10 @@ namespace SylaTra
                         {
                             // New position is the position at press plus total mouse travel.
                             // Canvas.Left/Top are unrotated, so rotation does not affect moving.
-                            double dx = pLeft + point.X - pPressX;
-                            double dy = pTop + point.Y - pPressY;
-                            Canvas.SetLeft(Ruler180_Border, dx);
-                            Canvas.SetTop(Ruler180_Border, dy);
+                            double left = pLeft + point.X - pPressX;
+                            double top = pTop + point.Y - pPressY;
+                            Canvas.SetLeft(Ruler180_Border, left);
+                            Canvas.SetTop(Ruler180_Border, top);
                         }
                         break;
                     case 11:
@@ -756,10 +756,10 @@ namespace SylaTra
                         break;
                     case 20:
                         {
-                            double dx = pLeft + point.X - pPressX;
-                            double dy = pTop + point.Y - pPressY;
-                            Canvas.SetLeft(Ruler30_Border, dx);
-                            Canvas.SetTop(Ruler30_Border, dy);
+                            double left = pLeft + point.X - pPressX;
+                            double top = pTop + point.Y - pPressY;
+                            Canvas.SetLeft(Ruler30_Border, left);
+                            Canvas.SetTop(Ruler30_Border, top);
                         }
                         break;
                     case 21:
@@ -833,10 +833,10 @@ namespace SylaTra
                         break;
                     case 30:
                         {
-                            double dx = pLeft + point.X - pPressX;
-                            double dy = pTop + point.Y - pPressY;
-                            Canvas.SetLeft(Ruler45_Border, dx);
-                            Canvas.SetTop(Ruler45_Border, dy);
+                            double left = pLeft + point.X - pPressX;
+                            double top = pTop + point.Y - pPressY;
+                            Canvas.SetLeft(Ruler45_Border, left);
+                            Canvas.SetTop(Ruler45_Border, top);
                         }
                         break;
                     case 31:
@@ -910,10 +910,10 @@ namespace SylaTra
                         break;
                     case 40:
                         {
-                            double dx = pLeft + point.X - pPressX;
-                            double dy = pTop + point.Y - pPressY;
-                            Canvas.SetLeft(RulerAngle_Border, dx);
-                            Canvas.SetTop(RulerAngle_Border, dy);
+                            double left = pLeft + point.X - pPressX;
+                            double top = pTop + point.Y - pPressY;
+                            Canvas.SetLeft(RulerAngle_Border, left);
+                            Canvas.SetTop(RulerAngle_Border, top);
                         }
                         break;
                     case 41:
@@ -986,10 +986,10 @@ namespace SylaTra
                         break;
                     case 50:
                         {
-                            double dx = pLeft + point.X - pPressX;
-                            double dy = pTop + point.Y - pPressY;
-                            Canvas.SetLeft(RulerCompass_Border, dx);
-                            Canvas.SetTop(RulerCompass_Border, dy);
+                            double left = pLeft + point.X - pPressX;
+                            double top = pTop + point.Y - pPressY;
+                            Canvas.SetLeft(RulerCompass_Border, left);
+                            Canvas.SetTop(RulerCompass_Border, top);
                         }
                         break;
                     case 51:
