@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using System.Windows.Xps.Serialization;
 using System.Windows.Xps.Packaging;
 using System.Printing;
-using System.Windows.Shapes;
 using System.Windows.Markup;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Word;
@@ -139,30 +138,30 @@ namespace SylaTra
             double offsetProgress = agent.Progress;
             double progressPerPage;
 
-            XpsDocument d = new XpsDocument(resultXPSfile, System.IO.FileAccess.Read);
-            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            XpsDocument xpsDoc = new XpsDocument(resultXPSfile, System.IO.FileAccess.Read);
+            FixedDocumentSequence sequence = xpsDoc.GetFixedDocumentSequence();
             MemoryStream[] imgms = null;
             try
             {
-                int icount = dd.DocumentPaginator.PageCount;
-                imgPaths = new string[icount];
-                progressPerPage = (1 - offsetProgress) / icount;
+                int pageCount = sequence.DocumentPaginator.PageCount;
+                imgPaths = new string[pageCount];
+                progressPerPage = (1 - offsetProgress) / pageCount;
 
-                DocumentPage[] factory_pages = new DocumentPage[icount];
+                DocumentPage[] pages = new DocumentPage[pageCount];
 
                 //获取
-                for (int i = 0; i < icount; i++)
+                for (int i = 0; i < pageCount; i++)
                 {
-                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                    pages[i] = sequence.DocumentPaginator.GetPage(i);
                 }
 
-                imgms = new MemoryStream[factory_pages.Count()];
-                for (int i = 0; i < factory_pages.Count(); i++)
+                imgms = new MemoryStream[pages.Count()];
+                for (int i = 0; i < pages.Count(); i++)
                 {
-                    DocumentPage factory_page = factory_pages[i];
+                    DocumentPage page = pages[i];
                     imgms[i] = new MemoryStream();
-                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
-                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)page.Size.Width, (int)page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(page.Visual);//把VISUAL类型的组件画出来形成位图
 
                     System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
                     jpgEnc.QualityLevel = 100;
@@ -195,7 +194,7 @@ namespace SylaTra
             }
             finally
             {
-                d.Close();
+                xpsDoc.Close();
                 if (imgms != null)
                 {
                     foreach (MemoryStream m in imgms)
@@ -263,16 +262,16 @@ namespace SylaTra
             return ret;
         }
 
-        public static bool ImagesToDoc(string[] imgs, string dirPath)
+        public static bool ImagesToDoc(string[] imgs, string path)
         {
-            if (string.IsNullOrWhiteSpace(dirPath) || imgs == null || imgs.Length == 0)
+            if (string.IsNullOrWhiteSpace(path) || imgs == null || imgs.Length == 0)
             {
                 return false;
             }
 
             try
             {
-                System.IO.File.Create(dirPath).Close();
+                System.IO.File.Create(path).Close();
             }
             catch (Exception ex)
             {
@@ -287,7 +286,7 @@ namespace SylaTra
             //创建新Word文档
             Document doc = wordApp.Documents.Add(ref missing, ref missing, ref missing, ref missing);
 
-            //每张图片一页，插在文档末尾，另存为 dirPath
+            //每张图片一页，插在文档末尾，另存为 path
             bool saved = false;
             try
             {
@@ -307,7 +306,7 @@ namespace SylaTra
                     doc.InlineShapes.AddPicture(imgs[i], ref missing, ref missing, ref anchor);
                 }
 
-                object fileName = dirPath;
+                object fileName = path;
                 object fileFormat = WdSaveFormat.wdFormatDocument;
                 doc.SaveAs2(ref fileName, ref fileFormat);
                 saved = true;
@@ -319,10 +318,10 @@ namespace SylaTra
             try
             {
                 object notSave = Type.Missing;
-                object originnalFile = Type.Missing;
+                object originalFile = Type.Missing;
                 object originalFormat = Type.Missing;
 
-                wordApp.Quit(ref notSave, ref originnalFile, ref originalFormat);
+                wordApp.Quit(ref notSave, ref originalFile, ref originalFormat);
 
                 do
                 {
@@ -467,28 +466,28 @@ namespace SylaTra
                 System.IO.Directory.CreateDirectory(dirPath);
             }
 
-            XpsDocument d = new XpsDocument(path, System.IO.FileAccess.Read);
-            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            XpsDocument xpsDoc = new XpsDocument(path, System.IO.FileAccess.Read);
+            FixedDocumentSequence sequence = xpsDoc.GetFixedDocumentSequence();
             MemoryStream[] ms = null;
             try
             {
-                int icount = dd.DocumentPaginator.PageCount;
+                int pageCount = sequence.DocumentPaginator.PageCount;
 
-                DocumentPage[] factory_pages = new DocumentPage[icount];
+                DocumentPage[] pages = new DocumentPage[pageCount];
 
                 //获取
-                for (int i = 0; i < icount; i++)
+                for (int i = 0; i < pageCount; i++)
                 {
-                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                    pages[i] = sequence.DocumentPaginator.GetPage(i);
                 }
 
-                ms = new MemoryStream[factory_pages.Count()];
-                for (int i = 0; i < factory_pages.Count(); i++)
+                ms = new MemoryStream[pages.Count()];
+                for (int i = 0; i < pages.Count(); i++)
                 {
-                    DocumentPage factory_page = factory_pages[i];
+                    DocumentPage page = pages[i];
                     ms[i] = new MemoryStream();
-                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
-                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)page.Size.Width, (int)page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(page.Visual);//把VISUAL类型的组件画出来形成位图
 
                     System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
                     jpgEnc.QualityLevel = 100;
@@ -507,7 +506,7 @@ namespace SylaTra
             }
             finally
             {
-                d.Close();
+                xpsDoc.Close();
                 if (ms != null)
                 {
                     foreach (MemoryStream m in ms)
@@ -522,45 +521,45 @@ namespace SylaTra
 
         public static string[] XpsToImages2(string path)
         {
-            XpsDocument d = new XpsDocument(path, System.IO.FileAccess.Read);
-            FixedDocumentSequence dd = d.GetFixedDocumentSequence();
+            XpsDocument xpsDoc = new XpsDocument(path, System.IO.FileAccess.Read);
+            FixedDocumentSequence sequence = xpsDoc.GetFixedDocumentSequence();
             MemoryStream[] ms = null;
             try
             {
-                int icount = dd.DocumentPaginator.PageCount;
+                int pageCount = sequence.DocumentPaginator.PageCount;
                 
 
-                DocumentPage[] factory_pages = new DocumentPage[icount];
+                DocumentPage[] pages = new DocumentPage[pageCount];
 
                 //获取
-                for (int i = 0; i < icount; i++)
+                for (int i = 0; i < pageCount; i++)
                 {
-                    factory_pages[i] = dd.DocumentPaginator.GetPage(i);
+                    pages[i] = sequence.DocumentPaginator.GetPage(i);
                 }
 
-                string[] vret = new string[factory_pages.Count()];
-                ms = new MemoryStream[factory_pages.Count()];
-                for (int i = 0; i < factory_pages.Count(); i++)
+                string[] imgPaths = new string[pages.Count()];
+                ms = new MemoryStream[pages.Count()];
+                for (int i = 0; i < pages.Count(); i++)
                 {
-                    DocumentPage factory_page = factory_pages[i];
+                    DocumentPage page = pages[i];
                     ms[i] = new MemoryStream();
-                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)factory_page.Size.Width, (int)factory_page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
-                    bmp.Render(factory_page.Visual);//把VISUAL类型的组件画出来形成位图
+                    RenderTargetBitmap bmp = new RenderTargetBitmap((int)page.Size.Width, (int)page.Size.Height, 96, 96, System.Windows.Media.PixelFormats.Default);
+                    bmp.Render(page.Visual);//把VISUAL类型的组件画出来形成位图
 
                     System.Windows.Media.Imaging.JpegBitmapEncoder jpgEnc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
                     jpgEnc.QualityLevel = 100;
                     jpgEnc.Frames.Add(BitmapFrame.Create(bmp));
                     jpgEnc.Save(ms[i]);
 
-                    string dirPath = System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".jpg");
-                    FileStream fs = new FileStream(dirPath, FileMode.Create);
+                    string imgPath = System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), ".jpg");
+                    FileStream fs = new FileStream(imgPath, FileMode.Create);
                     fs.Write(ms[i].GetBuffer(), 0, (int)ms[i].Length);
                     fs.Close();
                     ms[i].Position = 0; // 原来的流的位置归0，这样写入空间时以正确从0开始
-                    vret[i] = dirPath;
+                    imgPaths[i] = imgPath;
                 }
 
-                return vret;
+                return imgPaths;
             }
             catch (Exception ex)
             {
@@ -568,7 +567,7 @@ namespace SylaTra
             }
             finally
             {
-                d.Close();
+                xpsDoc.Close();
                 if (ms != null)
                 {
                     foreach (MemoryStream m in ms)
@@ -619,11 +618,11 @@ namespace SylaTra
 
         private static OfficeToXpsConversionResult ConvertFromWord(string sourceFilePath, ref string resultFilePath)
         {
-            object source = (object)sourceFilePath;
+            object source = sourceFilePath;
             string dest = string.IsNullOrEmpty(resultFilePath) ? LSDocumentConverter.GetTempXpsFilePath() : resultFilePath;
             WdExportFormat fileFormat = Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatXPS;
             bool openAfterExport = false;
-            WdExportOptimizeFor optimazedFor = Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForOnScreen;
+            WdExportOptimizeFor optimizeFor = Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForOnScreen;
             WdExportRange range = Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument;
             int from = 0;
             int to = 0;
@@ -689,7 +688,7 @@ namespace SylaTra
                         try
                         {
                             object saveChanges = Type.Missing;
-                            document.ExportAsFixedFormat(dest, fileFormat, openAfterExport, optimazedFor,
+                            document.ExportAsFixedFormat(dest, fileFormat, openAfterExport, optimizeFor,
                                 range, from, to, item, includeDocProps, keepIRM, createBookmarks,
                                 docStructureTags, bitmapMissingFonts, useISO19005, ref saveChanges);
                         }
@@ -708,18 +707,18 @@ namespace SylaTra
                     if (document != null)
                     {
                         object doNotSaveChanges = Type.Missing;
-                        object originnalFile = Type.Missing;
+                        object originalFile = Type.Missing;
                         object originalFormat = Type.Missing;
-                        document.Close(ref doNotSaveChanges, ref originnalFile, ref originalFormat);
+                        document.Close(ref doNotSaveChanges, ref originalFile, ref originalFormat);
                         document = null;
                     }
 
                     if (applicationObject != null)
                     {
                         object notSave = Type.Missing;
-                        object originnalFile = Type.Missing;
+                        object originalFile = Type.Missing;
                         object originalFormat = Type.Missing;
-                        applicationObject.Quit(ref notSave, ref originnalFile, ref originalFormat);
+                        applicationObject.Quit(ref notSave, ref originalFile, ref originalFormat);
                         applicationObject = null;
                     }
 

@@ -57,7 +57,7 @@ namespace Microsoft.Office.Interop.Word
         }
 
         public void ExportAsFixedFormat(string dest, WdExportFormat fileFormat, bool openAfterExport,
-            WdExportOptimizeFor optimazedFor, WdExportRange range, int from, int to, WdExportItem item,
+            WdExportOptimizeFor optimizeFor, WdExportRange range, int from, int to, WdExportItem item,
             bool includeDocProps, bool keepIRM, WdExportCreateBookmarks createBookmarks, bool docStructureTags,
             bool bitmapMissingFonts, bool useISO19005, ref object saveChanges)
         {
