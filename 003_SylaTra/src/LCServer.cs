@@ -493,10 +493,10 @@ namespace SylaTra
                 return 2;//指定的文件不存在
             }
             LCUploadJson json;
-            int index1 = filePath.LastIndexOf(".");
-            int index2 = filePath.LastIndexOf("\\");
+            int dotIndex = filePath.LastIndexOf(".");
+            int slashIndex = filePath.LastIndexOf("\\");
             string type;
-            if (index1 > index2) type = filePath.Substring(index1 + 1);
+            if (dotIndex > slashIndex) type = filePath.Substring(dotIndex + 1);
             else type = "lsn";
 
             json = Upload(UserToken, type, filePath);
@@ -611,8 +611,8 @@ namespace SylaTra
         {
             try
             {
-                string tStr = String.Format("account={0}&password={1}&term_manufacturer={2}", Uri.EscapeDataString(name), LCServer.GetMD5(pswd), "Microsoft");
-                byte[] postBytes = Encoding.UTF8.GetBytes(tStr);
+                string form = String.Format("account={0}&password={1}&term_manufacturer={2}", Uri.EscapeDataString(name), LCServer.GetMD5(pswd), "Microsoft");
+                byte[] postBytes = Encoding.UTF8.GetBytes(form);
 
                 string url = ServerAddress + LoginAddress;
                 System.Net.WebClient client = new System.Net.WebClient();
@@ -642,8 +642,8 @@ namespace SylaTra
         {
             try
             {
-                string tStr =String.Format("token={0}", token);
-                byte[] postBytes = Encoding.UTF8.GetBytes(tStr);
+                string form =String.Format("token={0}", token);
+                byte[] postBytes = Encoding.UTF8.GetBytes(form);
 
                 string url = ServerAddress + LogoutAddress;
                 System.Net.WebClient client = new System.Net.WebClient();
@@ -702,51 +702,51 @@ namespace SylaTra
                 //使用HttpWebRequest进行文件上传
                 string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
                 string filename = filePath.Substring(filePath.LastIndexOf("\\") + 1);
-                string url0 = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=";
-                string url2 = url0 + "\"token\"\r\n\r\n" + token;
-                string url3 = url0 + "\"contentType\"\r\n\r\n" + contentType;
-                string url4 = url0 + "\"file\"; filename=\"" + filename + "\"\r\nContent-Type: application/octet-stream\r\n\r\n";
+                string partStart = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=";
+                string tokenPart = partStart + "\"token\"\r\n\r\n" + token;
+                string typePart = partStart + "\"contentType\"\r\n\r\n" + contentType;
+                string filePart = partStart + "\"file\"; filename=\"" + filename + "\"\r\nContent-Type: application/octet-stream\r\n\r\n";
 
-                string TT = url2 + url3 + url4;
-                byte[] bytes = Encoding.UTF8.GetBytes(TT);
+                string text = tokenPart + typePart + filePart;
+                byte[] bytes = Encoding.UTF8.GetBytes(text);
                 
                 fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                BinaryReader b = new BinaryReader(fs);
+                BinaryReader reader = new BinaryReader(fs);
 
-                byte[] postData = new byte[10240]; //x * YB 的大小无所谓，只要不为0就行
-                byte[] url9 = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+                byte[] buffer = new byte[10240]; //x * YB 的大小无所谓，只要不为0就行
+                byte[] endBoundary = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
 
-                System.Net.HttpWebRequest webReuqest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
-                webReuqest.Method = "POST";
-                webReuqest.AllowWriteStreamBuffering = false;
-                webReuqest.Timeout = int.MaxValue; //设置连接超时时间
-                webReuqest.ContentType = "multipart/form-data; boundary=" + boundary;
-                webReuqest.ContentLength = bytes.Length + fs.Length + url9.Length;
+                System.Net.HttpWebRequest webRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                webRequest.Method = "POST";
+                webRequest.AllowWriteStreamBuffering = false;
+                webRequest.Timeout = int.MaxValue; //设置连接超时时间
+                webRequest.ContentType = "multipart/form-data; boundary=" + boundary;
+                webRequest.ContentLength = bytes.Length + fs.Length + endBoundary.Length;
                 
                 //开始执行post
                 
-                Stream stream = webReuqest.GetRequestStream();
+                Stream stream = webRequest.GetRequestStream();
                 stream.Write(bytes, 0, bytes.Length);
 
-                int size = b.Read(postData, 0, postData.Length);
+                int size = reader.Read(buffer, 0, buffer.Length);
                 while(size > 0)
                 {
-                    stream.Write(postData, 0, size); //写入流
-                    size = b.Read(postData, 0, postData.Length); //每次读区10k，不为0，即不到文件尾
+                    stream.Write(buffer, 0, size); //写入流
+                    size = reader.Read(buffer, 0, buffer.Length); //每次读区10k，不为0，即不到文件尾
                 }
-                stream.Write(url9, 0, url9.Length);
+                stream.Write(endBoundary, 0, endBoundary.Length);
                 stream.Close();
-                b.Close();
+                reader.Close();
 
                 //结束执行
-                System.Net.WebResponse webResponse = webReuqest.GetResponse();
-                Stream sR = webResponse.GetResponseStream();
-                StreamReader SR = new StreamReader(sR, Encoding.UTF8);
+                System.Net.WebResponse webResponse = webRequest.GetResponse();
+                Stream responseStream = webResponse.GetResponseStream();
+                StreamReader responseReader = new StreamReader(responseStream, Encoding.UTF8);
                 
-                TT = SR.ReadToEnd();
-                LCUploadJson json = JsonConvert.DeserializeObject<LCUploadJson>(TT);
-                sR.Close();
-                SR.Close();
+                text = responseReader.ReadToEnd();
+                LCUploadJson json = JsonConvert.DeserializeObject<LCUploadJson>(text);
+                responseStream.Close();
+                responseReader.Close();
 
                 return json;
             }
@@ -776,53 +776,53 @@ namespace SylaTra
                 //使用HttpWebRequest进行文件上传
                 string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
                 string filename = name + "." + ext;
-                string url0 = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=";
-                string url2 = url0 + "\"token\"\r\n\r\n" + token;
-                string url3 = url0 + "\"contentType\"\r\n\r\n" + ext;
-                string url4 = url0 + "\"file\"; filename=\"" + filename + "\"\r\nContent-Type: application/octet-stream\r\n\r\n";
+                string partStart = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=";
+                string tokenPart = partStart + "\"token\"\r\n\r\n" + token;
+                string typePart = partStart + "\"contentType\"\r\n\r\n" + ext;
+                string filePart = partStart + "\"file\"; filename=\"" + filename + "\"\r\nContent-Type: application/octet-stream\r\n\r\n";
 
-                string TT = url2 + url3 + url4;
-                byte[] bytes = Encoding.UTF8.GetBytes(TT);
+                string text = tokenPart + typePart + filePart;
+                byte[] bytes = Encoding.UTF8.GetBytes(text);
 
                 stream.Seek(0, SeekOrigin.Begin);
-                BinaryReader b = new BinaryReader(stream);
+                BinaryReader reader = new BinaryReader(stream);
 
-                byte[] postData = new byte[10240]; //x * YB 的大小无所谓，只要不为0就行
-                byte[] url9 = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+                byte[] buffer = new byte[10240]; //x * YB 的大小无所谓，只要不为0就行
+                byte[] endBoundary = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
 
-                System.Net.HttpWebRequest webReuqest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
-                webReuqest.Method = "POST";
-                webReuqest.AllowWriteStreamBuffering = false;
-                webReuqest.Timeout = int.MaxValue; //设置连接超时时间
-                webReuqest.ContentType = "multipart/form-data; boundary=" + boundary;
-                webReuqest.ContentLength = bytes.Length + stream.Length + url9.Length;
+                System.Net.HttpWebRequest webRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                webRequest.Method = "POST";
+                webRequest.AllowWriteStreamBuffering = false;
+                webRequest.Timeout = int.MaxValue; //设置连接超时时间
+                webRequest.ContentType = "multipart/form-data; boundary=" + boundary;
+                webRequest.ContentLength = bytes.Length + stream.Length + endBoundary.Length;
                 System.Net.WebResponse webResponse;
-                Stream sR, stream2;
-                StreamReader SR;
+                Stream responseStream, requestStream;
+                StreamReader responseReader;
                 //开始执行post
 
                 LCUploadJson json;
-                stream2 = webReuqest.GetRequestStream();
-                stream2.Write(bytes, 0, bytes.Length);
+                requestStream = webRequest.GetRequestStream();
+                requestStream.Write(bytes, 0, bytes.Length);
 
-                int size = b.Read(postData, 0, postData.Length);
+                int size = reader.Read(buffer, 0, buffer.Length);
                 while (size > 0)
                 {
-                    stream2.Write(postData, 0, size); //写入流
-                    size = b.Read(postData, 0, postData.Length); //每次读区10k，不为0，即不到文件尾
+                    requestStream.Write(buffer, 0, size); //写入流
+                    size = reader.Read(buffer, 0, buffer.Length); //每次读区10k，不为0，即不到文件尾
                 }
-                stream2.Write(url9, 0, url9.Length);
+                requestStream.Write(endBoundary, 0, endBoundary.Length);
 
-                stream2.Flush();
-                stream2.Close();
+                requestStream.Flush();
+                requestStream.Close();
                 //结束执行
                 
-                webResponse = webReuqest.GetResponse();
-                sR = webResponse.GetResponseStream();
-                SR = new StreamReader(sR, Encoding.UTF8);
-                json = JsonConvert.DeserializeObject<LCUploadJson>(SR.ReadToEnd());
-                sR.Close();
-                SR.Close();
+                webResponse = webRequest.GetResponse();
+                responseStream = webResponse.GetResponseStream();
+                responseReader = new StreamReader(responseStream, Encoding.UTF8);
+                json = JsonConvert.DeserializeObject<LCUploadJson>(responseReader.ReadToEnd());
+                responseStream.Close();
+                responseReader.Close();
 
                 return json;
             }
@@ -842,8 +842,8 @@ namespace SylaTra
         {
             try
             {
-                string tStr = String.Format("token={0}", token); 
-                byte[] postBytes = Encoding.UTF8.GetBytes(tStr);
+                string form = String.Format("token={0}", token); 
+                byte[] postBytes = Encoding.UTF8.GetBytes(form);
                 string url = ServerAddress + DocsAddress;
                 System.Net.WebClient client = new System.Net.WebClient();
                 client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
@@ -869,8 +869,8 @@ namespace SylaTra
         {
             try
             {
-                string tStr = String.Format("token={0}", token);
-                byte[] postBytes = Encoding.UTF8.GetBytes(tStr);
+                string form = String.Format("token={0}", token);
+                byte[] postBytes = Encoding.UTF8.GetBytes(form);
 
                 string url = ServerAddress + RessAddress;
                 System.Net.WebClient client = new System.Net.WebClient();
