@@ -21,7 +21,7 @@ namespace SylaTra
         public string role { get; set; }
     }
 
-    public class LCLogninBody
+    public class LCLoginBody
     {
         public int isFirstLogin { get; set; }
         public string token { get; set; }
@@ -32,7 +32,7 @@ namespace SylaTra
     {
         public int ret { get; set; }
         public string msg { get; set; }
-        public LCLogninBody body { get; set; }
+        public LCLoginBody body { get; set; }
     }
 
     public class LCLogoutJson
@@ -76,27 +76,27 @@ namespace SylaTra
             if (!String.IsNullOrWhiteSpace(origin_name))
             {
                 int exti = origin_name.LastIndexOf(".");
-                string exten;
+                string baseName;
                 // exti > 0 keeps a name that starts with a dot whole, and a trailing dot also
                 // keeps the whole name. For example, "notes.v2.pdf" gives "notes.v2".
                 if (exti > 0 && exti < origin_name.Length - 1)
-                    exten = origin_name.Substring(0, exti);
+                    baseName = origin_name.Substring(0, exti);
                 else
-                    exten = origin_name;
+                    baseName = origin_name;
 
-                return exten;
+                return baseName;
             }
             if (!String.IsNullOrWhiteSpace(path))
             {
-                int ss = path.LastIndexOf("/");
+                int lastSlash = path.LastIndexOf("/");
                 int exti = path.LastIndexOf(".");
                 // A dot at or before the last slash belongs to a folder, so the whole last segment
-                // is kept: "dir.v1/readme" gives "readme". With no slash, ss is -1 and the cut
+                // is kept: "dir.v1/readme" gives "readme". With no slash, lastSlash is -1 and the cut
                 // starts at 0.
-                if(exti<=ss)
+                if(exti<=lastSlash)
                     exti=path.Length;
-                // For "a/b/report.docx", ss=3 and exti=10, so Substring(4, 6) gives "report".
-                return path.Substring(ss+1, exti-ss-1);
+                // For "a/b/report.docx", lastSlash=3 and exti=10, so Substring(4, 6) gives "report".
+                return path.Substring(lastSlash+1, exti-lastSlash-1);
             }
             // Reached only when both names are blank, so origin_name is returned as is and may be
             // null.
@@ -115,8 +115,8 @@ namespace SylaTra
     #region Resource
     public class LCResource
     {
-        string aaa;
-        System.Windows.Media.Imaging.BitmapImage imgs;
+        string pictureUrl;
+        System.Windows.Media.Imaging.BitmapImage image;
         
         public string subject { get; set; }
         public string name { get; set; }
@@ -126,32 +126,32 @@ namespace SylaTra
         public string picurl
         {
             get{
-                return aaa;
+                return pictureUrl;
             }
             set{
-                aaa=value; 
+                pictureUrl=value; 
                 // Dropping the cached image makes the next read of img load from the new address.
-                imgs=null;
+                image=null;
             }
         }
         public System.Windows.Media.ImageSource img
         {
             get
             {
-                // A failed load leaves imgs null, so every read tries again. A null, relative or
+                // A failed load leaves image null, so every read tries again. A null, relative or
                 // malformed picurl never yields an image.
-                if (imgs == null)
+                if (image == null)
                 {
-                    imgs = new System.Windows.Media.Imaging.BitmapImage();
+                    image = new System.Windows.Media.Imaging.BitmapImage();
                     try
                     {
-                        imgs.BeginInit();
-                        imgs.UriSource = new Uri(picurl, UriKind.Absolute);
-                        imgs.EndInit();
+                        image.BeginInit();
+                        image.UriSource = new Uri(picurl, UriKind.Absolute);
+                        image.EndInit();
                     }
-                    catch (Exception) { imgs = null; }
+                    catch (Exception) { image = null; }
                 }
-                return imgs;
+                return image;
             }          
         }
     }
