@@ -10,7 +10,6 @@ using System.Net;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
-using SylaTra.Json;
 
 
 namespace SylaTra
@@ -371,7 +370,7 @@ namespace SylaTra
             return retData;
         }
 
-        private void LoadComplated(IAsyncResult ar)
+        private void LoadCompleted(IAsyncResult ar)
         {
         }
         #endregion

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.ComponentModel;
 using System.IO;
-using SylaTra.Json;
 using Newtonsoft.Json;
 
 namespace SylaTra
