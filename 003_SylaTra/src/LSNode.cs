@@ -19,13 +19,13 @@ namespace SylaTra
         public String Name { get; set; }
         public NodeStatus Status { get; set; }
         public DateTime Time { get; set; }
-        public NodeInf(String f, String a, bool b, String n, NodeStatus s)
+        public NodeInf(String flag, String address, bool isSelf, String name, NodeStatus status)
         {
-            Flag = f;
-            IsSelf = b;
-            Address = a;
-            Name = n;
-            Status = s;
+            Flag = flag;
+            IsSelf = isSelf;
+            Address = address;
+            Name = name;
+            Status = status;
             Time = DateTime.Now;
         }
     }
@@ -263,7 +263,7 @@ namespace SylaTra
                 case "2":
                     {
                         String name = header[2];
-                        if (Enumerable.Contains(NodesDict.Keys, nflag))
+                        if (NodesDict.Keys.Contains(nflag))
                         {
                             NodesDict[nflag].Name = name;
                             if (NodeModified != null)
@@ -277,7 +277,7 @@ namespace SylaTra
                 case "3":
                     {
                         NodeStatus status = (NodeStatus)Enum.ToObject(typeof(NodeStatus), Convert.ToInt32(header[2]));
-                        if (Enumerable.Contains(NodesDict.Keys, nflag))
+                        if (NodesDict.Keys.Contains(nflag))
                         {
                             NodesDict[nflag].Status = status;
                             if (NodeModified != null)
@@ -294,7 +294,7 @@ namespace SylaTra
                         String nname = header[2];
                         NodeStatus nstatus = (NodeStatus)Enum.ToObject(typeof(NodeStatus), Convert.ToInt32(header[3]));
 
-                        if (Enumerable.Contains(NodesDict.Keys, nflag))
+                        if (NodesDict.Keys.Contains(nflag))
                         {
                             bool nfresh = (NodesDict[nflag].IsSelf != nisSelf) || (NodesDict[nflag].Status != nstatus)
                                 || !NodesDict[nflag].Name.Equals(nname) || !NodesDict[nflag].Address.Equals(addr) ? true : false;
@@ -448,8 +448,8 @@ namespace SylaTra
                 while (status == NodeStatus.Sharer)
                 {
                     TcpClient viewer = Listener.AcceptTcpClient();
-                    NetworkStream s1 = viewer.GetStream();
-                    int length = s1.Read(buffer, 0, buffer.Length);
+                    NetworkStream stream = viewer.GetStream();
+                    int length = stream.Read(buffer, 0, buffer.Length);
 
                     if (length != 0)
                     {
@@ -466,14 +466,14 @@ namespace SylaTra
                                 }                   
                             }
                             if (WriteInitData != null)
-                                WriteInitData(s1);
+                                WriteInitData(stream);
                         }
                         else if (items[1].Equals("comd"))
                         {
                             //命令可长于缓冲区或含换行，读到查看端关闭连接为止
                             MemoryStream all = new MemoryStream();
                             all.Write(buffer, 0, length);
-                            s1.CopyTo(all);
+                            stream.CopyTo(all);
                             String comd = Encoding.UTF8.GetString(all.ToArray()).Split(new char[] { '\n' }, 3)[2];
                             if (DealCommand != null && Viewers.Contains(items[0]))
                                 DealCommand(items[0], comd);
@@ -486,7 +486,7 @@ namespace SylaTra
                             }
                         }
                     }                   
-                    s1.Close();
+                    stream.Close();
                     viewer.Close();
                 }
             }
@@ -614,18 +614,18 @@ namespace SylaTra
                 while (status == NodeStatus.Viewer)
                 {
                     TcpClient sharer = Listener.AcceptTcpClient();
-                    NetworkStream s1 = sharer.GetStream();
+                    NetworkStream stream = sharer.GetStream();
                     //等数据到达或连接关闭，关闭而无数据才是共享端退出
                     if (sharer.Client.Poll(-1, SelectMode.SelectRead) && sharer.Available == 0)
                     {
-                        s1.Close();
+                        stream.Close();
                         sharer.Close();
                         break;
                     }
                     if (UpdateData != null)
                     {
-                        UpdateData(s1);
-                        s1.Close();
+                        UpdateData(stream);
+                        stream.Close();
                         sharer.Close();
                     }
                 }
