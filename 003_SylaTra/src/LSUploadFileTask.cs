@@ -81,7 +81,7 @@ namespace SylaTra
 
         #region 上传文件信息
         string upload_url;
-        Dictionary<string, string> upload_parame;
+        Dictionary<string, string> upload_params;
         #endregion
 
         #region 进度属性相关(Progress,Speed,DoneSize,Message)
@@ -180,28 +180,28 @@ namespace SylaTra
         /// <param name="path">文件路径</param>
         /// <param name="user_id">用户ID</param>
         /// <param name="tree_id">树ID</param>
-        /// <param name="parame">上传参数</param>
-        public LSUploadFileTask(string path, string user_id, string tree_id, Dictionary<string, string> parame)
+        /// <param name="parameters">上传参数</param>
+        public LSUploadFileTask(string path, string user_id, string tree_id, Dictionary<string, string> parameters)
         {
             file_path = path;
 
             // Fixed entries go in first, so a caller key of the same name, including UploadType,
             // MyTreeID or UID, replaces the fixed value rather than throwing on a duplicate.
-            upload_parame = new Dictionary<string, string>();
-            upload_parame.Add("UploadType", "UploadFiles");
-            upload_parame.Add("MyTreeID", tree_id);
-            upload_parame.Add("UID", user_id);
-            if (parame != null)
+            upload_params = new Dictionary<string, string>();
+            upload_params.Add("UploadType", "UploadFiles");
+            upload_params.Add("MyTreeID", tree_id);
+            upload_params.Add("UID", user_id);
+            if (parameters != null)
             {
-                foreach (KeyValuePair<string, string> param in parame)
+                foreach (KeyValuePair<string, string> param in parameters)
                 {
-                    if (upload_parame.ContainsKey(param.Key))
+                    if (upload_params.ContainsKey(param.Key))
                     {
-                        upload_parame[param.Key] = param.Value;
+                        upload_params[param.Key] = param.Value;
                     }
                     else
                     {
-                        upload_parame.Add(param.Key, param.Value);
+                        upload_params.Add(param.Key, param.Value);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace SylaTra
         /// Time of the last progress update for the WebClient path; it throttles updates and is the
         /// interval for speed.
         /// </summary>
-        DateTime tmp_time;
+        DateTime last_progress_time;
 
         //这个变量用于实时计算速度
         BackgroundWorker worker;
@@ -232,7 +232,7 @@ namespace SylaTra
         /// Time of the previous worker progress report; the gap between reports is the speed
         /// interval.
         /// </summary>
-        DateTime tmp_time2;
+        DateTime last_report_time;
         #endregion
 
         #region 暂停与停止方法
@@ -291,16 +291,16 @@ namespace SylaTra
             try
             {
                 //记录时间
-                tmp_time = DateTime.Now;
+                last_progress_time = DateTime.Now;
                
                 //实例化一个webClient对象
                 myWebClient = new WebClient();
                
                 //为这个对象添加头信息
-                foreach (KeyValuePair<string, string> parame in upload_parame)
+                foreach (KeyValuePair<string, string> param in upload_params)
                 {
                     // Every parameter travels as an HTTP header, not as a form field.
-                    myWebClient.Headers.Add(parame.Key, parame.Value);
+                    myWebClient.Headers.Add(param.Key, param.Value);
                 }
                
                 //创建上传成功的回调函数
@@ -387,7 +387,7 @@ namespace SylaTra
         /// <param name="e">参数</param>
         private void UploadProgressChanged(object sender, UploadProgressChangedEventArgs e)
         {
-            TimeSpan timeSpan = DateTime.Now - tmp_time;
+            TimeSpan timeSpan = DateTime.Now - last_progress_time;
             // At most one update per 500 ms. Events in between are dropped, so the last bytes may
             // never show here; completion sets DoneSize to TotalSize.
             if (timeSpan.TotalMilliseconds < 500)
@@ -395,7 +395,7 @@ namespace SylaTra
                 return;
             }
 
-            tmp_time = DateTime.Now;
+            last_progress_time = DateTime.Now;
 
             //进度
             Progress = e.ProgressPercentage * 0.01;
@@ -436,7 +436,7 @@ namespace SylaTra
             }
 
             // Baseline for the first speed interval, which starts at the 0% report.
-            tmp_time2 = DateTime.Now;
+            last_report_time = DateTime.Now;
 
             //创建一个BackgroundWorker用于上传
             worker = new BackgroundWorker();
@@ -489,9 +489,9 @@ namespace SylaTra
             //创建httpwebrequest
             HttpWebRequest webrequest = (HttpWebRequest)WebRequest.Create(new Uri(upload_url));
             webrequest.Method = "POST";
-            foreach (KeyValuePair<string, string> parame in upload_parame)
+            foreach (KeyValuePair<string, string> param in upload_params)
             {
-                webrequest.Headers.Add(parame.Key, parame.Value);
+                webrequest.Headers.Add(param.Key, param.Value);
             }
             // Without buffering the body streams as written, which needs ContentLength set before
             // GetRequestStream and exactly that many bytes written.
@@ -618,13 +618,13 @@ namespace SylaTra
         /// <param name="e">事件参数</param>
         private void UploadWorkProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            TimeSpan timeSpan = DateTime.Now - tmp_time2;
-            tmp_time2 = DateTime.Now;
+            TimeSpan timeSpan = DateTime.Now - last_report_time;
+            last_report_time = DateTime.Now;
             //速度
             // Reports within one clock tick give no interval; the speed then stays as it was.
             if (timeSpan.TotalSeconds > 0)
-                Speed = (long)(((double)e.ProgressPercentage * 0.01 - Progress) * TotalSize / timeSpan.TotalSeconds);
-            Progress = (double)e.ProgressPercentage * 0.01;
+                Speed = (long)((e.ProgressPercentage * 0.01 - Progress) * TotalSize / timeSpan.TotalSeconds);
+            Progress = e.ProgressPercentage * 0.01;
             // An estimate from the percentage, not the exact count of bytes sent.
             DoneSize = (long)(TotalSize * Progress);
         }
