@@ -12,10 +12,10 @@ namespace SylaTra
     {
         public LSConnectionManager()
         {
-            uploadTask = new ObservableCollection<LSUploadFileTask>();
+            uploadTasks = new ObservableCollection<LSUploadFileTask>();
             // Adding a task always triggers an attempt to start uploads, and removing one stops it
             // and detaches its status handler.
-            uploadTask.CollectionChanged += this.NotifyUploadTaskListChanged;
+            uploadTasks.CollectionChanged += this.NotifyUploadTaskListChanged;
         }
 
         public bool IsUploading
@@ -28,12 +28,12 @@ namespace SylaTra
 
         public void StopAllUpload()
         {
-            foreach(var task in this.uploadTask)
+            foreach(var task in this.uploadTasks)
             {
                 task.StopUpload();
             }
 
-            this.uploadTask.Clear();
+            this.uploadTasks.Clear();
             // Clear raises Reset without the old items, so the slots are given back here.
             this.uploadCount = 0;
         }
@@ -44,9 +44,9 @@ namespace SylaTra
             {
                 // The task is stopped even when it is not in the list.
                 task.StopUpload();
-                if (this.uploadTask.Contains(task))
+                if (this.uploadTasks.Contains(task))
                 {
-                    this.uploadTask.Remove(task);
+                    this.uploadTasks.Remove(task);
                 }
             }
         }
@@ -181,7 +181,7 @@ namespace SylaTra
         {
             get
             {
-                return this.uploadTask;
+                return this.uploadTasks;
             }
         }
 
@@ -205,6 +205,6 @@ namespace SylaTra
 
         private int uploadingMax = 1;
         private int uploadCount = 0;
-        private ObservableCollection<LSUploadFileTask> uploadTask;
+        private ObservableCollection<LSUploadFileTask> uploadTasks;
     }
 }
