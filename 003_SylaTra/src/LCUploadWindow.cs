@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Shapes;
 using System.ComponentModel;
 using System.IO;
 
@@ -49,8 +48,7 @@ namespace SylaTra
 
         private void DoUploadWork(object sender, DoWorkEventArgs e)
         {
-            bool re = lcServer.UserUpload(lsDocument ?? new MemoryStream(File.ReadAllBytes(Path)),e.Argument.ToString() ,"lsn") == 0;
-            e.Result = re;
+            e.Result = lcServer.UserUpload(lsDocument ?? new MemoryStream(File.ReadAllBytes(Path)),e.Argument.ToString() ,"lsn") == 0;
         }
 
         private void DoUploadWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -80,7 +78,7 @@ namespace SylaTra
             UploadWorker.RunWorkerCompleted += DoUploadWorkCompleted;
             UploadWorker.WorkerSupportsCancellation = true;
 
-            UploadWorker.RunWorkerAsync(NamtTB.Text.ToString());
+            UploadWorker.RunWorkerAsync(NamtTB.Text);
         }
 
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
