@@ -10,12 +10,12 @@ namespace SylaTra
     /// </summary>
     class AppLog
     {
-        static System.IO.StreamWriter FileInfoStream = null;
+        static System.IO.StreamWriter LogStream = null;
         static bool NeedLog = true;
         public static void WriteLog(string log)
         {
             if (!NeedLog) return;
-            if (FileInfoStream == null)
+            if (LogStream == null)
             {
                 // The file is opened on the first write. If opening fails the field stays null,
                 // the write below throws and is swallowed, and the next call tries again.
@@ -25,10 +25,10 @@ namespace SylaTra
             try
             {
                 string time = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-                FileInfoStream.Write(time + " - " + log);
+                LogStream.Write(time + " - " + log);
                 // Flushing after each entry puts the text on disk even if CloseStream is never
                 // called.
-                FileInfoStream.Flush();
+                LogStream.Flush();
             }
             catch (Exception) { }
         }
@@ -43,7 +43,7 @@ namespace SylaTra
                 // The file is named after the second it was opened. Two runs started in the same
                 // second share the file and append to it.
                 AppDir += time + ".txt";
-                FileInfoStream = new StreamWriter(AppDir, true, Encoding.UTF8);
+                LogStream = new StreamWriter(AppDir, true, Encoding.UTF8);
             }
             catch (Exception) { }
         }
@@ -51,10 +51,10 @@ namespace SylaTra
         {
             try
             {
-                if (FileInfoStream != null)
+                if (LogStream != null)
                 {
-                    FileInfoStream.Close();
-                    FileInfoStream = null;
+                    LogStream.Close();
+                    LogStream = null;
                 }
             }
             catch (Exception) { }
