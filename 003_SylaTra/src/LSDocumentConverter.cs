@@ -1,18 +1,9 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Shapes;
-using System.Windows.Ink;
-using Microsoft.Win32;
 using System.IO;
-using System.Xml.Serialization;
-using System.Windows.Xps.Serialization;
 using System.Windows.Xps.Packaging;
-using System.Printing;
-using System.Windows.Markup;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Word;
 using System.Linq;
@@ -20,8 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
 using Excel = Microsoft.Office.Interop.Excel;
-using Point = System.Windows.Point;
-using Word = Microsoft.Office.Interop.Word;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 

@@ -5,9 +5,7 @@ using System.Text;
 using System.Net;
 using System.Net.Sockets;
 using System.IO;
-using System.Windows.Threading;
 using System.Threading;
-using System.Windows;
 
 namespace SylaTra
 {
