@@ -495,7 +495,7 @@ namespace SylaTra
             {
                 if (Listener != null)
                 {
-                    ShareSent(new Byte[0]);        
+                    ShareSend(new Byte[0]);        
                     Listener.Stop();
                     Listener = null;
                 }  
@@ -507,7 +507,7 @@ namespace SylaTra
             }
         }
        
-        public void ShareSent(Byte[] data)
+        public void ShareSend(Byte[] data)
         {
             if (data == null)
                 return;
@@ -541,19 +541,19 @@ namespace SylaTra
             }       
         }
 
-        public void ShareSent(String data)
+        public void ShareSend(String data)
         {
             if (data == null)
                 return;
             Byte[] s = Encoding.UTF8.GetBytes(data);
-            ShareSent(s);
+            ShareSend(s);
         }
 
         private void ShareQuit()
         {
             if (Listener != null)
             {
-                ShareSent(new Byte[0]);
+                ShareSend(new Byte[0]);
                 Listener.Stop();
                 Listener = null;
             }
@@ -642,7 +642,7 @@ namespace SylaTra
             }
         }    
 
-        public void ViewSent(Byte[] data)
+        public void ViewSend(Byte[] data)
         {
             TcpClient client = null;
             try
@@ -675,12 +675,12 @@ namespace SylaTra
             }           
         }
 
-        public void ViewSent(String data)
+        public void ViewSend(String data)
         {
             if (data == null)
                 return;
             Byte[] s = Encoding.UTF8.GetBytes(data);
-            ViewSent(s);
+            ViewSend(s);
         }
 
         private void ViewQuit()
