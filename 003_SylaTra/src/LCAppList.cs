@@ -123,10 +123,10 @@ namespace SylaTra
                     string infPath = appPath + "lcapp.inf";
                     if (File.Exists(infPath))
                     {
-                        using (StreamReader sw = new StreamReader(infPath))
+                        using (StreamReader reader = new StreamReader(infPath))
                         {
                             string line;
-                            while ((line = sw.ReadLine()) != null)
+                            while ((line = reader.ReadLine()) != null)
                             {
                                 if (line.StartsWith("run="))
                                 {
@@ -135,8 +135,8 @@ namespace SylaTra
                                     break;
                                 }
                             }
-                            sw.Dispose();
-                            sw.Close();
+                            reader.Dispose();
+                            reader.Close();
                         }//end using
                     }
                 }

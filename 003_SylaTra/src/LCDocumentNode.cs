@@ -373,13 +373,13 @@ namespace SylaTra
 
             if (!string.IsNullOrWhiteSpace(FilePath))
             {
-                int s = FilePath.LastIndexOf("/");
-                int e = FilePath.LastIndexOf(".");
-                if (e <= s)
+                int lastSlash = FilePath.LastIndexOf("/");
+                int exti = FilePath.LastIndexOf(".");
+                if (exti <= lastSlash)
                 {
-                    e = FilePath.Length;
+                    exti = FilePath.Length;
                 }
-                return FilePath.Substring(s + 1, e - s - 1);
+                return FilePath.Substring(lastSlash + 1, exti - lastSlash - 1);
             }
 
             return Name;
