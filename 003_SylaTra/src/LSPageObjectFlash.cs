@@ -32,7 +32,7 @@ namespace SylaTra
             this.RectH = h;
             Obj = new ObjFlash();
             Obj.UserControl.Loaded += new RoutedEventHandler(UserControl_Loaded);
-            this.Obj.Movice = uri;
+            this.Obj.Movie = uri;
             this.Element = Obj;
             this.Update();
         }

@@ -15,7 +15,7 @@ namespace SylaTra
         /// <summary>
         /// The movie file the player shows.
         /// </summary>
-        public string Movice
+        public string Movie
         {
             get { return MyFlashShow.Movie; }
             set { MyFlashShow.Movie = value; }
