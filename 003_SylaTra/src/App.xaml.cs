@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 using System.Windows;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 
 namespace SylaTra
 {
@@ -143,7 +141,7 @@ namespace SylaTra
             {
                 // A second instance asks the running copy to show its window, then exits without
                 // raising Startup.
-                SendCommend();
+                SendCommand();
                 App.Current.Shutdown();
             }
             else
@@ -230,7 +228,7 @@ namespace SylaTra
 
         }
 
-        private void SendCommend()
+        private void SendCommand()
         {
             using (ChannelFactory<IMessages> pipeFactory = new ChannelFactory<IMessages>(
             new NetNamedPipeBinding(),
@@ -273,7 +271,7 @@ namespace SylaTra
         {
             if (text == "show")
             {
-                NoteWind2.IsMinimize = (false);
+                NoteWind2.IsMinimize = false;
             }
         }
 
@@ -312,13 +310,13 @@ namespace SylaTra
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 // Left click toggles the window; right click opens the context menu instead.
-                NoteWind2.IsMinimize = (!NoteWind2.IsMinimize);
+                NoteWind2.IsMinimize = !NoteWind2.IsMinimize;
             }
         }
 
         private void IconOpen(object sender, EventArgs e)
         {
-            NoteWind2.IsMinimize = (false);
+            NoteWind2.IsMinimize = false;
         }
 
         private void IconClose(object sender, EventArgs e)
