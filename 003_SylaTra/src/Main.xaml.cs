@@ -1,37 +1,5 @@
 using System;
-using System.IO.Packaging;
-using System.Net.Sockets;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Ink;
-using System.Windows.Forms;
-using System.Windows.Xps.Packaging;
-using System.Windows.Xps;
-using System.Windows.Xps.Serialization;
 using System.ServiceModel;
-using System.ServiceModel.Description;
-using System.ServiceModel.Channels;
-using Microsoft.Office.Interop.Excel;
-using Microsoft.Office.Interop.PowerPoint;
-using Microsoft.Office.Core;
-using Window = System.Windows.Window;
-using Application = System.Windows.Application;
-using Point = System.Windows.Point;
-using KeyEventArgs = System.Windows.Input.KeyEventArgs;
-using KeyEventHandler = System.Windows.Input.KeyEventHandler;
-using Microsoft.Win32;
-using System.Runtime;
-using ColorPicker;
-using SelectSpeed;
-using System.Xml.Serialization;
-using System.Runtime.Serialization.Json;
-using Newtonsoft.Json;
-using System.Windows.Threading;
-using Microsoft.Ink;
-using System.Drawing;
-using ColorConvert;
-using System.Windows.Controls.Primitives;
 
 namespace SylaTra
 {
