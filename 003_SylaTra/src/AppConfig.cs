@@ -5,11 +5,6 @@ using System.Text;
 using System.Xml;
 using System.Security.Cryptography;
 using System.IO;
-using System.Xml.Schema;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Input;
 
 namespace SylaTra
 {
@@ -143,25 +138,25 @@ namespace SylaTra
             if (optionRoot != null) {
                 foreach (XmlNode node in optionRoot.ChildNodes) {
                     if (node.Name.Equals("Setter")) {
-                        XmlAttribute a1 = node.Attributes["name"];
-                        XmlAttribute a2 = node.Attributes["value"];
-                        if (a1 != null && a2 != null && Options.ContainsKey(a1.Value)) {
-                            Options[a1.Value] = a2.Value;
+                        XmlAttribute nameAttr = node.Attributes["name"];
+                        XmlAttribute valueAttr = node.Attributes["value"];
+                        if (nameAttr != null && valueAttr != null && Options.ContainsKey(nameAttr.Value)) {
+                            Options[nameAttr.Value] = valueAttr.Value;
                         }
                     }
                 }
             }
 
             if (accountRoot != null) {
-                XmlAttribute au = accountRoot.Attributes["auto"];
-                AutoLoginUser = au == null ? "" : au.Value;
+                XmlAttribute autoAttr = accountRoot.Attributes["auto"];
+                AutoLoginUser = autoAttr == null ? "" : autoAttr.Value;
 
                 foreach (XmlNode node in accountRoot.ChildNodes) {
                     if (node.Name.Equals("User")) {
-                        XmlAttribute a1 = node.Attributes["uid"];
-                        XmlAttribute a2 = node.Attributes["pwd"];
-                        if (a1 != null && a2 != null) {
-                            Accounts.Add(a1.Value, DecryptDES(a2.Value));
+                        XmlAttribute uidAttr = node.Attributes["uid"];
+                        XmlAttribute pwdAttr = node.Attributes["pwd"];
+                        if (uidAttr != null && pwdAttr != null) {
+                            Accounts.Add(uidAttr.Value, DecryptDES(pwdAttr.Value));
                         }
                     }
                 }
