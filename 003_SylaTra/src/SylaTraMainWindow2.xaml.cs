@@ -364,9 +364,9 @@ namespace SylaTra
                     // the float window.
                     SylaTraFloatWindow.GetInstance().Hide();
                     Document = new SylaTraDocument();
-                    ImageSource DeskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
+                    ImageSource deskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
                     SylaTraPage page = new SylaTraPage();
-                    page.SetToNotePage(DeskImg);
+                    page.SetToNotePage(deskImg);
                     Document.InsertPage(0, page);
                     // InsertPage does not move the active page. NextPage steps onto the page just
                     // inserted, and the ActivePage notification updates the buttons.
@@ -573,9 +573,9 @@ namespace SylaTra
                     bool docShown = DocWindow.IsVisible;
                     Hide();
                     DocWindow.Hide();
-                    ImageSource DeskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
+                    ImageSource deskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
                     page = new SylaTraPage();
-                    page.SetToNotePage(DeskImg);
+                    page.SetToNotePage(deskImg);
                     Document.InsertPage(index, page);
                     Document.NextPage();
                     if (docShown)
@@ -610,16 +610,16 @@ namespace SylaTra
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
                     PenColorPicker.SelectedColor = Document.InkPencilAttri.InkColor;
-                    var colorMeF = Document.InkPencilAttri.InkColor;
+                    var pencilColor = Document.InkPencilAttri.InkColor;
                     // The strip above the alpha slider shows the colour fading from full opacity
                     // at the left edge to fully transparent at the right. The same strip is
                     // rebuilt in each case below and in the colour handlers.
-                    LinearGradientBrush lr3F = new LinearGradientBrush();
-                    lr3F.StartPoint = new Point(0, 0.5);
-                    lr3F.EndPoint = new Point(1, 0.5);
-                    lr3F.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMeF, 255), 0.0));
-                    lr3F.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMeF, 0), 1));
-                    RectAlpha1.Fill = lr3F;
+                    LinearGradientBrush pencilGradient = new LinearGradientBrush();
+                    pencilGradient.StartPoint = new Point(0, 0.5);
+                    pencilGradient.EndPoint = new Point(1, 0.5);
+                    pencilGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(pencilColor, 255), 0.0));
+                    pencilGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(pencilColor, 0), 1));
+                    RectAlpha1.Fill = pencilGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
                     SliderPenAlpha.Value = Document.InkPencilAttri.InkColor.A;
@@ -642,13 +642,13 @@ namespace SylaTra
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
                     PenColorPicker.SelectedColor = Document.InkPenAttri.InkColor;
-                    var colorMe = Document.InkPenAttri.InkColor;
-                    LinearGradientBrush lr3 = new LinearGradientBrush();
-                    lr3.StartPoint = new Point(0, 0.5);
-                    lr3.EndPoint = new Point(1, 0.5);
-                    lr3.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe, 255), 0.0));
-                    lr3.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe, 0), 1));
-                    RectAlpha1.Fill = lr3;
+                    var penColor = Document.InkPenAttri.InkColor;
+                    LinearGradientBrush penGradient = new LinearGradientBrush();
+                    penGradient.StartPoint = new Point(0, 0.5);
+                    penGradient.EndPoint = new Point(1, 0.5);
+                    penGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(penColor, 255), 0.0));
+                    penGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(penColor, 0), 1));
+                    RectAlpha1.Fill = penGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
                     SliderPenAlpha.Value = Document.InkPenAttri.InkColor.A;
@@ -668,13 +668,13 @@ namespace SylaTra
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
                     PenColorPicker.SelectedColor = Document.InkWritingBrushAttri.InkColor;
-                    var colorMe1 = Document.InkWritingBrushAttri.InkColor;
-                    LinearGradientBrush lr1 = new LinearGradientBrush();
-                    lr1.StartPoint = new Point(0, 0.5);
-                    lr1.EndPoint = new Point(1, 0.5);
-                    lr1.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe1, 255), 0.0));
-                    lr1.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe1, 0), 1));
-                    RectAlpha1.Fill = lr1;
+                    var writingBrushColor = Document.InkWritingBrushAttri.InkColor;
+                    LinearGradientBrush writingBrushGradient = new LinearGradientBrush();
+                    writingBrushGradient.StartPoint = new Point(0, 0.5);
+                    writingBrushGradient.EndPoint = new Point(1, 0.5);
+                    writingBrushGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(writingBrushColor, 255), 0.0));
+                    writingBrushGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(writingBrushColor, 0), 1));
+                    RectAlpha1.Fill = writingBrushGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
                     SliderPenAlpha.Value = Document.InkWritingBrushAttri.InkColor.A;
@@ -694,13 +694,13 @@ namespace SylaTra
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
                     PenColorPicker.SelectedColor = Document.InkHighlighterAttri.InkColor;
-                    var colorMe2 = Document.InkHighlighterAttri.InkColor;
-                    LinearGradientBrush lr2 = new LinearGradientBrush();
-                    lr2.StartPoint = new Point(0, 0.5);
-                    lr2.EndPoint = new Point(1, 0.5);
-                    lr2.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe2, 255), 0.0));
-                    lr2.GradientStops.Add(new GradientStop(GetColorOfNewA(colorMe2, 0), 1));
-                    RectAlpha1.Fill = lr2;
+                    var highlighterColor = Document.InkHighlighterAttri.InkColor;
+                    LinearGradientBrush highlighterGradient = new LinearGradientBrush();
+                    highlighterGradient.StartPoint = new Point(0, 0.5);
+                    highlighterGradient.EndPoint = new Point(1, 0.5);
+                    highlighterGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(highlighterColor, 255), 0.0));
+                    highlighterGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(highlighterColor, 0), 1));
+                    RectAlpha1.Fill = highlighterGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
                     SliderPenAlpha.Value = Document.InkHighlighterAttri.InkColor.A;
@@ -717,29 +717,29 @@ namespace SylaTra
                 case DocEditMode.Mode15:
                     PenColorPane.Visibility = Visibility.Visible;
                     PenColorPane.IsEnabled = true;
-                    Color genC = Colors.Black;
-                    byte genA = 0;
+                    Color fillColor = Colors.Black;
+                    byte fillAlpha = 0;
                     // Colour and alpha are split here: the picker gets the fill colour made opaque
                     // and the slider gets its alpha. With no solid fill brush, they show opaque
                     // black and alpha 0.
                     if (Document.ShapeFillBrush != null && Document.ShapeFillBrush is SolidColorBrush)
                     {
-                        SolidColorBrush br = (SolidColorBrush)Document.ShapeFillBrush;
-                        genC = new Color() { R = br.Color.R, G = br.Color.G, B = br.Color.B, A = 255 };
-                        genA = br.Color.A;
+                        SolidColorBrush fillBrush = (SolidColorBrush)Document.ShapeFillBrush;
+                        fillColor = new Color() { R = fillBrush.Color.R, G = fillBrush.Color.G, B = fillBrush.Color.B, A = 255 };
+                        fillAlpha = fillBrush.Color.A;
                     }
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
-                    PenColorPicker.SelectedColor = genC;
-                    LinearGradientBrush lr5 = new LinearGradientBrush();
-                    lr5.StartPoint = new Point(0, 0.5);
-                    lr5.EndPoint = new Point(1, 0.5);
-                    lr5.GradientStops.Add(new GradientStop(GetColorOfNewA(genC, 255), 0.0));
-                    lr5.GradientStops.Add(new GradientStop(GetColorOfNewA(genC, 0), 1));
-                    RectAlpha1.Fill = lr5;
+                    PenColorPicker.SelectedColor = fillColor;
+                    LinearGradientBrush fillGradient = new LinearGradientBrush();
+                    fillGradient.StartPoint = new Point(0, 0.5);
+                    fillGradient.EndPoint = new Point(1, 0.5);
+                    fillGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(fillColor, 255), 0.0));
+                    fillGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(fillColor, 0), 1));
+                    RectAlpha1.Fill = fillGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
-                    SliderPenAlpha.Value = genA;
+                    SliderPenAlpha.Value = fillAlpha;
                     PropertyPane4.Visibility = Visibility.Hidden;
                     PropertyPane5.Visibility = Visibility.Hidden;
                     PropertyPane6.Visibility = Visibility.Hidden;
@@ -748,28 +748,27 @@ namespace SylaTra
                 case DocEditMode.Mode30:
                     PenColorPane.Visibility = Visibility.Hidden;
                     PenColorPane.IsEnabled = true;
-                    var TextC7 = Colors.Black;
-                    byte TextA7 = 0;
+                    var textFillColor = Colors.Black;
+                    byte textFillAlpha = 0;
                     if (Document.ShapeFillBrush != null && Document.ShapeFillBrush is SolidColorBrush)
                     {
-                        SolidColorBrush br1 = (SolidColorBrush)Document.ShapeFillBrush;
-                        TextC7 = new Color() { R = br1.Color.R, G = br1.Color.G, B = br1.Color.B, A = 255 };
-                        var A = br1.Color.A;
-                        TextA7 = A;
+                        SolidColorBrush fillBrush = (SolidColorBrush)Document.ShapeFillBrush;
+                        textFillColor = new Color() { R = fillBrush.Color.R, G = fillBrush.Color.G, B = fillBrush.Color.B, A = 255 };
+                        textFillAlpha = fillBrush.Color.A;
                     }
                     PenColorPicker.Visibility = Visibility.Hidden;
                     PenColorPicker.IsEnabled = true;
-                    PenColorPicker.SelectedColor = TextC7;
-                    LinearGradientBrush brText7 = new LinearGradientBrush();
-                    brText7.StartPoint = new Point(0, 0.5);
-                    brText7.EndPoint = new Point(1, 0.5);
-                    brText7.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC7, 255), 0.0));
-                    brText7.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC7, 0), 1));
-                    RectAlpha1.Fill = brText7;
+                    PenColorPicker.SelectedColor = textFillColor;
+                    LinearGradientBrush textFillGradient = new LinearGradientBrush();
+                    textFillGradient.StartPoint = new Point(0, 0.5);
+                    textFillGradient.EndPoint = new Point(1, 0.5);
+                    textFillGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(textFillColor, 255), 0.0));
+                    textFillGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(textFillColor, 0), 1));
+                    RectAlpha1.Fill = textFillGradient;
                     // In text mode the panes are filled but hidden.
                     PropertyPane3.Visibility = Visibility.Hidden;
                     PropertyPane3.IsEnabled = true;
-                    SliderPenAlpha.Value = TextA7;
+                    SliderPenAlpha.Value = textFillAlpha;
                     PropertyPane4.Visibility = Visibility.Hidden;
                     PropertyPane5.Visibility = Visibility.Hidden;
                     PropertyPane6.Visibility = Visibility.Hidden;
@@ -778,28 +777,28 @@ namespace SylaTra
                 case DocEditMode.Mode50:
                     PenColorPane.Visibility = Visibility.Visible;
                     PenColorPane.IsEnabled = true;
-                    Color TextC5 = Colors.Black;
-                    byte TextA5 = 255;
+                    Color strokeColor = Colors.Black;
+                    byte strokeAlpha = 255;
                     // Stroke alpha defaults to 255 when there is no solid stroke brush, unlike the
                     // fill case above.
                     if (Document.ShapeStrokeBrush != null && Document.ShapeStrokeBrush is SolidColorBrush)
                     {
-                        SolidColorBrush br1 = (SolidColorBrush)Document.ShapeStrokeBrush;
-                        TextC5 = new Color() { R = br1.Color.R, G = br1.Color.G, B = br1.Color.B, A = 255 };
-                        TextA5 = br1.Color.A;
+                        SolidColorBrush strokeBrush = (SolidColorBrush)Document.ShapeStrokeBrush;
+                        strokeColor = new Color() { R = strokeBrush.Color.R, G = strokeBrush.Color.G, B = strokeBrush.Color.B, A = 255 };
+                        strokeAlpha = strokeBrush.Color.A;
                     }
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
-                    PenColorPicker.SelectedColor = TextC5;
-                    LinearGradientBrush brText5 = new LinearGradientBrush();
-                    brText5.StartPoint = new Point(0, 0.5);
-                    brText5.EndPoint = new Point(1, 0.5);
-                    brText5.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC5, 255), 0.0));
-                    brText5.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC5, 0), 1));
-                    RectAlpha1.Fill = brText5;
+                    PenColorPicker.SelectedColor = strokeColor;
+                    LinearGradientBrush strokeGradient = new LinearGradientBrush();
+                    strokeGradient.StartPoint = new Point(0, 0.5);
+                    strokeGradient.EndPoint = new Point(1, 0.5);
+                    strokeGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(strokeColor, 255), 0.0));
+                    strokeGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(strokeColor, 0), 1));
+                    RectAlpha1.Fill = strokeGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
-                    SliderPenAlpha.Value = TextA5;
+                    SliderPenAlpha.Value = strokeAlpha;
                     PropertyPane4.Visibility = Visibility.Hidden;
                     PropertyPane5.Visibility = Visibility.Hidden;
                     PropertyPane6.Visibility = Visibility.Visible;
@@ -821,19 +820,19 @@ namespace SylaTra
                     PenColorPane.Visibility = Visibility.Visible;
                     PenColorPane.IsEnabled = true;
 
-                    var TextC6 = Document.RecognitTextColor;
+                    var textColor = Document.RecognitTextColor;
                     PenColorPicker.Visibility = Visibility.Visible;
                     PenColorPicker.IsEnabled = true;
-                    PenColorPicker.SelectedColor = TextC6;
-                    LinearGradientBrush brText6 = new LinearGradientBrush();
-                    brText6.StartPoint = new Point(0, 0.5);
-                    brText6.EndPoint = new Point(1, 0.5);
-                    brText6.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC6, 255), 0.0));
-                    brText6.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC6, 0), 1));
-                    RectAlpha1.Fill = brText6;
+                    PenColorPicker.SelectedColor = textColor;
+                    LinearGradientBrush textGradient = new LinearGradientBrush();
+                    textGradient.StartPoint = new Point(0, 0.5);
+                    textGradient.EndPoint = new Point(1, 0.5);
+                    textGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(textColor, 255), 0.0));
+                    textGradient.GradientStops.Add(new GradientStop(GetColorOfNewA(textColor, 0), 1));
+                    RectAlpha1.Fill = textGradient;
                     PropertyPane3.Visibility = Visibility.Visible;
                     PropertyPane3.IsEnabled = true;
-                    SliderPenAlpha.Value = TextC6.A;
+                    SliderPenAlpha.Value = textColor.A;
                     PropertyPane4.Visibility = Visibility.Hidden;
                     PropertyPane5.Visibility = Visibility.Hidden;
                     PropertyPane6.Visibility = Visibility.Hidden;
@@ -884,9 +883,9 @@ namespace SylaTra
             if(Document == null)
             {
                 Document = new SylaTraDocument();
-                ImageSource DeskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
+                ImageSource deskImg = BitmapHelper.ToBitmapSource(BitmapHelper.GetScreenSnapshot());
                 SylaTraPage page = new SylaTraPage();
-                page.SetToNotePage(DeskImg);
+                page.SetToNotePage(deskImg);
                 Document.InsertPage(0, page);
                 Document.NextPage();
             }
@@ -974,10 +973,10 @@ namespace SylaTra
                     Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(Document.InkHighlighterAttri.InkColor, alpha));
                     break;
                 case DocEditMode.Mode15:
-                    SolidColorBrush br = (Document.ShapeFillBrush as SolidColorBrush);
-                    if (br != null)
+                    SolidColorBrush fillBrush = (Document.ShapeFillBrush as SolidColorBrush);
+                    if (fillBrush != null)
                     {
-                        Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(br.Color, alpha));
+                        Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(fillBrush.Color, alpha));
                     }
                     else
                     {
@@ -985,10 +984,10 @@ namespace SylaTra
                     }
                     break;
                 case DocEditMode.Mode50:
-                    SolidColorBrush br1 = (Document.ShapeStrokeBrush as SolidColorBrush);
-                    if (br1 != null)
+                    SolidColorBrush strokeBrush = (Document.ShapeStrokeBrush as SolidColorBrush);
+                    if (strokeBrush != null)
                     {
-                        Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(br1.Color, alpha));
+                        Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(strokeBrush.Color, alpha));
                     }
                     else
                     {
@@ -996,8 +995,7 @@ namespace SylaTra
                     }
                     break;
                 case DocEditMode.Mode51:
-                    Color textC5 = Document.RecognitTextColor;
-                    Document.RecognitTextColor = GetColorOfNewA(textC5, alpha);
+                    Document.RecognitTextColor = GetColorOfNewA(Document.RecognitTextColor, alpha);
                     break;
             }
         }
@@ -1315,42 +1313,39 @@ namespace SylaTra
 
                     if (Document != null)
                     {
-                        var TextC = br.Color;
+                        var color = br.Color;
                         switch (Document.EditMode)
                         {
                             case DocEditMode.Mode10:
-                                Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkPencilAttri.InkColor.A));
+                                Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPencilAttri.InkColor.A));
                                 break;
                             case DocEditMode.Mode11:
-                                Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkPenAttri.InkColor.A));
+                                Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPenAttri.InkColor.A));
                                 break;
                             case DocEditMode.Mode12:
-                                Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkWritingBrushAttri.InkColor.A));
+                                Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkWritingBrushAttri.InkColor.A));
                                 break;
                             case DocEditMode.Mode13:
-                                Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkHighlighterAttri.InkColor.A));
+                                Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkHighlighterAttri.InkColor.A));
                                 break;
                             case DocEditMode.Mode15:
-                                byte genA = 255;
+                                byte fillAlpha = 255;
                                 if (Document.ShapeFillBrush is SolidColorBrush)
                                 {
-                                    var tmpC = ((SolidColorBrush)Document.ShapeFillBrush).Color;
-                                    genA = tmpC.A;
+                                    fillAlpha = ((SolidColorBrush)Document.ShapeFillBrush).Color.A;
                                 }
-                                Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(TextC, genA));
+                                Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(color, fillAlpha));
                                 break;
                             case DocEditMode.Mode50:
-                                byte trkA = 255;
+                                byte strokeAlpha = 255;
                                 if (Document.ShapeStrokeBrush is SolidColorBrush)
                                 {
-                                    var tmpC1 = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
-                                    trkA = tmpC1.A;
+                                    strokeAlpha = ((SolidColorBrush)Document.ShapeStrokeBrush).Color.A;
                                 }
-                                Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(TextC, trkA));
+                                Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(color, strokeAlpha));
                                 break;
                             case DocEditMode.Mode51:
-                                var recTextA = Document.RecognitTextColor.A;
-                                Document.RecognitTextColor = GetColorOfNewA(TextC, recTextA);
+                                Document.RecognitTextColor = GetColorOfNewA(color, Document.RecognitTextColor.A);
                                 break;
                         }
                     }
@@ -1375,50 +1370,47 @@ namespace SylaTra
         {
             if (Document != null)
             {
-                var TextC = PenColorPicker.SelectedColor;
+                var color = PenColorPicker.SelectedColor;
                 switch (Document.EditMode)
                 {
                     case DocEditMode.Mode10:
-                        Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkPencilAttri.InkColor.A));
+                        Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPencilAttri.InkColor.A));
                         break;
                     case DocEditMode.Mode11:
-                        Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkPenAttri.InkColor.A));
+                        Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPenAttri.InkColor.A));
                         break;
                     case DocEditMode.Mode12:
-                        Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkWritingBrushAttri.InkColor.A));
+                        Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkWritingBrushAttri.InkColor.A));
                         break;
                     case DocEditMode.Mode13:
-                        Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(TextC, Document.InkHighlighterAttri.InkColor.A));
+                        Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkHighlighterAttri.InkColor.A));
                         break;
                     case DocEditMode.Mode15:
-                        byte genA = 255;
+                        byte fillAlpha = 255;
                         if (Document.ShapeFillBrush is SolidColorBrush)
                         {
-                            var tmpC = ((SolidColorBrush)Document.ShapeFillBrush).Color;
-                            genA = tmpC.A;
+                            fillAlpha = ((SolidColorBrush)Document.ShapeFillBrush).Color.A;
                         }
-                        Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(TextC, genA));
+                        Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(color, fillAlpha));
                         break;
                     case DocEditMode.Mode50:
-                        byte trkA = 255;
+                        byte strokeAlpha = 255;
                         if (Document.ShapeStrokeBrush is SolidColorBrush)
                         {
-                            var tmpC1 = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
-                            trkA = tmpC1.A;
+                            strokeAlpha = ((SolidColorBrush)Document.ShapeStrokeBrush).Color.A;
                         }
-                        Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(TextC, trkA));
+                        Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(color, strokeAlpha));
                         break;
                     case DocEditMode.Mode51:
-                        var recTextA = Document.RecognitTextColor.A;
-                        Document.RecognitTextColor = GetColorOfNewA(TextC, recTextA);
+                        Document.RecognitTextColor = GetColorOfNewA(color, Document.RecognitTextColor.A);
                         break;
                 }
 
                 LinearGradientBrush lr = new LinearGradientBrush();
                 lr.StartPoint = new Point(0, 0.5);
                 lr.EndPoint = new Point(1, 0.5);
-                lr.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC, 255), 0.0));
-                lr.GradientStops.Add(new GradientStop(GetColorOfNewA(TextC, 0), 1));
+                lr.GradientStops.Add(new GradientStop(GetColorOfNewA(color, 255), 0.0));
+                lr.GradientStops.Add(new GradientStop(GetColorOfNewA(color, 0), 1));
                 RectAlpha1.Fill = lr;
             }
         }
@@ -1432,12 +1424,12 @@ namespace SylaTra
         {
             if (Document != null)
             {
-                var fontFf = TextFontCB.SelectedItem as FontFamilyListItem;
-                if (fontFf != null)
+                var fontItem = TextFontCB.SelectedItem as FontFamilyListItem;
+                if (fontItem != null)
                 {
                     // The font is rebuilt from the item's text. With nothing selected, it falls
                     // back to "Global User Interface".
-                    Document.RecognitTextFont = new FontFamily(fontFf.ToString());
+                    Document.RecognitTextFont = new FontFamily(fontItem.ToString());
                 }else
                 {
                     Document.RecognitTextFont = new FontFamily("Global User Interface");
@@ -1483,16 +1475,16 @@ namespace SylaTra
         private void PART_EditableTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             var tb = sender as TextBox;
-            TextChange[] tca = new TextChange[e.Changes.Count];
-            e.Changes.CopyTo(tca, 0);
-            int Offset = tca[0].Offset;
-            if (tca[0].AddedLength > 0) //添加字符的情况
+            TextChange[] changes = new TextChange[e.Changes.Count];
+            e.Changes.CopyTo(changes, 0);
+            int offset = changes[0].Offset;
+            if (changes[0].AddedLength > 0) //添加字符的情况
             {
-                double dd = 0;
-                if (!double.TryParse(tb.Text, out dd))
+                double value = 0;
+                if (!double.TryParse(tb.Text, out value))
                 {
-                    tb.Text = tb.Text.Remove(Offset, tca[0].AddedLength); //去掉刚添加的字符
-                    tb.Select(Offset, 0); //定位插入符的位置
+                    tb.Text = tb.Text.Remove(offset, changes[0].AddedLength); //去掉刚添加的字符
+                    tb.Select(offset, 0); //定位插入符的位置
                 }
             }
         }
@@ -2298,8 +2290,7 @@ namespace SylaTra
             openDlg.FilterIndex = 1;
             openDlg.RestoreDirectory = true;
 
-            System.Windows.Forms.DialogResult myReult = openDlg.ShowDialog();
-            if (myReult != System.Windows.Forms.DialogResult.OK)
+            if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return true;
             }
@@ -2385,8 +2376,8 @@ namespace SylaTra
                 return true;
             }
             
-            var app = AppConfig.GetInstanse();
-            var folder = app.GetOption(OptionEnum.DocPath);
+            var config = AppConfig.GetInstanse();
+            var folder = config.GetOption(OptionEnum.DocPath);
 
             System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
             saveDlg.InitialDirectory = folder;
@@ -2467,14 +2458,14 @@ namespace SylaTra
                 openDlg.Filter = "XPS文档|*.xps";
             if (openDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                var FileName = openDlg.FileName;
+                var fileName = openDlg.FileName;
 
                 try
                 {
-                    var fileExt = System.IO.Path.GetExtension(FileName).ToLower();
+                    var fileExt = System.IO.Path.GetExtension(fileName).ToLower();
                     if (fileExt.Equals(".xps"))
                     {
-                        var xpsPages = LSDocumentConverter.XpsToImages2(FileName);
+                        var xpsPages = LSDocumentConverter.XpsToImages2(fileName);
                         if (xpsPages != null)
                         {
                             var notedoc = new SylaTraDocument();
@@ -2538,7 +2529,7 @@ namespace SylaTra
                                 ImportWindow.ShowDialog();
                             }), null);
                             var xpsFileName = LSDocumentConverter.GetTempXpsFilePath();
-                            var res = LSDocumentConverter.ConvertToXps(FileName, ref xpsFileName);
+                            var res = LSDocumentConverter.ConvertToXps(fileName, ref xpsFileName);
                             if(CancelImportDoc)
                             {
                                 return;
@@ -2837,14 +2828,14 @@ namespace SylaTra
                 return;
             }
             var dataPath = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
-            System.Windows.Forms.OpenFileDialog OpenDlg = new System.Windows.Forms.OpenFileDialog();
-            OpenDlg.InitialDirectory = dataPath;
-            OpenDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
-            OpenDlg.FilterIndex = 1;
-            OpenDlg.RestoreDirectory = true;
-            OpenDlg.Title = "选择文件";
+            System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
+            openDlg.InitialDirectory = dataPath;
+            openDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
+            openDlg.FilterIndex = 1;
+            openDlg.RestoreDirectory = true;
+            openDlg.Title = "选择文件";
 
-            if (OpenDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return;
             }
@@ -2854,14 +2845,14 @@ namespace SylaTra
             w.MsgTB.Text = "正在上传...";
             w.CancelBtn.Visibility = System.Windows.Visibility.Hidden;
             int upRet = 0;
-            bool boo = true;
+            bool uploading = true;
             Thread wk = new Thread(() =>
             {
                 upRet = -1;
                 try
                 {
-                    int ret1 = lcServer.UserUpload(OpenDlg.FileName);
-                    if (ret1 == 0)
+                    int ret = lcServer.UserUpload(openDlg.FileName);
+                    if (ret == 0)
                     {
                         upRet = 0;
                     }
@@ -2874,14 +2865,14 @@ namespace SylaTra
                 {
                     Dispatcher.BeginInvoke(new Action(() => { w.Close(); w = null; }), null);
                 }
-                boo = false;
+                uploading = false;
             });
             wk.Start();
             // The close posted by the worker can only run once this method yields to the
             // dispatcher, which happens inside ShowDialog, so the dialog cannot miss it. If the
-            // upload has already finished, boo is false and the dialog is skipped. The queued
+            // upload has already finished, uploading is false and the dialog is skipped. The queued
             // Close then runs on a window that was never shown.
-            if (boo)
+            if (uploading)
             {
                 w.ShowDialog();
             }
@@ -2896,7 +2887,7 @@ namespace SylaTra
             lcServer.UserDocNode.StartLoadChildren();
         }
 
-        private void DownloadPropress(object sender, System.Net.DownloadProgressChangedEventArgs e)
+        private void DownloadProgress(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
             
         }
@@ -2990,8 +2981,7 @@ namespace SylaTra
                 var br = Document.ActivePage.Background as System.Windows.Media.SolidColorBrush;
                 if (br != null)
                 {
-                    var color = br.Color;
-                    BgColPicker.SelectedColor = color;
+                    BgColPicker.SelectedColor = br.Color;
                 }
             }
 
@@ -3074,7 +3064,7 @@ namespace SylaTra
             cw.ShowDialog();
             if(cw.DialogResult == true)
             {
-                ImageSource Shot = cw.GetScreenshot();
+                ImageSource shot = cw.GetScreenshot();
 
                 // The screenshot is inserted at its captured size, centred on the page.
                 double areaW = DocWindow.PageWidth() * 0.5;
@@ -3083,7 +3073,7 @@ namespace SylaTra
                 double h = cw.AreaBottom - cw.AreaTop;
                 double x = areaW - w * 0.5;
                 double y = areaH - h * 0.5;
-                LSPageObjectImage obj = new LSPageObjectImage(Shot, x, y, w, h);
+                LSPageObjectImage obj = new LSPageObjectImage(shot, x, y, w, h);
                 this.Document.ActivePage.AddObj(obj);
             }
         }
@@ -3233,8 +3223,8 @@ namespace SylaTra
             this.DragMove();
         }
 
-        private bool boo;
-        private LSTool.ScreenPoint spt;
+        private bool isDragging;
+        private LSTool.ScreenPoint dragStartPoint;
         private double windowLeft = -1;
         private double windowTop = -1;
 
@@ -3247,9 +3237,9 @@ namespace SylaTra
             {
                 this.windowLeft = this.Left;
                 this.windowTop = this.Top;
-                this.spt = new LSTool.ScreenPoint();
-                LSTool.GetCursorPos(out this.spt);
-                boo = true;
+                this.dragStartPoint = new LSTool.ScreenPoint();
+                LSTool.GetCursorPos(out this.dragStartPoint);
+                isDragging = true;
                 // Capturing the mouse keeps MouseMove and MouseUp arriving at the border while the
                 // cursor runs ahead of the window during a fast drag.
                 Mouse.Capture(border);
@@ -3260,14 +3250,14 @@ namespace SylaTra
         {
             if (e.ChangedButton == MouseButton.Left && e.ButtonState == MouseButtonState.Released)
             {
-                boo = false;
+                isDragging = false;
                 Mouse.Capture(null);
             }
         }
 
         private void Main_OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed && boo)
+            if (e.LeftButton == MouseButtonState.Pressed && isDragging)
             {
                 LSTool.ScreenPoint screenPoint;
                 screenPoint = new LSTool.ScreenPoint();
@@ -3275,8 +3265,8 @@ namespace SylaTra
                 // The new position is the start position plus the cursor's travel since the press.
                 // Example: window at (625, 933), pressed at (700, 950), cursor now at (720, 900):
                 // Left becomes 645 and Top 883.
-                this.Left = this.windowLeft + (double)(screenPoint.X - this.spt.X);
-                this.Top = this.windowTop + (double)(screenPoint.Y - this.spt.Y);
+                this.Left = this.windowLeft + (screenPoint.X - this.dragStartPoint.X);
+                this.Top = this.windowTop + (screenPoint.Y - this.dragStartPoint.Y);
             }
         }
 
@@ -3284,24 +3274,24 @@ namespace SylaTra
         /// Snaps to the primary screen's edges. Within 10 px of an edge, the window moves 8 px past
         /// it. Example: on a 1920-wide screen with ActualWidth 670, any x above 1240 snaps to 1258.
         /// </summary>
-        private void SetLocation(double xx, double yy)
+        private void SetLocation(double x, double y)
         {
-            if(xx < 10)
+            if(x < 10)
             {
-                xx = -8;
-            }else if(xx > SystemParameters.PrimaryScreenWidth - ActualWidth - 10)
+                x = -8;
+            }else if(x > SystemParameters.PrimaryScreenWidth - ActualWidth - 10)
             {
-                xx = SystemParameters.PrimaryScreenWidth - ActualWidth + 8;
+                x = SystemParameters.PrimaryScreenWidth - ActualWidth + 8;
             }
-            if(yy < 10)
+            if(y < 10)
             {
-                yy = -8;
-            }else if(yy > SystemParameters.PrimaryScreenHeight - ActualHeight - 10)
+                y = -8;
+            }else if(y > SystemParameters.PrimaryScreenHeight - ActualHeight - 10)
             {
-                yy = SystemParameters.PrimaryScreenHeight - ActualHeight + 8f;
+                y = SystemParameters.PrimaryScreenHeight - ActualHeight + 8f;
             }
-            this.Left = xx;
-            this.Top = yy;
+            this.Left = x;
+            this.Top = y;
         }
 
         private void MainForm_Activated(object sender, EventArgs e)
