@@ -451,20 +451,20 @@
               // The default name is 微视频- followed by a 14-digit yyyyMMddHHmmss timestamp.
               String name = "微视频-";
               name += DateTime.Now.ToString("yyyyMMddHHmmss");
-              CaptureRectWindow saveDlg = new CaptureRectWindow();
-              saveDlg.SetFileName(name);
-              saveDlg.ShowDialog();
-              if (saveDlg.DialogResult==null || !(bool)saveDlg.DialogResult)
+              CaptureRectWindow crw = new CaptureRectWindow();
+              crw.SetFileName(name);
+              crw.ShowDialog();
+              if (crw.DialogResult==null || !(bool)crw.DialogResult)
               {
                   return;
               }
-              RecordAreaX = saveDlg.AreaLeft;
-              RecordAreaY = saveDlg.AreaTop;
+              RecordAreaX = crw.AreaLeft;
+              RecordAreaY = crw.AreaTop;
               // The size comes from the dialog's edges. Left 100 and right 740 give a width of
               // 640.
-              RecordAreaW = saveDlg.AreaRight - saveDlg.AreaLeft;
-              RecordAreaH = saveDlg.AreaBottom - saveDlg.AreaTop;
-              name = saveDlg.GetFileName();
+              RecordAreaW = crw.AreaRight - crw.AreaLeft;
+              RecordAreaH = crw.AreaBottom - crw.AreaTop;
+              name = crw.GetFileName();
               AppConfig pref = AppConfig.GetInstanse();
               String savePath = pref.GetOption(OptionEnum.VideoPath);
               String ext = pref.GetOption(OptionEnum.VideoExt);
@@ -779,24 +779,24 @@
             Top = (SystemParameters.FullPrimaryScreenHeight - WindowHeiB) / 2;
 
             // 初始化界笔画宽度CombBox
-            double[] temp = { 1, 2, 4, 8, 12 };
+            double[] penSizes = { 1, 2, 4, 8, 12 };
             // The items are boxed doubles. LineThicknessCB_SelectionChanged casts them back to
             // double, and UpdateUI selects by value, so only these five widths can appear as
             // selected.
-            LineThicknessCB.ItemsSource = temp;
+            LineThicknessCB.ItemsSource = penSizes;
 
             // 初始化界笔画风格CombBox
-            DoubleCollection[] lineStyleTemp = new DoubleCollection[5];
+            DoubleCollection[] strokeDashes = new DoubleCollection[5];
             // Dash and gap lengths are in multiples of the stroke thickness. {1,0} has no gap, so
             // it draws solid. A DoubleCollection compares by reference, so UpdateUI can select a
             // pattern only when Document holds one of these very instances. A null dash array maps
             // to index 0.
-            lineStyleTemp[0] = new DoubleCollection(new double[2] { 1, 0 });
-            lineStyleTemp[1] = new DoubleCollection(new double[2] { 1, 1 });
-            lineStyleTemp[2] = new DoubleCollection(new double[2] { 4, 4 });
-            lineStyleTemp[3] = new DoubleCollection(new double[4] { 4, 2, 1, 2 });
-            lineStyleTemp[4] = new DoubleCollection(new double[6] { 4, 2, 1, 2, 1, 2 });
-            LineStyleCB.ItemsSource = lineStyleTemp;
+            strokeDashes[0] = new DoubleCollection(new double[2] { 1, 0 });
+            strokeDashes[1] = new DoubleCollection(new double[2] { 1, 1 });
+            strokeDashes[2] = new DoubleCollection(new double[2] { 4, 4 });
+            strokeDashes[3] = new DoubleCollection(new double[4] { 4, 2, 1, 2 });
+            strokeDashes[4] = new DoubleCollection(new double[6] { 4, 2, 1, 2, 1, 2 });
+            LineStyleCB.ItemsSource = strokeDashes;
 
             // 初始化文字面板
             int[] fontSizeValues = { 10, 12, 14, 16, 18, 20, 24, 28, 32, 40, 48, 56, 72, 88, 100 };
@@ -1114,20 +1114,20 @@
                   // The slider range is 1 to 20, from the XAML. The attribute object is replaced
                   // through CreateWithNewThickness, not changed in place. Modes other than the
                   // four pens ignore width.
-                  double d = this.SliderPenWidth.Value;
+                  double thickness = this.SliderPenWidth.Value;
                   switch (Document.EditMode)
                   {
                       case DocEditMode.Mode10:
-                          Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewThickness(d);
+                          Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewThickness(thickness);
                           break;
                       case DocEditMode.Mode11:
-                          Document.InkPenAttri = Document.InkPenAttri.CreateWithNewThickness(d);
+                          Document.InkPenAttri = Document.InkPenAttri.CreateWithNewThickness(thickness);
                           break;
                       case DocEditMode.Mode12:
-                          Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewThickness(d);
+                          Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewThickness(thickness);
                           break;
                       case DocEditMode.Mode13:
-                          Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewThickness(d);
+                          Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewThickness(thickness);
                           break;
                       default:
                           break;
@@ -1171,10 +1171,10 @@
                       case SylaTra.DocEditMode.Mode15:
                           {
                               // A fill that is not solid is replaced by black at the new alpha.
-                              SolidColorBrush tmpScb = Document.ShapeFillBrush as SolidColorBrush;
-                              if (tmpScb != null)
+                              SolidColorBrush fillBrush = Document.ShapeFillBrush as SolidColorBrush;
+                              if (fillBrush != null)
                               {
-                                  Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(tmpScb.Color, alpha));
+                                  Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(fillBrush.Color, alpha));
                               }
                               else
                               {
@@ -1184,10 +1184,10 @@
                           }
                       case SylaTra.DocEditMode.Mode50:
                           {
-                              SolidColorBrush tmpScb = Document.ShapeStrokeBrush as SolidColorBrush;
-                              if (tmpScb != null)
+                              SolidColorBrush strokeBrush = Document.ShapeStrokeBrush as SolidColorBrush;
+                              if (strokeBrush != null)
                               {
-                                  Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(tmpScb.Color, alpha));
+                                  Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(strokeBrush.Color, alpha));
                               }
                               else
                               {
@@ -1197,8 +1197,7 @@
                           }
                       case SylaTra.DocEditMode.Mode51:
                           {
-                              System.Windows.Media.Color tmpc = Document.RecognitTextColor;
-                              Document.RecognitTextColor = GetColorOfNewA(tmpc, alpha);
+                              Document.RecognitTextColor = GetColorOfNewA(Document.RecognitTextColor, alpha);
                               break;
                           }
                   }
@@ -1517,18 +1516,18 @@
           {
               // The colour comes from the clicked swatch's Background. Each branch keeps the
               // current alpha, so with a pen at alpha 128, clicking Red gives #80FF0000.
-              SolidColorBrush pencilColor = null;
+              SolidColorBrush br = null;
               System.Windows.Controls.Button btn = sender as System.Windows.Controls.Button;
               if (btn != null)
               {
-                  pencilColor = btn.Background as SolidColorBrush;
+                  br = btn.Background as SolidColorBrush;
               }
-              if (pencilColor != null)
+              if (br != null)
               {
-                  PenColorPicker.SelectedColor = pencilColor.Color;
+                  PenColorPicker.SelectedColor = br.Color;
                   if (Document != null)
                   {
-                      System.Windows.Media.Color c = pencilColor.Color;
+                      System.Windows.Media.Color color = br.Color;
                       switch (Document.EditMode)
                       {
                           case SylaTra.DocEditMode.Mode14:
@@ -1537,52 +1536,49 @@
                               }
                           case SylaTra.DocEditMode.Mode10:
                               {
-                                  Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkPencilAttri.InkColor.A));
+                                  Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPencilAttri.InkColor.A));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode11:
                               {
-                                  Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkPenAttri.InkColor.A));
+                                  Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPenAttri.InkColor.A));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode12:
                               {
-                                  Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkWritingBrushAttri.InkColor.A));
+                                  Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkWritingBrushAttri.InkColor.A));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode13:
                               {
-                                  Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkHighlighterAttri.InkColor.A));
+                                  Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkHighlighterAttri.InkColor.A));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode15:
                               {
                                   // A fill that is not solid has no alpha to keep, so the new fill
                                   // is opaque.
-                                  byte a = 255;
+                                  byte fillAlpha = 255;
                                   if (Document.ShapeFillBrush is SolidColorBrush)
                                   {
-                                      System.Windows.Media.Color tmpc = ((SolidColorBrush)Document.ShapeFillBrush).Color;
-                                      a = tmpc.A;
+                                      fillAlpha = ((SolidColorBrush)Document.ShapeFillBrush).Color.A;
                                   }
-                                  Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(c, a));
+                                  Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(color, fillAlpha));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode50:
                               {
-                                  byte a = 255;
+                                  byte strokeAlpha = 255;
                                   if (Document.ShapeStrokeBrush is SolidColorBrush)
                                   {
-                                      System.Windows.Media.Color tmpc = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
-                                      a = tmpc.A;
+                                      strokeAlpha = ((SolidColorBrush)Document.ShapeStrokeBrush).Color.A;
                                   }
-                                  Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(c, a));
+                                  Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(color, strokeAlpha));
                                   break;
                               }
                           case SylaTra.DocEditMode.Mode51:
                               {
-                                  byte a = Document.RecognitTextColor.A;
-                                  Document.RecognitTextColor = GetColorOfNewA(c, a);
+                                  Document.RecognitTextColor = GetColorOfNewA(color, Document.RecognitTextColor.A);
                                   break;
                               }
                       }
@@ -1592,8 +1588,8 @@
                   LinearGradientBrush linearBrush = new LinearGradientBrush();
                   linearBrush.StartPoint = new System.Windows.Point(0, 0.5);
                   linearBrush.EndPoint = new System.Windows.Point(1, .5);
-                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(pencilColor.Color, 255), 0.0));
-                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(pencilColor.Color, 0), 1.0)); ;
+                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(br.Color, 255), 0.0));
+                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(br.Color, 0), 1.0));
                   RectAlpha1.Fill = linearBrush;
               }
               e.Handled = true;
@@ -1606,56 +1602,53 @@
           {
               if (Document != null)
               {
-                  System.Windows.Media.Color c = this.PenColorPicker.SelectedColor;
+                  System.Windows.Media.Color color = this.PenColorPicker.SelectedColor;
 
                   switch (Document.EditMode)
                   {
                       case SylaTra.DocEditMode.Mode10:
                             {
-                                Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkPencilAttri.InkColor.A));
+                                Document.InkPencilAttri = Document.InkPencilAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPencilAttri.InkColor.A));
                                 break;
                              }
                       case SylaTra.DocEditMode.Mode11:
                             {
-                                Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkPenAttri.InkColor.A));
+                                Document.InkPenAttri = Document.InkPenAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkPenAttri.InkColor.A));
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode12:
                             {
-                                Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkWritingBrushAttri.InkColor.A));
+                                Document.InkWritingBrushAttri = Document.InkWritingBrushAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkWritingBrushAttri.InkColor.A));
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode13:
                             {
-                                Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(c, Document.InkHighlighterAttri.InkColor.A));
+                                Document.InkHighlighterAttri = Document.InkHighlighterAttri.CreateWithNewColor(GetColorOfNewA(color, Document.InkHighlighterAttri.InkColor.A));
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode15:
                             {
-                                byte a = 255;
+                                byte fillAlpha = 255;
                                 if (Document.ShapeFillBrush is SolidColorBrush)
                                 {
-                                    System.Windows.Media.Color tmpc = ((SolidColorBrush)Document.ShapeFillBrush).Color;
-                                    a = tmpc.A;
+                                    fillAlpha = ((SolidColorBrush)Document.ShapeFillBrush).Color.A;
                                 }
-                                Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(c, a));
+                                Document.ShapeFillBrush = new SolidColorBrush(GetColorOfNewA(color, fillAlpha));
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode50:
                             {
-                                byte a = 255;
+                                byte strokeAlpha = 255;
                                 if (Document.ShapeStrokeBrush is SolidColorBrush)
                                 {
-                                    System.Windows.Media.Color tmpc = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
-                                    a = tmpc.A;
+                                    strokeAlpha = ((SolidColorBrush)Document.ShapeStrokeBrush).Color.A;
                                 }
-                                Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(c, a));
+                                Document.ShapeStrokeBrush = new SolidColorBrush(GetColorOfNewA(color, strokeAlpha));
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode51:
                             {
-                                byte a = Document.RecognitTextColor.A;
-                                Document.RecognitTextColor = GetColorOfNewA(c, a);
+                                Document.RecognitTextColor = GetColorOfNewA(color, Document.RecognitTextColor.A);
                                 break;
                             }
                       case SylaTra.DocEditMode.Mode14:
@@ -1668,8 +1661,8 @@
                   LinearGradientBrush linearBrush = new LinearGradientBrush();
                   linearBrush.StartPoint = new System.Windows.Point(0, 0.5);
                   linearBrush.EndPoint = new System.Windows.Point(1, .5);
-                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(c, 255), 0.0));
-                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(c, 0), 1.0)); ;
+                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(color, 255), 0.0));
+                  linearBrush.GradientStops.Add(new GradientStop(GetColorOfNewA(color, 0), 1.0));
                   RectAlpha1.Fill = linearBrush;
               }
           }
@@ -1733,19 +1726,19 @@
           private void PART_EditableTextBox_TextChanged(object sender, TextChangedEventArgs e)
           {
               System.Windows.Controls.TextBox txt = sender as System.Windows.Controls.TextBox;
-              TextChange[] tc = new TextChange[e.Changes.Count];
-              e.Changes.CopyTo(tc, 0);
+              TextChange[] changes = new TextChange[e.Changes.Count];
+              e.Changes.CopyTo(changes, 0);
 
-              int offset = tc[0].Offset;
-              if (tc[0].AddedLength > 0)
+              int offset = changes[0].Offset;
+              if (changes[0].AddedLength > 0)
               {
                   // user is inserting new chars to text box
-                  double val = 0;
-                  if (!double.TryParse(txt.Text, out val))
+                  double value = 0;
+                  if (!double.TryParse(txt.Text, out value))
                   {
                       // Assigning Text raises TextChanged again, but only with a removal.
                       // AddedLength is then 0, so the handler does not act again.
-                      txt.Text = txt.Text.Remove(offset, tc[0].AddedLength);
+                      txt.Text = txt.Text.Remove(offset, changes[0].AddedLength);
                       txt.Select(offset, 0);
                   }
               }
@@ -2004,7 +1997,6 @@
                   SelectFileDlg.RestoreDirectory = false;
                   SelectFileDlg.Title = "选择文件";
               }
-              String FilePath;
               SelectFileDlg.FileName = null;
               SelectFileDlg.Filter = filter;
               if (SelectFileDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -2014,8 +2006,7 @@
 
               try
               {
-                  FilePath = SelectFileDlg.FileName;
-                  return FilePath;
+                  return SelectFileDlg.FileName;
               }
               catch (Exception err)
               {
@@ -2254,16 +2245,16 @@
               Document.RemoveActivePage();
           }
 
-          private void AddPage(SylaTraPageType type, int i, object param)
+          private void AddPage(SylaTraPageType type, int index, object param)
           {
               if (Document == null)
               {
                   return;
               }
               // An index past the end inserts at the end. Index 5 in a 3-page document becomes 3.
-              if (i > Document.PageCount)
+              if (index > Document.PageCount)
               {
-                  i = Document.PageCount;
+                  index = Document.PageCount;
               }
 
               switch (type)
@@ -2273,7 +2264,7 @@
                       SylaTraPage page = new SylaTraPage();
                       page.SetToBoardPage();
 
-                      Document.InsertPage(i, page);
+                      Document.InsertPage(index, page);
                       break;
                   }
                   case SylaTraPageType.NotePage:
@@ -2290,7 +2281,7 @@
 
                       SylaTraPage page = new SylaTraPage();
                       page.SetToNotePage(bitmapSource);
-                      Document.InsertPage(i, page);
+                      Document.InsertPage(index, page);
                       break;
                   }
               }
@@ -2310,8 +2301,8 @@
 
             private double windowLeft = -1;
             private double windowTop = -1;
-            LSTool.ScreenPoint spt;
-            private bool boo = false;
+            LSTool.ScreenPoint dragStartPoint;
+            private bool isDragging = false;
             /// <summary>
             /// Records the window position and the cursor's screen position at the press. Capturing
             /// the mouse on border keeps moves arriving after the cursor leaves the window.
@@ -2323,10 +2314,10 @@
                 {
                     windowLeft = Left;
                     windowTop = Top;
-                    spt = new LSTool.ScreenPoint();
-                    LSTool.GetCursorPos(out spt);
+                    dragStartPoint = new LSTool.ScreenPoint();
+                    LSTool.GetCursorPos(out dragStartPoint);
 
-                    boo = true;
+                    isDragging = true;
                     Mouse.Capture(border);
                 }
             }
@@ -2335,31 +2326,31 @@
             {
                 if (e.ChangedButton == MouseButton.Left && e.ButtonState == MouseButtonState.Released)
                 {
-                    boo = false;
+                    isDragging = false;
                     Mouse.Capture(null);
                 }
             }
 
             private void Main_OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
             {
-                if (e.LeftButton == MouseButtonState.Pressed && boo)
+                if (e.LeftButton == MouseButtonState.Pressed && isDragging)
                 {
-                    LSTool.ScreenPoint cpt = new LSTool.ScreenPoint();
-                    LSTool.GetCursorPos(out cpt);
+                    LSTool.ScreenPoint screenPoint = new LSTool.ScreenPoint();
+                    LSTool.GetCursorPos(out screenPoint);
                     // Dragging to within 2 px of a primary screen edge turns the toolbar into the
                     // float window at the cursor.
-                    if (cpt.X <= 2 || cpt.Y <= 2 || cpt.X >= (SystemParameters.PrimaryScreenWidth - 2) || cpt.Y >= (SystemParameters.PrimaryScreenHeight - 2))
+                    if (screenPoint.X <= 2 || screenPoint.Y <= 2 || screenPoint.X >= (SystemParameters.PrimaryScreenWidth - 2) || screenPoint.Y >= (SystemParameters.PrimaryScreenHeight - 2))
                     {
                         IsMinimize = true;
-                        SylaTraFloatWindow.GetInstance().SetLocation(cpt.X, cpt.Y);
+                        SylaTraFloatWindow.GetInstance().SetLocation(screenPoint.X, screenPoint.Y);
                         return;
                     }
 
                     // The move is taken from screen cursor deltas, because window-relative
                     // coordinates shift as the window moves. Window at (100,200), press at
                     // (150,210), cursor now at (170,260) gives (120,250).
-                    double x = windowLeft + cpt.X - spt.X;
-                    double y = windowTop + cpt.Y - spt.Y;
+                    double x = windowLeft + screenPoint.X - dragStartPoint.X;
+                    double y = windowTop + screenPoint.Y - dragStartPoint.Y;
                     Left = x;
                     Top = y;
                 }
@@ -2370,26 +2361,26 @@
             /// Within 10 px of an edge, the window snaps to 8 px past it. With a 240 px wide window
             /// on a 1920 px screen, x = 5 becomes -8 and x = 1675 becomes 1688.
             /// </summary>
-            private void SetLocation(double xx, double yy)
+            private void SetLocation(double x, double y)
             {
-                if (xx < 10)
+                if (x < 10)
                 {
-                    xx = -8;
+                    x = -8;
                 }
-                else if (xx > SystemParameters.PrimaryScreenWidth - this.ActualWidth - 10)
+                else if (x > SystemParameters.PrimaryScreenWidth - this.ActualWidth - 10)
                 {
-                    xx = SystemParameters.PrimaryScreenWidth - this.ActualWidth + 8;
+                    x = SystemParameters.PrimaryScreenWidth - this.ActualWidth + 8;
                 }
-                if (yy < 10)
+                if (y < 10)
                 {
-                    yy = -8;
+                    y = -8;
                 }
-                else if (yy > SystemParameters.PrimaryScreenHeight - this.ActualHeight - 10)
+                else if (y > SystemParameters.PrimaryScreenHeight - this.ActualHeight - 10)
                 {
-                    yy = SystemParameters.PrimaryScreenHeight - this.ActualHeight + 8;
+                    y = SystemParameters.PrimaryScreenHeight - this.ActualHeight + 8;
                 }
-                this.Left = xx;
-                this.Top = yy;
+                this.Left = x;
+                this.Top = y;
             }
             #endregion
         
@@ -2463,13 +2454,13 @@
                 AppConfig pref = AppConfig.GetInstanse();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
-                System.Windows.Forms.OpenFileDialog OpenDlg = new System.Windows.Forms.OpenFileDialog();
-                OpenDlg.InitialDirectory = docPath;
-                OpenDlg.Filter = "白板文件 (*.lsn)|*.lsn|" +
+                System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
+                openDlg.InitialDirectory = docPath;
+                openDlg.Filter = "白板文件 (*.lsn)|*.lsn|" +
                     "PowerPoint文稿 (*.ppt;*.pptx;*.pot;*.pps)|*.ppt;*.pptx;*.pot|Word文档 (*.doc;*.docx;*.dot)|*.doc;*.docx;*.dot;";
-                OpenDlg.FilterIndex = 1;
-                OpenDlg.RestoreDirectory = true;
-                if (OpenDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                openDlg.FilterIndex = 1;
+                openDlg.RestoreDirectory = true;
+                if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return true;
                 }
@@ -2479,15 +2470,15 @@
                     // The branch follows the filter the user chose, not the file extension. Index
                     // 1 loads a note file. Any other filter opens the file in its associated
                     // program and leaves the current document as it is.
-                    if (OpenDlg.FilterIndex == 1)
+                    if (openDlg.FilterIndex == 1)
                     {
                         try
                         {
-                            using (Stream file = OpenDlg.OpenFile())
+                            using (Stream file = openDlg.OpenFile())
                             {
                                 Document = new SylaTraDocument(file);
                             }
-                            _docFilePath = OpenDlg.FileName;
+                            _docFilePath = openDlg.FileName;
                             // IsSaved is set after the swap, so the freshly loaded document counts
                             // as saved.
                             IsSaved = true;
@@ -2502,7 +2493,7 @@
                     {
                         try
                         {
-                            Process.Start(OpenDlg.FileName);
+                            Process.Start(openDlg.FileName);
                             return true;
                         }
                         catch (Exception ex)
@@ -2562,30 +2553,30 @@
                 AppConfig pref = AppConfig.GetInstanse();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
-                System.Windows.Forms.SaveFileDialog SaveDlg = new System.Windows.Forms.SaveFileDialog();
-                SaveDlg.InitialDirectory = docPath;
-                SaveDlg.FileName = "未命名";
-                SaveDlg.AddExtension = true;
-                SaveDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
-                SaveDlg.FilterIndex = 1;
-                SaveDlg.RestoreDirectory = true;
-                SaveDlg.AddExtension = true;
+                System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
+                saveDlg.InitialDirectory = docPath;
+                saveDlg.FileName = "未命名";
+                saveDlg.AddExtension = true;
+                saveDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
+                saveDlg.FilterIndex = 1;
+                saveDlg.RestoreDirectory = true;
+                saveDlg.AddExtension = true;
                 // A cancelled dialog returns true, so no failure message appears. IsSaved stays
                 // false, and callers about to close or replace the document check it.
-                if (SaveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (saveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return true;
                 }
 
                 try
                 {
-                    using (Stream file = SaveDlg.OpenFile())
+                    using (Stream file = saveDlg.OpenFile())
                     {
                         if (!Document.SaveDocument(file))
                             return false;
                     }
                     // The path is taken only after a successful write.
-                    _docFilePath = SaveDlg.FileName;
+                    _docFilePath = saveDlg.FileName;
                     IsSaved = true;
                     return true;
                 }
@@ -2631,25 +2622,25 @@
             }
             private void OnImportDocument(Object sender, RoutedEventArgs e)
             {
-                System.Windows.Forms.OpenFileDialog OpenDlg = new System.Windows.Forms.OpenFileDialog();
-                OpenDlg.Title = "选择需要注解的文档";
-                OpenDlg.CheckFileExists = true;
-                OpenDlg.Filter = "Office文档,XPS文档|*.doc;*.docx;*.ppt;*.pptx;*.xls;*.xlsx;*.xps";
+                System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
+                openDlg.Title = "选择需要注解的文档";
+                openDlg.CheckFileExists = true;
+                openDlg.Filter = "Office文档,XPS文档|*.doc;*.docx;*.ppt;*.pptx;*.xls;*.xlsx;*.xps";
                 
-                if (OpenDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (openDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    String FileName = OpenDlg.FileName;
+                    String fileName = openDlg.FileName;
 
                     try
                     {
                         // The extension is lowercased, so ".XPS" also takes the XPS path.
-                        String extName = System.IO.Path.GetExtension(FileName).ToLower();
+                        String extName = System.IO.Path.GetExtension(fileName).ToLower();
 
                         // XPS files are turned into images on the UI thread. Office files go
                         // through a worker thread and a temporary XPS file first.
                         if (extName.Equals(".xps"))
                         {
-                            String[] imgFiles = LSDocumentConverter.XpsToImages2(FileName);
+                            String[] imgFiles = LSDocumentConverter.XpsToImages2(fileName);
                             if (imgFiles != null)
                             {
                                 SylaTraDocument tempDoc = new SylaTraDocument();
@@ -2729,11 +2720,11 @@
                                     ImportWindow.ShowDialog();
                                 }));
 
-                                // ConvertToXps takes the path by ref, so conFilePath may hold a
+                                // ConvertToXps takes the path by ref, so xpsFilePath may hold a
                                 // different file afterwards. The images are read from whatever
                                 // path it returns.
-                                String conFilePath = LSDocumentConverter.GetTempXpsFilePath();
-                                convertResult = LSDocumentConverter.ConvertToXps(FileName, ref conFilePath);
+                                String xpsFilePath = LSDocumentConverter.GetTempXpsFilePath();
+                                convertResult = LSDocumentConverter.ConvertToXps(fileName, ref xpsFilePath);
 
                                 // If the wait window was closed during the conversion, the result
                                 // is dropped and no pages are added.
@@ -2748,7 +2739,7 @@
                                     this.Dispatcher.BeginInvoke(new Action(() =>
                                     {
                                    
-                                        String[] imgFiles = LSDocumentConverter.XpsToImages2(conFilePath);
+                                        String[] imgFiles = LSDocumentConverter.XpsToImages2(xpsFilePath);
                                         if (imgFiles!=null && imgFiles.Length > 0)
                                         {
                                             if (Document == null)
@@ -2834,17 +2825,17 @@
                 AppConfig pref = AppConfig.GetInstanse();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
-                System.Windows.Forms.SaveFileDialog SaveDlg = new System.Windows.Forms.SaveFileDialog();
-                SaveDlg.InitialDirectory = docPath;
-                SaveDlg.FileName = "未命名";
-                SaveDlg.AddExtension = true;
-                SaveDlg.Filter = "Word文件 (*.doc)|*.doc|" +
+                System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
+                saveDlg.InitialDirectory = docPath;
+                saveDlg.FileName = "未命名";
+                saveDlg.AddExtension = true;
+                saveDlg.Filter = "Word文件 (*.doc)|*.doc|" +
                         "PPT文件 (*.ppt)|*.ppt";
-                SaveDlg.FilterIndex = 1;
-                SaveDlg.RestoreDirectory = true;
-                SaveDlg.AddExtension = true;
+                saveDlg.FilterIndex = 1;
+                saveDlg.RestoreDirectory = true;
+                saveDlg.AddExtension = true;
 
-                if (SaveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (saveDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -2853,7 +2844,7 @@
                 {
                     // 生成临时图片文件，再按所选类型写入所选文件
                     String[] imgFiles = LSDocumentConverter.DocumentToImages(Document, null);
-                    if (!(SaveDlg.FilterIndex == 2 ? LSDocumentConverter.ImagesToPpt(imgFiles, SaveDlg.FileName) : LSDocumentConverter.ImagesToDoc(imgFiles, SaveDlg.FileName)))
+                    if (!(saveDlg.FilterIndex == 2 ? LSDocumentConverter.ImagesToPpt(imgFiles, saveDlg.FileName) : LSDocumentConverter.ImagesToDoc(imgFiles, saveDlg.FileName)))
                     {
                         MessageBox.Show("导出失败！");
                     }
@@ -2902,13 +2893,13 @@
                 AppConfig pref = AppConfig.GetInstanse();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
-                System.Windows.Forms.OpenFileDialog OpenDlg = new System.Windows.Forms.OpenFileDialog();
-                OpenDlg.InitialDirectory = docPath;
-                OpenDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
-                OpenDlg.FilterIndex = 1;
-                OpenDlg.RestoreDirectory = true;
-                OpenDlg.Title = "选择文件";
-                if (OpenDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
+                openDlg.InitialDirectory = docPath;
+                openDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
+                openDlg.FilterIndex = 1;
+                openDlg.RestoreDirectory = true;
+                openDlg.Title = "选择文件";
+                if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -2918,10 +2909,9 @@
                 window.MsgTB.Text = "正在上传...";
                 window.CancelBtn.Visibility = Visibility.Hidden;
                 int res = 0;
-                // This local boo is separate from the drag field of the same name. The worker
-                // clears it when the upload is done, and ShowDialog is skipped if that has already
-                // happened by this point.
-                bool boo = true;
+                // The worker clears this flag when the upload is done, and ShowDialog is skipped
+                // if that has already happened by this point.
+                bool uploading = true;
                 Thread thd = new Thread(new ThreadStart(delegate()
                 {
                     // res starts at 0 but is set to -1 before the upload is tried, so only a 0
@@ -2929,7 +2919,7 @@
                     res = -1;
                     try
                     {
-                        int ret = lcServer.UserUpload(OpenDlg.FileName);
+                        int ret = lcServer.UserUpload(openDlg.FileName);
                         if (ret == 0)
                         {
                             res = 0;
@@ -2947,11 +2937,11 @@
                                 window = null;
                             }));
                     }
-                    boo = false;
+                    uploading = false;
                 }));
                 thd.Start();
 
-                if (boo)
+                if (uploading)
                 {
                     window.ShowDialog();
                 }
@@ -2970,7 +2960,7 @@
                 }
             }
 
-            private void DownloadPropress(object sender, System.Net.DownloadProgressChangedEventArgs e)
+            private void DownloadProgress(object sender, System.Net.DownloadProgressChangedEventArgs e)
             {
 
             }
@@ -3015,8 +3005,7 @@
                     SolidColorBrush colBrush = Document.ActivePage.Background as SolidColorBrush;
                     if (colBrush != null)
                     {
-                        Color c = colBrush.Color;
-                        BgColPicker.SelectedColor = c;
+                        BgColPicker.SelectedColor = colBrush.Color;
                     }
                 }
                 BgColMorePopup.PlacementTarget = wrapPanel1;
@@ -3100,22 +3089,22 @@
 
             private void BtnScreenshot_Click(object sender, RoutedEventArgs e)
             {
-                CaptureRectWindow saveDlg = new CaptureRectWindow();
-                saveDlg.HideSetBtn();
-                saveDlg.ShowDialog();
+                CaptureRectWindow cw = new CaptureRectWindow();
+                cw.HideSetBtn();
+                cw.ShowDialog();
 
                 // The captured area goes into the active page, centred, at the size of the capture
                 // rectangle.
-                if (saveDlg.DialogResult!=null && (bool)saveDlg.DialogResult)
+                if (cw.DialogResult!=null && (bool)cw.DialogResult)
                 {
-                    ImageSource img = saveDlg.GetScreenshot();
+                    ImageSource img = cw.GetScreenshot();
 
                     double pageWidth = DocWindow.PageWidth();
                     double pageHeight = DocWindow.PageHeight();
                     double wantWid = pageWidth * 0.5;
                     double wantHei = pageHeight * 0.5;
-                    double imageWid = saveDlg.AreaRight - saveDlg.AreaLeft;
-                    double imageHei = saveDlg.AreaBottom - saveDlg.AreaTop;
+                    double imageWid = cw.AreaRight - cw.AreaLeft;
+                    double imageHei = cw.AreaBottom - cw.AreaTop;
                     double imageX = wantWid - imageWid * 0.5;
                     double imageY = wantHei - imageHei * 0.5;
                     LSPageObjectImage image = new LSPageObjectImage(img, imageX, imageY, imageWid, imageHei);
