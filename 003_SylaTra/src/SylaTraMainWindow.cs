@@ -432,7 +432,7 @@
                     LSCaptureLib.StartCombine(Path.GetTempPath() + "video.avi", "", RecordFileName,a);
                 }
               }
-              catch (Exception err)
+              catch (Exception)
               {
                   // A failed stop or combine still ends this recording below, so a later start
                   // records again.
@@ -1890,7 +1890,7 @@
                   LSPageObjectImage pageObject = new LSPageObjectImage(bitmap, imageX, imageY, imageWid, imageHei);
                   Document.ActivePage.AddObj(pageObject);
               }
-              catch (Exception he)
+              catch (Exception)
               {
               }
           }
@@ -1916,7 +1916,7 @@
                   LSPageObjectMedia pageObject = new LSPageObjectMedia(path, imageX, imageY, imageWid, imageHei, false);
                   Document.ActivePage.AddObj(pageObject);
               }
-              catch (Exception he)
+              catch (Exception)
               {
               }
           }
@@ -1941,7 +1941,7 @@
 
                   Document.ActivePage.AddObj(pageObject);
               }
-              catch (Exception he)
+              catch (Exception)
               {
               }
           }
@@ -1966,7 +1966,7 @@
 
                   Document.ActivePage.AddObj(pageObject);
               }
-              catch (Exception he)
+              catch (Exception)
               {
               }
           }
@@ -1986,7 +1986,7 @@
                   {
                       myDocPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                   }
-                  catch (Exception ihr)
+                  catch (Exception)
                   {
                       myDocPath = "";
                   }
@@ -2008,7 +2008,7 @@
               {
                   return SelectFileDlg.FileName;
               }
-              catch (Exception err)
+              catch (Exception)
               {
                   return null;
               }
@@ -2484,7 +2484,7 @@
                             IsSaved = true;
                             return true;
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             return false;
                         }
@@ -2496,7 +2496,7 @@
                             Process.Start(openDlg.FileName);
                             return true;
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             return false;
                         }
@@ -2532,7 +2532,7 @@
                         IsSaved = true;
                         return true;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         return false;
                     }
@@ -2580,7 +2580,7 @@
                     IsSaved = true;
                     return true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return false;
                 }
@@ -2660,7 +2660,7 @@
                                         // A delete that fails is ignored.
                                         File.Delete(imgFiles[i]);
                                     }
-                                    catch (Exception ig) { }
+                                    catch (Exception) { }
                                 }
 
                                 if (tempDoc != null && tempDoc.PageCount > 0)
@@ -2772,7 +2772,7 @@
                                                 {
                                                     File.Delete(imgFiles[i]);
                                                 }
-                                                catch (Exception ig) { }
+                                                catch (Exception) { }
                                             }
 
                                             // Moves to the page after the active one, which is the
@@ -2849,7 +2849,7 @@
                         MessageBox.Show("导出失败！");
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     MessageBox.Show("导出失败！");
                 }
