@@ -7,16 +7,9 @@
   using System.Windows.Input;
   using System.Windows.Media;
   using System.Windows.Media.Imaging;
-  using System.Windows.Shapes;
-  using System.Drawing;
   using System.Collections.Generic;
   using System.Windows.Forms;
   using Color = System.Windows.Media.Color;
-  using ContextMenu = System.Windows.Controls.ContextMenu;
-  using DataFormat = System.Windows.DataFormat;
-  using DragDropEffects = System.Windows.DragDropEffects;
-  using DragEventArgs = System.Windows.DragEventArgs;
-  using MenuItem = System.Windows.Controls.MenuItem;
   using MessageBox = System.Windows.MessageBox;
   using MessageBoxOptions = System.Windows.MessageBoxOptions;
   using Path = System.IO.Path;
