@@ -241,7 +241,7 @@ namespace SylaTra
                     // anyway.
                     pipeProxy.ReceiveCommandOnServer("show");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
