@@ -2511,7 +2511,7 @@ namespace SylaTra
                         // the UI thread, and its nested loop keeps the UI responsive. Closing the
                         // dialog sets CancelImportDoc, which discards the result once ConvertToXps
                         // returns; the conversion itself is not interrupted.
-                        ThreadStart cnv2xpsProc = new ThreadStart(() => {
+                        ThreadStart importThreadStart = new ThreadStart(() => {
                             // Reset for each import so that an earlier cancel does not discard
                             // this one.
                             CancelImportDoc = false;
@@ -2588,8 +2588,8 @@ namespace SylaTra
                                 MessageBox.Show("导入失败，打开 Micorsoft Office 失败。");
                             }
                         });
-                        Thread thread1 = new Thread(cnv2xpsProc);
-                        thread1.Start();
+                        Thread importThread = new Thread(importThreadStart);
+                        importThread.Start();
                         
                     }
                 }catch(Exception ee)
@@ -2835,10 +2835,10 @@ namespace SylaTra
                 return;
             }
             
-            WaitWindow w = new WaitWindow();
-            w.Owner = this;
-            w.MsgTB.Text = "正在上传...";
-            w.CancelBtn.Visibility = System.Windows.Visibility.Hidden;
+            WaitWindow window = new WaitWindow();
+            window.Owner = this;
+            window.MsgTB.Text = "正在上传...";
+            window.CancelBtn.Visibility = System.Windows.Visibility.Hidden;
             int upRet = 0;
             bool uploading = true;
             Thread wk = new Thread(() =>
@@ -2856,9 +2856,9 @@ namespace SylaTra
                 {
 
                 }
-                if (w != null)
+                if (window != null)
                 {
-                    Dispatcher.BeginInvoke(new Action(() => { w.Close(); w = null; }), null);
+                    Dispatcher.BeginInvoke(new Action(() => { window.Close(); window = null; }), null);
                 }
                 uploading = false;
             });
@@ -2869,7 +2869,7 @@ namespace SylaTra
             // Close then runs on a window that was never shown.
             if (uploading)
             {
-                w.ShowDialog();
+                window.ShowDialog();
             }
             // The worker sets upRet to -1 first. Anything other than a return of 0 from
             // UserUpload, including an exception, therefore counts as failure. The value is read
