@@ -36,7 +36,7 @@ namespace SylaTra
 
         public String AutoLoginUser;
 
-        public static AppConfig GetInstanse() {
+        public static AppConfig GetInstance() {
             if (config == null) {
                 config = new AppConfig();
             }

@@ -331,7 +331,7 @@ namespace SylaTra
 
         private string CreateNativePath()
         {
-            string dir = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            string dir = AppConfig.GetInstance().GetOption(OptionEnum.DocPath);
 
             string fileName;
             if (!string.IsNullOrWhiteSpace(Name))

@@ -34,7 +34,7 @@ namespace SylaTra
         /// </summary>
         private List<LSCameraWindowListener> listeners = new List<LSCameraWindowListener>();
 
-        public void AddListerner(LSCameraWindowListener listener)
+        public void AddListener(LSCameraWindowListener listener)
         {
             if (listener != null && !listeners.Contains(listener))
             {

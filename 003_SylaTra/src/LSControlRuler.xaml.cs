@@ -1841,8 +1841,8 @@ namespace SylaTra
         private void Picker_OnDefault(object sender)
         {
             // Resets both colours of the current tool to the configured defaults.
-            var c1 = LSTool.StrToColor(AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBgCol));
-            var c2 = LSTool.StrToColor(AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBorderCol));
+            var c1 = LSTool.StrToColor(AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBgCol));
+            var c2 = LSTool.StrToColor(AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBorderCol));
             if (curGrid != null)
                 curGrid.Background = new SolidColorBrush(c1);
             if (curBorder != null)
@@ -1892,7 +1892,7 @@ namespace SylaTra
             }
             else
             {
-                c1 = LSTool.StrToColor(AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBgCol));
+                c1 = LSTool.StrToColor(AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBgCol));
             }
 
             b = curBorder.BorderBrush as SolidColorBrush;
@@ -1903,7 +1903,7 @@ namespace SylaTra
             }
             else
             {
-                c2 = LSTool.StrToColor(AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBorderCol));
+                c2 = LSTool.StrToColor(AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBorderCol));
             }
             window.BgPicker.SelectedColor = c1;
             window.BorderPicker.SelectedColor = c2;

@@ -35,8 +35,8 @@ namespace SylaTra {
 		}
 
 		private void Button1_Click(object sender, RoutedEventArgs e) {
-			string bgcol = AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBgCol);
-			string bordercol = AppConfig.GetInstanse().GetOption(OptionEnum.DefaultRulerBorderCol);
+			string bgcol = AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBgCol);
+			string bordercol = AppConfig.GetInstance().GetOption(OptionEnum.DefaultRulerBorderCol);
 			Color bg = LSTool.StrToColor(bgcol);
 			Color bor = LSTool.StrToColor(bordercol);
 			this.picker1.SelectedColor = bg;

@@ -25,7 +25,7 @@ namespace SylaTra
             this.HasUpload = false;
 
             List<FileInfo> flist = new List<FileInfo>();
-            AppConfig config = AppConfig.GetInstanse();
+            AppConfig config = AppConfig.GetInstance();
             string videoDir = config.GetOption(OptionEnum.VideoPath);
             // A missing or unreadable folder leaves the list empty instead of stopping the window
             // from opening.
@@ -171,7 +171,7 @@ namespace SylaTra
 
         private void OpenDirBtn_Click(object sender, RoutedEventArgs e)
         {
-            AppConfig config = AppConfig.GetInstanse();
+            AppConfig config = AppConfig.GetInstance();
             string videoDir = config.GetOption(OptionEnum.VideoPath);            
             try
             {

@@ -15,7 +15,7 @@ namespace SylaTra
 
             // An extension other than the four handled leaves no format checked, and the OK
             // handler then saves flv.
-            AppConfig config = AppConfig.GetInstanse();
+            AppConfig config = AppConfig.GetInstance();
             VideoPathTb.Text = config.GetOption(OptionEnum.VideoPath);
             switch (config.GetOption(OptionEnum.VideoExt))
             {
@@ -61,7 +61,7 @@ namespace SylaTra
                 MessageBox.Show("无效的保存路径。");
                 return;
             }
-            AppConfig config = AppConfig.GetInstanse();
+            AppConfig config = AppConfig.GetInstance();
             config.SetOption(OptionEnum.VideoPath, path);
             config.SetOption(OptionEnum.HasAudio, (AudioEnableCb.IsChecked == true)?"true":"false");
             config.SetOption(OptionEnum.HasCursor, (CursorEnableCb.IsChecked == true)? "true" : "false");

@@ -458,7 +458,7 @@
               RecordAreaW = crw.AreaRight - crw.AreaLeft;
               RecordAreaH = crw.AreaBottom - crw.AreaTop;
               name = crw.GetFileName();
-              AppConfig pref = AppConfig.GetInstanse();
+              AppConfig pref = AppConfig.GetInstance();
               String savePath = pref.GetOption(OptionEnum.VideoPath);
               String ext = pref.GetOption(OptionEnum.VideoExt);
               try
@@ -2444,7 +2444,7 @@
                     }
                 }
 
-                AppConfig pref = AppConfig.GetInstanse();
+                AppConfig pref = AppConfig.GetInstance();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
                 System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
@@ -2543,7 +2543,7 @@
                     return true;
                 }
 
-                AppConfig pref = AppConfig.GetInstanse();
+                AppConfig pref = AppConfig.GetInstance();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
                 System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
@@ -2815,7 +2815,7 @@
                     return;
                 }
 
-                AppConfig pref = AppConfig.GetInstanse();
+                AppConfig pref = AppConfig.GetInstance();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
                 System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
@@ -2883,7 +2883,7 @@
                     return;
                 }
 
-                AppConfig pref = AppConfig.GetInstanse();
+                AppConfig pref = AppConfig.GetInstance();
                 String docPath = pref.GetOption(OptionEnum.DocPath);
 
                 System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
@@ -3182,7 +3182,7 @@
                 {
                     cameraWindow = new LSCameraWindow();
                     cameraWindow.Owner = this;
-                    cameraWindow.AddListerner(new CameraWindowListener(this));
+                    cameraWindow.AddListener(new CameraWindowListener(this));
                     cameraWindow.Show();
                 }
             }

@@ -2103,7 +2103,7 @@ namespace SylaTra
             RecordAreaW = crw.AreaRight - crw.AreaLeft;
             RecordAreaH = crw.AreaBottom - crw.AreaTop;
             fileName = crw.GetFileName();
-            AppConfig config = AppConfig.GetInstanse();
+            AppConfig config = AppConfig.GetInstance();
             var folder = config.GetOption(OptionEnum.VideoPath);
             var format = config.GetOption(OptionEnum.VideoExt);
             try
@@ -2277,7 +2277,7 @@ namespace SylaTra
                 }
             }
 
-            var folder = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            var folder = AppConfig.GetInstance().GetOption(OptionEnum.DocPath);
 
             System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
             openDlg.InitialDirectory = folder;
@@ -2371,7 +2371,7 @@ namespace SylaTra
                 return true;
             }
             
-            var config = AppConfig.GetInstanse();
+            var config = AppConfig.GetInstance();
             var folder = config.GetOption(OptionEnum.DocPath);
 
             System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
@@ -2631,7 +2631,7 @@ namespace SylaTra
             }
 
             System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
-            saveDlg.InitialDirectory = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            saveDlg.InitialDirectory = AppConfig.GetInstance().GetOption(OptionEnum.DocPath);
             saveDlg.FileName = "未命名";
             saveDlg.AddExtension = true;
             saveDlg.Filter = filter;
@@ -2647,7 +2647,7 @@ namespace SylaTra
             }
 
             System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
-            folderDlg.SelectedPath = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            folderDlg.SelectedPath = AppConfig.GetInstance().GetOption(OptionEnum.DocPath);
             if (folderDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return;
@@ -2822,7 +2822,7 @@ namespace SylaTra
                 MessageBox.Show(this, "请先登录云账号。", "提示");
                 return;
             }
-            var dataPath = AppConfig.GetInstanse().GetOption(OptionEnum.DocPath);
+            var dataPath = AppConfig.GetInstance().GetOption(OptionEnum.DocPath);
             System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
             openDlg.InitialDirectory = dataPath;
             openDlg.Filter = "SylaTra Files (*.lsn)|*.lsn|All files (*.*)|*.*";
@@ -3199,7 +3199,7 @@ namespace SylaTra
             {
                 cameraWindow = new LSCameraWindow();
                 cameraWindow.Owner = this;
-                cameraWindow.AddListerner(new CameraWindowListener(this));
+                cameraWindow.AddListener(new CameraWindowListener(this));
                 cameraWindow.Show();
             }
         }
