@@ -11,7 +11,7 @@ namespace SylaTra
         public AboutWindow()
         {
             InitializeComponent();
-            this.VesionText.Text = "V" + App.APP_VERSION + " 版";
+            this.VersionText.Text = "V" + App.APP_VERSION + " 版";
         }
 
         //关闭按钮

@@ -62,23 +62,23 @@ namespace SylaTra
             Close();
         }
 
-        private void NamtTB_TextChanged(object sender, TextChangedEventArgs e)
+        private void NameTB_TextChanged(object sender, TextChangedEventArgs e)
         {
-            OkBtn.IsEnabled = NamtTB.Text.Length > 0;
+            OkBtn.IsEnabled = NameTB.Text.Length > 0;
         }
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
             WaitPB.Visibility = Visibility.Visible;
             OkBtn.IsEnabled = false;
-            NamtTB.IsEnabled = false;
+            NameTB.IsEnabled = false;
 
             UploadWorker = new BackgroundWorker();
             UploadWorker.DoWork += DoUploadWork;
             UploadWorker.RunWorkerCompleted += DoUploadWorkCompleted;
             UploadWorker.WorkerSupportsCancellation = true;
 
-            UploadWorker.RunWorkerAsync(NamtTB.Text);
+            UploadWorker.RunWorkerAsync(NameTB.Text);
         }
 
         private void CancelBtn_Click(object sender, RoutedEventArgs e)

@@ -58,7 +58,7 @@ namespace SylaTra
                 {
                     barValue = 100.0;
                 }
-                ProgreeBar1.Value = barValue;
+                ProgressBar1.Value = barValue;
             }
         }
 

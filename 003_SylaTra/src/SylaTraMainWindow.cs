@@ -951,7 +951,7 @@
                           PropertyPane3.Visibility = Visibility.Visible;
                           PropertyPane3.IsEnabled = true;
                           // Assigning a different Value raises ValueChanged, which writes this
-                          // alpha back to the stroke brush through SliderPenAlpha_ValueChanged_1.
+                          // alpha back to the stroke brush through SliderPenAlpha_ValueChanged.
                           SliderPenAlpha.Value = strokeAlpha;
                           PropertyPane4.Visibility = Visibility.Collapsed;
                           PropertyPane5.Visibility = Visibility.Collapsed;
@@ -1128,7 +1128,7 @@
               }
           }
 
-          private void SliderPenAlpha_ValueChanged_1(object sender, RoutedPropertyChangedEventArgs<double> e)
+          private void SliderPenAlpha_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
           {
               if (Document != null)
               {
@@ -1450,7 +1450,7 @@
               {
                   Document.EditMode = DocEditMode.Mode210;
               }
-              else if (sender == BtnShapeEcllipse)
+              else if (sender == BtnShapeEllipse)
               {
                   Document.EditMode = DocEditMode.Mode211;
               }
@@ -2156,7 +2156,7 @@
           /// then 1.0, then 1.1. Reaching MaxZoom disables this button, and every step enables the
           /// other.
           /// </summary>
-          private void MenuItemZoomOut_Click(object sender, RoutedEventArgs e)
+          private void MenuItemZoomIn_Click(object sender, RoutedEventArgs e)
           {
               if (Document.ActivePage.Scale < 1)
               {
@@ -2168,12 +2168,12 @@
               }
               if (Document.ActivePage.Scale >= SylaTraPage.MaxZoom)
               {
-                  ZoomOutBtn.IsEnabled = false;
+                  ZoomInBtn.IsEnabled = false;
               }
-              ZoomInBtn.IsEnabled = true;
+              ZoomOutBtn.IsEnabled = true;
           }
 
-          private void MenuItemZoomInt_Click(object sender, RoutedEventArgs e)
+          private void MenuItemZoomOut_Click(object sender, RoutedEventArgs e)
           {
               // The reverse steps: 1.1 goes to 1.0, then 0.95. Reaching MinZoom disables this
               // button.
@@ -2187,9 +2187,9 @@
               }
               if (Document.ActivePage.Scale <= SylaTraPage.MinZoom)
               {
-                  ZoomInBtn.IsEnabled = false;
+                  ZoomOutBtn.IsEnabled = false;
               }
-              ZoomOutBtn.IsEnabled = true;
+              ZoomInBtn.IsEnabled = true;
           }
 
           private void ZoomPageBtn_GotFocus(object sender, RoutedEventArgs e)

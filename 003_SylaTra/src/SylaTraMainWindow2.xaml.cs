@@ -944,7 +944,7 @@ namespace SylaTra
             }
         }
 
-        private void SliderPenAlpha_ValueChanged_1(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void SliderPenAlpha_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (Document == null)
             {
@@ -1236,7 +1236,7 @@ namespace SylaTra
             {
                 Document.EditMode = DocEditMode.Mode210;
             }
-            else if (sender == BtnShapeEcllipse)
+            else if (sender == BtnShapeEllipse)
             {
                 Document.EditMode = DocEditMode.Mode211;
             }
@@ -1904,11 +1904,11 @@ namespace SylaTra
         }
 
         /// <summary>
-        /// The ZoomOutBtn handler, labelled +, enlarges. Scale grows by 0.05 below 1 and by 0.1
+        /// The ZoomInBtn handler, labelled +, enlarges. Scale grows by 0.05 below 1 and by 0.1
         /// from 1 up, for example 0.9, 0.95, 1.0, 1.1. Any step here re-enables the opposite
         /// button.
         /// </summary>
-        private void MenuItemZoomOut_Click(object sender, RoutedEventArgs e)
+        private void MenuItemZoomIn_Click(object sender, RoutedEventArgs e)
         {
             if(Document.ActivePage.Scale < 1)
             {
@@ -1920,16 +1920,16 @@ namespace SylaTra
             }
             if(Document.ActivePage.Scale >= SylaTraPage.MaxZoom)
             {
-                ZoomOutBtn.IsEnabled = false;
+                ZoomInBtn.IsEnabled = false;
             }
-            ZoomInBtn.IsEnabled = true;
+            ZoomOutBtn.IsEnabled = true;
         }
 
         /// <summary>
         /// Mirror of the step above: 0.1 while above 1, and 0.05 at or below 1. Example: 1.1, 1.0,
         /// 0.95.
         /// </summary>
-        private void MenuItemZoomInt_Click(object sender, RoutedEventArgs e)
+        private void MenuItemZoomOut_Click(object sender, RoutedEventArgs e)
         {
             if (Document.ActivePage.Scale > 1)
             {
@@ -1941,9 +1941,9 @@ namespace SylaTra
             }
             if (Document.ActivePage.Scale <= SylaTraPage.MinZoom)
             {
-                ZoomInBtn.IsEnabled = false;
+                ZoomOutBtn.IsEnabled = false;
             }
-            ZoomOutBtn.IsEnabled = true;
+            ZoomInBtn.IsEnabled = true;
         }
 
         /// <summary>
