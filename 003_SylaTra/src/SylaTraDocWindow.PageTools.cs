@@ -158,7 +158,7 @@ namespace SylaTra {
         /// distances are converted to page space first. Nothing is added when no page is shown or
         /// the geometry is null.
         /// </summary>
-        private void OnRulerShapeCreaged(object sender, Geometry geometry) {
+        private void OnRulerShapeCreated(object sender, Geometry geometry) {
             if (PageInkCanvas.NotePage != null) {
                 if (geometry == null)
                     return;
