@@ -42,7 +42,7 @@ namespace SylaTra
         /// 通知新页面已添加事件
         /// </summary>
         /// <param name="page">新页面</param>
-        private void NotfiyPageAdded(SylaTraPage page)
+        private void NotifyPageAdded(SylaTraPage page)
         {
             foreach (IDocumentListener listener in listenerList)
             {
@@ -767,17 +767,16 @@ namespace SylaTra
             {
                 return;
             }
-            // This local holds CanNext, not CanPrev. Appending can only turn CanNext from false to
-            // true, which happens when the last page was active or when the list was empty with no
-            // page active.
-            bool oldCanPrev = CanNext;
+            // Appending can only turn CanNext from false to true, which happens when the last page
+            // was active or when the list was empty with no page active.
+            bool oldCanNext = CanNext;
             PageList.Add(page);
             page.AddListener(_pageListener);
 
-            NotfiyPageAdded(page);
-            if (oldCanPrev != CanNext)
+            NotifyPageAdded(page);
+            if (oldCanNext != CanNext)
             {
-                NotifyPropertyChanged("CanNext", oldCanPrev, !oldCanPrev);
+                NotifyPropertyChanged("CanNext", oldCanNext, !oldCanNext);
             }
             NotifyPropertyChanged("PageCount", PageList.Count - 1, PageList.Count);
         }
@@ -819,7 +818,7 @@ namespace SylaTra
             if (index <= _activePageIndex)
             {
                 _activePageIndex++;
-                NotfiyPageAdded(page);
+                NotifyPageAdded(page);
                 if (_activePageIndex == 1)
                 {
                     NotifyPropertyChanged("CanPrev", false, true);
@@ -828,7 +827,7 @@ namespace SylaTra
             }
             else
             {
-                NotfiyPageAdded(page);
+                NotifyPageAdded(page);
                 // After insertion, CanNext flips to true only if the active page was the last one.
                 // Example: 3 pages with 2 active, insert at 3; count becomes 4 and 2 == 4 - 2.
                 // With no active page and an empty list, -1 == 1 - 2 matches too, since CanNext is
