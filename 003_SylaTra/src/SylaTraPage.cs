@@ -28,7 +28,7 @@ namespace SylaTra
         /// Adding the same listener twice has no effect, and notification order is not defined.
         /// </summary>
         private HashSet<IPageListener> listenerList = new HashSet<IPageListener>();
-        private List<LSPageObject> _objectes = new List<LSPageObject>();
+        private List<LSPageObject> _objects = new List<LSPageObject>();
 
         private CommandStack CmdStack = new CommandStack();
 
@@ -190,13 +190,13 @@ namespace SylaTra
         /// An enumerator over the live list. Changing the page while enumerating makes MoveNext
         /// throw InvalidOperationException.
         /// </summary>
-        public IEnumerator<LSPageObject> Objectes
+        public IEnumerator<LSPageObject> Objects
         {
-            get { return _objectes.GetEnumerator(); }
+            get { return _objects.GetEnumerator(); }
         }
-        public int ObjectesCount
+        public int ObjectsCount
         {
-            get { return _objectes.Count; }
+            get { return _objects.Count; }
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace SylaTra
 
             this.NoteContent = ReadNoteContent(stream);
 
-            _objectes.Clear();
+            _objects.Clear();
             int cnt = stream.ReadInt32();
             for (int i = 0; i < cnt; i++)
             {
@@ -252,7 +252,7 @@ namespace SylaTra
                 if (obj != null)
                 {
                     obj.Load(stream);
-                    _objectes.Add(obj);
+                    _objects.Add(obj);
                 }
             }
 
@@ -288,14 +288,14 @@ namespace SylaTra
 
             WriteNoteContent(stream, NoteContent);
 
-            stream.Write(_objectes.Count);
-            for (int i = 0; i < _objectes.Count; i++)
+            stream.Write(_objects.Count);
+            for (int i = 0; i < _objects.Count; i++)
             {
                 // GetType().ToString() gives the namespace-qualified name, e.g.
                 // "SylaTra.LSPageObjectStroke", which must match a case in CreateObject. Renaming a
                 // class or its namespace makes saved objects of that type unloadable.
-                stream.Write(_objectes[i].GetType().ToString());
-                _objectes[i].Save(stream);
+                stream.Write(_objects[i].GetType().ToString());
+                _objects[i].Save(stream);
             }
 
             return true;
@@ -386,21 +386,21 @@ namespace SylaTra
         /// </summary>
         public static Brush ReadBrush(BinaryReader stream)
         {
-            Brush brush1 = null;
+            Brush brush = null;
 
-            int readpos = stream.ReadInt32();
+            int tag = stream.ReadInt32();
             byte alpha;
             byte rcolor;
             byte gcolor;
             byte bcolor;
-            switch (readpos)
+            switch (tag)
             {
                 case 100:
                     alpha = stream.ReadByte();
                     rcolor = stream.ReadByte();
                     gcolor = stream.ReadByte();
                     bcolor = stream.ReadByte();
-                    brush1 = new SolidColorBrush(Color.FromArgb(alpha, rcolor, gcolor, bcolor));
+                    brush = new SolidColorBrush(Color.FromArgb(alpha, rcolor, gcolor, bcolor));
                     break;
                 case 201:
                     break;
@@ -413,7 +413,7 @@ namespace SylaTra
                 case 302:
                     break;
             }
-            return brush1;
+            return brush;
         }
 
         //ImageSource IO
@@ -426,12 +426,12 @@ namespace SylaTra
             if (source != null)
             {
                 stream.Write(11);
-                MemoryStream stream1 = new MemoryStream();
+                MemoryStream pngStream = new MemoryStream();
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(source));
-                encoder.Save(stream1);
-                stream1.Flush();
-                var bytes = stream1.ToArray();
+                encoder.Save(pngStream);
+                pngStream.Flush();
+                var bytes = pngStream.ToArray();
                 stream.Write(bytes.Length);
                 stream.Write(bytes, 0, bytes.Length);
             }
@@ -449,15 +449,14 @@ namespace SylaTra
         {
             ImageSource img = null;
 
-            int readClass = stream.ReadInt32();
-            if (readClass == 11)
+            int tag = stream.ReadInt32();
+            if (tag == 11)
             {
                 int length = stream.ReadInt32();
                 var bytes = stream.ReadBytes(length);
-                MemoryStream stream1 = new MemoryStream(bytes);
-                PngBitmapDecoder decoder = new PngBitmapDecoder(stream1, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-                BitmapSource s = decoder.Frames[0];
-                img = s;
+                MemoryStream pngStream = new MemoryStream(bytes);
+                PngBitmapDecoder decoder = new PngBitmapDecoder(pngStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                img = decoder.Frames[0];
             }
 
             return img;
@@ -477,7 +476,7 @@ namespace SylaTra
             if (obj is ImageSource)
             {
                 stream.Write(1);
-                WriteImageSource(stream, obj as ImageSource);
+                WriteImageSource(stream, obj);
                 return;
             }
 
@@ -740,7 +739,7 @@ namespace SylaTra
             }
         }
 
-        class LPObjectesAddedOrRemovedCI : CommandItem
+        class LPObjectsAddedOrRemovedCI : CommandItem
         {
             /// <summary>
             /// COUNT is a group number shared by every add/remove command. Break starts a new
@@ -765,11 +764,11 @@ namespace SylaTra
             /// </summary>
             private int number;
 
-            public LPObjectesAddedOrRemovedCI(SylaTraPage page, List<LSPageObject> added, List<LSPageObject> removed, bool merge)
+            public LPObjectsAddedOrRemovedCI(SylaTraPage page, List<LSPageObject> added, List<LSPageObject> removed, bool merge)
             {
                 Init(page, added, removed, merge);
             }
-            public LPObjectesAddedOrRemovedCI(SylaTraPage page, List<LSPageObject> added, List<LSPageObject> removed)
+            public LPObjectsAddedOrRemovedCI(SylaTraPage page, List<LSPageObject> added, List<LSPageObject> removed)
             {
                 Init(page, added, removed, false);
             }
@@ -808,14 +807,14 @@ namespace SylaTra
                 {
                     foreach (LSPageObject obj in _added)
                     {
-                        _page._objectes.Remove(obj);
+                        _page._objects.Remove(obj);
                     }
                 }
                 if (_removed.Count > 0)
                 {
                     foreach (LSPageObject obj in _removed)
                     {
-                        _page._objectes.Add(obj);
+                        _page._objects.Add(obj);
                     }
                 }
                 _page.NotifyObjectListChanged(this._removed, this._added);
@@ -830,14 +829,14 @@ namespace SylaTra
                 {
                     foreach (LSPageObject obj in _removed)
                     {
-                        _page._objectes.Remove(obj);
+                        _page._objects.Remove(obj);
                     }
                 }
                 if (_added.Count > 0)
                 {
                     foreach (LSPageObject obj in _added)
                     {
-                        _page._objectes.Add(obj);
+                        _page._objects.Add(obj);
                     }
                 }
                 _page.NotifyObjectListChanged(this._added, this._removed);
@@ -851,7 +850,7 @@ namespace SylaTra
             /// </summary>
             public override bool Merge(CommandItem newitem)
             {
-                LPObjectesAddedOrRemovedCI nitem = newitem as LPObjectesAddedOrRemovedCI;
+                LPObjectsAddedOrRemovedCI nitem = newitem as LPObjectsAddedOrRemovedCI;
                 if (nitem != null && this.number == nitem.number)
                 {
                     foreach (LSPageObject obj in nitem._removed)
@@ -1110,10 +1109,10 @@ namespace SylaTra
         /// <summary>
         /// Neither property change here records an undo step.
         /// </summary>
-        public void SetToNotePage(ImageSource brush)
+        public void SetToNotePage(ImageSource content)
         {
             this.Type = SylaTraPageType.NotePage;
-            this.NoteContent = brush;
+            this.NoteContent = content;
         }
 
         /// <summary>
@@ -1125,14 +1124,14 @@ namespace SylaTra
         {
             if (obj != null)
             {
-                this._objectes.Add(obj);
+                this._objects.Add(obj);
 
                 bool cu = this.CanUndo;
                 bool cr = this.CanRedo;
 
                 List<LSPageObject> list = new List<LSPageObject>();
                 list.Add(obj);
-                this.CmdStack.Enqueue(new LPObjectesAddedOrRemovedCI(this, list, null, merge));
+                this.CmdStack.Enqueue(new LPObjectsAddedOrRemovedCI(this, list, null, merge));
                 this.NotifyObjectListChanged(list, null);
 
                 if (cu != this.CanUndo)
@@ -1156,7 +1155,7 @@ namespace SylaTra
         /// </summary>
         public void RemoveObj(LSPageObject obj, bool merge)
         {
-            if (this._objectes.Remove(obj))
+            if (this._objects.Remove(obj))
             {
 
                 bool cu = this.CanUndo;
@@ -1164,7 +1163,7 @@ namespace SylaTra
 
                 List<LSPageObject> list = new List<LSPageObject>();
                 list.Add(obj);
-                this.CmdStack.Enqueue(new LPObjectesAddedOrRemovedCI(this, null, list, merge));
+                this.CmdStack.Enqueue(new LPObjectsAddedOrRemovedCI(this, null, list, merge));
                 this.NotifyObjectListChanged(null, list);
 
                 if (cu != this.CanUndo)
@@ -1191,22 +1190,22 @@ namespace SylaTra
         public void RemoveSelectedObj()
         {
             List<LSPageObject> list = new List<LSPageObject>();
-            for (int i = this._objectes.Count - 1; i >= 0; i--)
+            for (int i = this._objects.Count - 1; i >= 0; i--)
             {
-                if (this._objectes[i].IsSelected)
+                if (this._objects[i].IsSelected)
                 {
-                    if (this._objectes[i] is LSPageObjectFlash)
+                    if (this._objects[i] is LSPageObjectFlash)
                     {
-                        ObjFlash flash = (ObjFlash)((LSPageObjectFlash)this._objectes[i]).Element;
+                        ObjFlash flash = (ObjFlash)((LSPageObjectFlash)this._objects[i]).Element;
                         flash.Stop();
                     }
-                    else if (this._objectes[i] is LSPageObjectMedia)
+                    else if (this._objects[i] is LSPageObjectMedia)
                     {
-                        _objectes[i].IsSelected = false;
+                        _objects[i].IsSelected = false;
                     }
 
-                    list.Add(this._objectes[i]);
-                    this._objectes.RemoveAt(i);
+                    list.Add(this._objects[i]);
+                    this._objects.RemoveAt(i);
                 }
             }
 
@@ -1215,7 +1214,7 @@ namespace SylaTra
                 bool cu = this.CanUndo;
                 bool cr = this.CanRedo;
 
-                this.CmdStack.Enqueue(new LPObjectesAddedOrRemovedCI(this, null, list));
+                this.CmdStack.Enqueue(new LPObjectsAddedOrRemovedCI(this, null, list));
                 this.NotifyObjectListChanged(null, list);
 
                 if (cu != this.CanUndo)
@@ -1239,44 +1238,44 @@ namespace SylaTra
         /// </summary>
         private void eraseTester_StrokeHit(object sender, StrokeHitEventArgs args)
         {
-            StrokeCollection col = args.GetPointEraseResults();
-            StrokeCollection col1 = new StrokeCollection();
-            col1.Add(args.HitStroke);
+            StrokeCollection pieces = args.GetPointEraseResults();
+            StrokeCollection hitStrokes = new StrokeCollection();
+            hitStrokes.Add(args.HitStroke);
 
-            if (col.Count > 0)
+            if (pieces.Count > 0)
             {
                 // The hit tester tracks this collection. Replacing the hit stroke with its pieces
                 // here points later hits at the pieces instead of the stroke just removed.
-                eraseStrokes.Replace(col1, col);
-                // Walks backwards because RemoveObj deletes from _objectes. Page objects are
+                eraseStrokes.Replace(hitStrokes, pieces);
+                // Walks backwards because RemoveObj deletes from _objects. Page objects are
                 // matched to the hit stroke by Stroke reference. Merge true keeps the removal in
                 // the current erase group.
-                for (int i = _objectes.Count - 1; i >= 0; i--)
+                for (int i = _objects.Count - 1; i >= 0; i--)
                 {
-                    LSPageObjectStroke obj = _objectes[i] as LSPageObjectStroke;
-                    if (obj != null && col1.Contains(obj.Stroke))
+                    LSPageObjectStroke obj = _objects[i] as LSPageObjectStroke;
+                    if (obj != null && hitStrokes.Contains(obj.Stroke))
                     {
-                        this.RemoveObj(_objectes[i], true);
+                        this.RemoveObj(_objects[i], true);
                     }
                 }
                 // Each piece is wrapped in a new page object and appended, in the same undo group
                 // as the removal.
-                foreach (Stroke r in col)
+                foreach (Stroke piece in pieces)
                 {
-                    this.AddObj(new LSPageObjectStroke(r), true);
+                    this.AddObj(new LSPageObjectStroke(piece), true);
                 }
             }
             else
             {
                 // The stroke vanished entirely, so it is dropped from the tester's collection and
                 // from the page.
-                eraseStrokes.Remove(col1);
-                for (int i = _objectes.Count - 1; i >= 0; i--)
+                eraseStrokes.Remove(hitStrokes);
+                for (int i = _objects.Count - 1; i >= 0; i--)
                 {
-                    LSPageObjectStroke obj = _objectes[i] as LSPageObjectStroke;
-                    if (obj != null && col1.Contains(obj.Stroke))
+                    LSPageObjectStroke obj = _objects[i] as LSPageObjectStroke;
+                    if (obj != null && hitStrokes.Contains(obj.Stroke))
                     {
-                        this.RemoveObj(_objectes[i], true);
+                        this.RemoveObj(_objects[i], true);
                     }
                 }
             }
@@ -1288,14 +1287,14 @@ namespace SylaTra
         /// </summary>
         public void StartErase(StylusShape eraserTip)
         {
-            LPObjectesAddedOrRemovedCI.Break();
+            LPObjectsAddedOrRemovedCI.Break();
             eraseStrokes = new StrokeCollection();
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
-                LSPageObjectStroke ss = obj as LSPageObjectStroke;
-                if (ss != null)
+                LSPageObjectStroke strokeObj = obj as LSPageObjectStroke;
+                if (strokeObj != null)
                 {
-                    eraseStrokes.Add(ss.Stroke);
+                    eraseStrokes.Add(strokeObj.Stroke);
                 }
             }
 
@@ -1326,7 +1325,7 @@ namespace SylaTra
                 eraseTester = null;
                 eraseStrokes = null;
 
-                LPObjectesAddedOrRemovedCI.Break();
+                LPObjectsAddedOrRemovedCI.Break();
             }
         }
 
@@ -1335,7 +1334,7 @@ namespace SylaTra
         /// </summary>
         public void StartDelete()
         {
-            LPObjectesAddedOrRemovedCI.Break();
+            LPObjectsAddedOrRemovedCI.Break();
         }
 
         /// <summary>
@@ -1344,17 +1343,17 @@ namespace SylaTra
         /// </summary>
         public void Delete(Point pt)
         {
-            for (int i = _objectes.Count - 1; i >= 0; i--)
+            for (int i = _objects.Count - 1; i >= 0; i--)
             {
-                if (this._objectes[i].HitTest(pt))
+                if (this._objects[i].HitTest(pt))
                 {
-                    this.RemoveObj(this._objectes[i], true);
+                    this.RemoveObj(this._objects[i], true);
                 }
             }
         }
         public void StopDelete()
         {
-            LPObjectesAddedOrRemovedCI.Break();
+            LPObjectsAddedOrRemovedCI.Break();
         }
 
         /// <summary>
@@ -1365,7 +1364,7 @@ namespace SylaTra
         public bool CloneSelectedObj(int offsetX, int offsetY)
         {
             List<LSPageObject> list = new List<LSPageObject>();
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1382,18 +1381,18 @@ namespace SylaTra
             {
                 obj.IsSelected = false;
 
-                LSPageObject obj2 = obj.Clone();
-                obj2.IsSelected = true;
-                obj2.Translate(offsetX, offsetY);
+                LSPageObject copy = obj.Clone();
+                copy.IsSelected = true;
+                copy.Translate(offsetX, offsetY);
 
-                this._objectes.Add(obj2);
-                added.Add(obj2);
+                this._objects.Add(copy);
+                added.Add(copy);
             }
 
             bool cu = this.CanUndo;
             bool cr = this.CanRedo;
 
-            this.CmdStack.Enqueue(new LPObjectesAddedOrRemovedCI(this, added, null));
+            this.CmdStack.Enqueue(new LPObjectsAddedOrRemovedCI(this, added, null));
             foreach (LSPageObject obj in list)
             {
                 this.NotifyObjectChanged(obj);
@@ -1414,7 +1413,7 @@ namespace SylaTra
 
         public void LockSelectedObj(bool locked)
         {
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1426,7 +1425,7 @@ namespace SylaTra
 
         public void ClearObjSelect()
         {
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1445,17 +1444,17 @@ namespace SylaTra
         {
             LSPageObject top = null;
             Point pt = new Point(x, y);
-            for (int i = this._objectes.Count - 1; i >= 0; i--)
+            for (int i = this._objects.Count - 1; i >= 0; i--)
             {
-                if (this._objectes[i].HitTest(pt))
+                if (this._objects[i].HitTest(pt))
                 {
-                    top = this._objectes[i];
+                    top = this._objects[i];
                     break;
                 }
             }
 
             bool changed = false;
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj == top)
                 {
@@ -1486,13 +1485,13 @@ namespace SylaTra
         {
             bool changed = false;
             Rect rt = new Rect(x, y, w, h);
-            for (int i = this._objectes.Count - 1; i >= 0; i--)
+            for (int i = this._objects.Count - 1; i >= 0; i--)
             {
-                bool nval = this._objectes[i].HitTest(rt);
-                if (this._objectes[i].IsSelected != nval)
+                bool nval = this._objects[i].HitTest(rt);
+                if (this._objects[i].IsSelected != nval)
                 {
-                    this._objectes[i].IsSelected = nval;
-                    NotifyObjectChanged(this._objectes[i]);
+                    this._objects[i].IsSelected = nval;
+                    NotifyObjectChanged(this._objects[i]);
                     changed = true;
                 }
             }
@@ -1501,9 +1500,9 @@ namespace SylaTra
 
         public bool HasSelected()
         {
-            for (int i = this._objectes.Count - 1; i >= 0; i--)
+            for (int i = this._objects.Count - 1; i >= 0; i--)
             {
-                if (this._objectes[i].IsSelected)
+                if (this._objects[i].IsSelected)
                 {
                     return true;
                 }
@@ -1521,13 +1520,13 @@ namespace SylaTra
             int selCnt = 0;
             bool rotateEnable = true;
             editRect.Locked = false;
-            for (int i = this._objectes.Count - 1; i >= 0; i--)
+            for (int i = this._objects.Count - 1; i >= 0; i--)
             {
-                if (this._objectes[i].IsSelected)
+                if (this._objects[i].IsSelected)
                 {
                     selCnt++;
-                    editRect.Locked |= this._objectes[i].IsLocked;
-                    if (this._objectes[i] is LSPageObjectFlash)
+                    editRect.Locked |= this._objects[i].IsLocked;
+                    if (this._objects[i] is LSPageObjectFlash)
                     {
                         rotateEnable = false;
                     }
@@ -1544,7 +1543,7 @@ namespace SylaTra
 
             if (selCnt == 1)
             {
-                foreach (LSPageObject obj in this._objectes)
+                foreach (LSPageObject obj in this._objects)
                 {
                     if (obj.IsSelected)
                     {
@@ -1600,17 +1599,17 @@ namespace SylaTra
             double miny = double.PositiveInfinity;
             double maxx = double.NegativeInfinity;
             double maxy = double.NegativeInfinity;
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
-                    Rect rect2 = obj.GetBounds();
-                    if (!rect2.IsEmpty)
+                    Rect objBounds = obj.GetBounds();
+                    if (!objBounds.IsEmpty)
                     {
-                        minx = Math.Min(minx, rect2.X);
-                        miny = Math.Min(miny, rect2.Y);
-                        maxx = Math.Max(maxx, rect2.X + rect2.Width);
-                        maxy = Math.Max(maxy, rect2.Y + rect2.Height);
+                        minx = Math.Min(minx, objBounds.X);
+                        miny = Math.Min(miny, objBounds.Y);
+                        maxx = Math.Max(maxx, objBounds.X + objBounds.Width);
+                        maxy = Math.Max(maxy, objBounds.Y + objBounds.Height);
                     }
                 }
             }
@@ -1628,7 +1627,7 @@ namespace SylaTra
         public void Translate(double dx, double dy)
         {
             List<LSPageObject> list = new List<LSPageObject>();
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1663,7 +1662,7 @@ namespace SylaTra
         public void Rotate(double angle, double cx, double cy)
         {
             List<LSPageObject> list = new List<LSPageObject>();
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1697,7 +1696,7 @@ namespace SylaTra
         public void Resize(double dw, double dh)
         {
             List<LSPageObject> list = new List<LSPageObject>();
-            foreach (LSPageObject obj in this._objectes)
+            foreach (LSPageObject obj in this._objects)
             {
                 if (obj.IsSelected)
                 {
@@ -1731,19 +1730,19 @@ namespace SylaTra
         /// </summary>
         public void Clear()
         {
-            if (this._objectes.Count <= 0)
+            if (this._objects.Count <= 0)
             {
                 return;
             }
 
             List<LSPageObject> list = new List<LSPageObject>();
-            list.AddRange(this._objectes);
-            this._objectes.Clear();
+            list.AddRange(this._objects);
+            this._objects.Clear();
 
             bool cu = this.CanUndo;
             bool cr = this.CanRedo;
 
-            this.CmdStack.Enqueue(new LPObjectesAddedOrRemovedCI(this, null, list));
+            this.CmdStack.Enqueue(new LPObjectsAddedOrRemovedCI(this, null, list));
             this.NotifyObjectListChanged(null, list);
 
             if (cu != this.CanUndo)
@@ -1763,11 +1762,11 @@ namespace SylaTra
         public void FillShapeInPoint(Point pt, Brush brush)
         {
             LSPageObjectShape shape = null;
-            for (int i = _objectes.Count - 1; i >= 0; i--)
+            for (int i = _objects.Count - 1; i >= 0; i--)
             {
-                if ((_objectes[i] is LSPageObjectShape) && _objectes[i].HitTest(pt))
+                if ((_objects[i] is LSPageObjectShape) && _objects[i].HitTest(pt))
                 {
-                    shape = _objectes[i] as LSPageObjectShape;
+                    shape = _objects[i] as LSPageObjectShape;
                     break;
                 }
             }
@@ -1792,11 +1791,11 @@ namespace SylaTra
         }
 
         /// <summary>
-        /// True only with no objects, no undo or redo history, and a Type whose numeric value is 0.
+        /// True only with no objects, no undo or redo history, and Type BoardPage.
         /// </summary>
         public bool IsEmpty()
         {
-            return this._objectes.Count == 0 && (int)this.Type == 0 && CmdStack.CanUndo == false && CmdStack.CanRedo == false;
+            return this._objects.Count == 0 && this.Type == SylaTraPageType.BoardPage && CmdStack.CanUndo == false && CmdStack.CanRedo == false;
         }
         /// <summary>
         /// Copies fields directly, so no listener is notified. Listeners and undo history are not
@@ -1813,10 +1812,10 @@ namespace SylaTra
             newPage._offsety = this._offsety;
             newPage._scale = this._scale;
             newPage._type = this._type;
-            newPage._objectes = new List<LSPageObject>();
-            foreach (LSPageObject obj in _objectes)
+            newPage._objects = new List<LSPageObject>();
+            foreach (LSPageObject obj in _objects)
             {
-                newPage._objectes.Add(obj.Clone());
+                newPage._objects.Add(obj.Clone());
             }
             return newPage;
         }

@@ -81,12 +81,12 @@ namespace SylaTra
             public void OnObjectListChanged(SylaTraPage sender, 
                 List<LSPageObject> added, List<LSPageObject> removed)
             {
-                NoteView.UpdateObjectes();
+                NoteView.UpdateObjects();
             }
 
             public void OnObjectModified(SylaTraPage sender, LSPageObject obj)
             {
-                NoteView.UpdateObjectes();
+                NoteView.UpdateObjects();
             }
         }
 
@@ -570,7 +570,7 @@ namespace SylaTra
             UpdateBackground();
             UpdateBackgroundGrid();
             UpdateNoteContent();
-            UpdateObjectes();
+            UpdateObjects();
             CancelEditObject();
         }
 
@@ -856,12 +856,12 @@ namespace SylaTra
         /// The canvas is rebuilt from the page on every change. Clearing first is required because
         /// an element can have only one parent. Objects without an Element are skipped.
         /// </summary>
-        private void UpdateObjectes()
+        private void UpdateObjects()
         {
             _canvas.Children.Clear();
             if (NotePage == null)
                 return;
-            IEnumerator<LSPageObject> e = NotePage.Objectes;
+            IEnumerator<LSPageObject> e = NotePage.Objects;
             while (e.MoveNext())
             {
                 if (e.Current.Element != null)
