@@ -112,7 +112,7 @@ namespace SylaTra {
 
             switch (Document.EditMode) {
                 case DocEditMode.Mode0:		// 编辑模式： 
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.None;
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.Select;
                     break;
                 case DocEditMode.Mode1:      // 墨迹橡皮模式
                     // The eraser footprint is always square or circular, with the same size used
@@ -297,7 +297,7 @@ namespace SylaTra {
                     PageInkCanvas.ShapeType = typeof(LSPageObjectPolygon);
                     break;
                 case DocEditMode.Mode30:		// 图形擦除模式
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.Shape;     // 模式30
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.AddText;     // 模式30
                     break;
                 case DocEditMode.Mode50:    // 画刷属性
                     // ShapeDA needs a plain color, so for a non-solid stroke brush it falls back
@@ -311,20 +311,20 @@ namespace SylaTra {
                     PageInkCanvas.ShapeDA.Width = Document.ShapeStrokeThickness;
                     PageInkCanvas.ShapeDA.Height = Document.ShapeStrokeThickness;
                     PageInkCanvas.ShapeStrokeDashArray = Document.ShapeStrokeDashArray;
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.Custom;    // 模式50
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.RecognizeShape;    // 模式50
                     break;
                 // Only the text color is applied here. Font, size, bold, italic and underline
                 // reach the canvas only through DocumentListener notifications.
                 case DocEditMode.Mode51:   // 文本属性设置模式
                     PageInkCanvas.RecognitTextColor = Document.RecognitTextColor;
                     PageInkCanvas.TextDA.Color = Document.RecognitTextColor;
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.CreateText;
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.RecognizeText;
                     break;
                 case DocEditMode.Mode52:   // 透明画布模式
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.Asynchronous;
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.FreeDraw;
                     break;
                 default:		// 编辑模式： 
-                    PageInkCanvas.EditingMode = InkCanvasEditingMode.None;
+                    PageInkCanvas.EditingMode = InkCanvasEditingMode.Select;
                     // Only the fallback branch resets the cursor. The explicit Mode0 branch does
                     // not.
                     PageInkCanvas.Cursor = System.Windows.Input.Cursors.Arrow; // 主光标

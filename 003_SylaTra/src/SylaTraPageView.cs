@@ -151,7 +151,7 @@ namespace SylaTra
                 if (_penCursor == value)
                     return;
                 _penCursor = value;
-                if (_operation == 10)
+                if (_operation == InkCanvasEditingMode.Ink)
                     PagePane.Cursor = _penCursor;
             }
         }
@@ -362,47 +362,47 @@ namespace SylaTra
                 }
                 switch (_operation)
                 {
-                    case 0:
+                    case InkCanvasEditingMode.Select:
                         PagePane.Cursor = Cursors.Arrow;
                         break;
-                    case 1:
+                    case InkCanvasEditingMode.EraseByPoint:
                         PagePane.Cursor = _pointEraseCursor;
                         break;
-                    case 2:
+                    case InkCanvasEditingMode.EraseByStroke:
                         PagePane.Cursor = ObjectEraseCursor;
                         break;
-                    case 5:
+                    case InkCanvasEditingMode.MovePage:
                         PagePane.Cursor = Cursors.SizeAll;
                         break;
                     case 6:
                         PagePane.Cursor = Cursors.Arrow;
                         break;
-                    case 10:
+                    case InkCanvasEditingMode.Ink:
                         PagePane.Cursor = PenCursor;         
                         _renderer.DrawingAttributes = _drawingAttributes;
                         PagePane.AddStylusPlugIns(_renderer);
                         break;
-                    case 11:
+                    case InkCanvasEditingMode.RecognizeText:
                         PagePane.Cursor = Cursors.Pen;         
                         _renderer.DrawingAttributes = TextDA;
                         PagePane.AddStylusPlugIns(_renderer);
                         break;
-                    case 12:
+                    case InkCanvasEditingMode.RecognizeShape:
                         PagePane.Cursor = Cursors.Pen;         
                         _renderer.DrawingAttributes = ShapeDA;
                         PagePane.AddStylusPlugIns(_renderer);
                         break;
-                    case 25:
+                    case InkCanvasEditingMode.Fill:
                         PagePane.Cursor = FillCursor;
                         break;
-                    case 20:
+                    case InkCanvasEditingMode.CreateShape:
                         PagePane.Cursor = Cursors.Cross;
                         break;
-                    case 30:
+                    case InkCanvasEditingMode.AddText:
                         PagePane.Cursor = Cursors.Cross;
                         break;
                     // Mode 13 keeps whatever cursor the previous mode set.
-                    case 13:
+                    case InkCanvasEditingMode.FreeDraw:
                         break;
                     default :
                         PagePane.Cursor = Cursors.Arrow;
@@ -456,7 +456,7 @@ namespace SylaTra
                 if (value != null && _drawingAttributes != value)
                 {
                     _drawingAttributes = value;
-                    if (_operation == 10)
+                    if (_operation == InkCanvasEditingMode.Ink)
                         _renderer.DrawingAttributes = _drawingAttributes;
                 }
             }
@@ -951,7 +951,7 @@ namespace SylaTra
         /// </summary>
         private void PageBorder_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (NotePage != null && EditingMode == 5 && e.LeftButton == MouseButtonState.Pressed)
+            if (NotePage != null && EditingMode == InkCanvasEditingMode.MovePage && e.LeftButton == MouseButtonState.Pressed)
             {
                 beginMoveOffsetX = NotePage.OffsetX;
                 beginMoveOffsetY = NotePage.OffsetY;
@@ -963,7 +963,7 @@ namespace SylaTra
 
         private void PageBorder_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (NotePage != null && EditingMode == 5 && e.LeftButton == MouseButtonState.Pressed)
+            if (NotePage != null && EditingMode == InkCanvasEditingMode.MovePage && e.LeftButton == MouseButtonState.Pressed)
             {
                 Point p = e.GetPosition(this);
                 // Setting the offsets notifies the page listener, which calls UpdatePageView.
@@ -1051,7 +1051,7 @@ namespace SylaTra
             {
                 _pointEraseCursor = null;
             }
-            if (EditingMode == 1)
+            if (EditingMode == InkCanvasEditingMode.EraseByPoint)
                 PagePane.Cursor = _pointEraseCursor;
         }
 
@@ -1175,7 +1175,7 @@ namespace SylaTra
             _firstPt = p;
             switch (_operation)
             {
-                case 0:     //  选择编辑
+                case InkCanvasEditingMode.Select:     //  选择编辑
                     // A negative value means the edit rectangle was not hit. 1 opens the menu and
                     // 2 deletes. In OnDrag, 0 moves, 3 and 4 resize, and 5 rotates.
                     _editFlag = _editRect.HitTest(p);
@@ -1233,20 +1233,20 @@ namespace SylaTra
                     break;
                 // StartErase on Down, Erase on every point including Up, and StopErase on Up
                 // bracket one erase gesture. Object delete is paired the same way.
-                case 1:     //  笔迹橡皮
+                case InkCanvasEditingMode.EraseByPoint:     //  笔迹橡皮
                     NotePage.StartErase(EraserShape);
                     NotePage.Erase(p);
                     break;
-                case 2:     //  对象橡皮
+                case InkCanvasEditingMode.EraseByStroke:     //  对象橡皮
                     NotePage.StartDelete();
                     NotePage.Delete(p);
                     break;
-                case 10:    //  笔迹绘制
+                case InkCanvasEditingMode.Ink:    //  笔迹绘制
                     stylusPoints = new StylusPointCollection(spc.Description);
                     stylusPoints.Add(spc);
                     stylusPoints = spc;
                     break;
-                case 20:    //  绘制图形
+                case InkCanvasEditingMode.CreateShape:    //  绘制图形
                     // The shape object decides when it is complete. Each Receive call returns true
                     // on completion, so one instance can collect points across several gestures.
                     // Its preview element is taken off _canvas before the page takes ownership.
@@ -1262,12 +1262,12 @@ namespace SylaTra
                         _creatingShape = null;
                     }
                     break;
-                case 25:        //  填充
+                case InkCanvasEditingMode.Fill:        //  填充
                     if (NotePage == null)
                         break;
                     NotePage.FillShapeInPoint(p, ShapeFillBrush);
                     break;
-                case 30:    //  添加文本
+                case InkCanvasEditingMode.AddText:    //  添加文本
                     // The dialog is placed at the view position of the click, clamped so it stays
                     // inside the primary screen. Example: screen 1920, dialog 400 wide, x 1700
                     // becomes 1520.
@@ -1309,7 +1309,7 @@ namespace SylaTra
                         NotePage.AddObj(text);
                     }
                     break;
-                case 11:			//	文字绘制
+                case InkCanvasEditingMode.RecognizeText:			//	文字绘制
                     // Each pen Down in handwriting mode cancels the pending recognition wait.
                     // Strokes drawn less than 500 ms apart therefore pile up in _presenter and are
                     // recognised together.
@@ -1325,11 +1325,11 @@ namespace SylaTra
                     stylusPoints = new StylusPointCollection(spc.Description);
                     stylusPoints.Add(spc);
                     break;
-                case 12:    //  图形绘制
+                case InkCanvasEditingMode.RecognizeShape:    //  图形绘制
                     stylusPoints = new StylusPointCollection(spc.Description);
                     stylusPoints.Add(spc);
                     break;
-                case 13:        //  自由绘图
+                case InkCanvasEditingMode.FreeDraw:        //  自由绘图
                     stylusPoints = new StylusPointCollection(spc.Description);
                     stylusPoints.Add(spc);
                     break;
@@ -1350,7 +1350,7 @@ namespace SylaTra
             Point p = new Point(spc[0].X, spc[0].Y);
             switch (_operation)
             {
-                case 0:     //  选择编辑
+                case InkCanvasEditingMode.Select:     //  选择编辑
                     if (_editFlag < 0 && _editRect.Visibility != Visibility.Visible)
                     {
                         // Rubber band. Taking the min corner and the absolute size keeps the width
@@ -1479,19 +1479,19 @@ namespace SylaTra
                         _editRect.RotateAngle = angle;
                     }
                     break;
-                case 1:     //  笔迹橡皮
+                case InkCanvasEditingMode.EraseByPoint:     //  笔迹橡皮
                     NotePage.Erase(p);
                     break;
-                case 2:     //  对象橡皮
+                case InkCanvasEditingMode.EraseByStroke:     //  对象橡皮
                     NotePage.Delete(p);
                     break;
-                case 10:    //  笔迹绘制
+                case InkCanvasEditingMode.Ink:    //  笔迹绘制
                     if (stylusPoints != null)
                     {
                         stylusPoints.Add(spc);
                     }
                     break;
-                case 20:     //  绘制图形
+                case InkCanvasEditingMode.CreateShape:     //  绘制图形
                      if (_creatingShape == null)
                     {
                         CreatingShapeInstance();
@@ -1504,9 +1504,9 @@ namespace SylaTra
                         _creatingShape = null;
                     }
                      break;
-                case 11:
-                case 12:
-                case 13:
+                case InkCanvasEditingMode.RecognizeText:
+                case InkCanvasEditingMode.RecognizeShape:
+                case InkCanvasEditingMode.FreeDraw:
                     if (stylusPoints != null)
                         stylusPoints.Add(spc);
                     break;
@@ -1524,7 +1524,7 @@ namespace SylaTra
             Point p = new Point(spc[0].X, spc[0].Y);
             switch (_operation)
             {
-                case 0:         //  选择编辑
+                case InkCanvasEditingMode.Select:         //  选择编辑
                     if (_editFlag < 0)
                     {
                         // Places the edit rectangle around whatever the rubber band selected.
@@ -1534,15 +1534,15 @@ namespace SylaTra
                         _rectangle.Visibility = Visibility.Hidden;
                     }
                     break;
-                case 1:     //  笔迹橡皮
+                case InkCanvasEditingMode.EraseByPoint:     //  笔迹橡皮
                     NotePage.Erase(p);
                     NotePage.StopErase();
                     break;
-                case 2:     //  对象橡皮
+                case InkCanvasEditingMode.EraseByStroke:     //  对象橡皮
                     NotePage.Delete(p);
                     NotePage.StopDelete();
                     break;
-                case 10:    //  笔迹绘制
+                case InkCanvasEditingMode.Ink:    //  笔迹绘制
                     if (stylusPoints != null)
                     {
                         stylusPoints.Add(spc);
@@ -1554,7 +1554,7 @@ namespace SylaTra
                         stylusPoints = null;
                     }
                     break;
-                case 20:    //  绘制图形
+                case InkCanvasEditingMode.CreateShape:    //  绘制图形
                     if (_creatingShape == null)
                     {
                         CreatingShapeInstance();
@@ -1567,7 +1567,7 @@ namespace SylaTra
                         _creatingShape = null;
                     }
                     break;
-                case 11:
+                case InkCanvasEditingMode.RecognizeText:
                     if (stylusPoints != null)
                     {
                         stylusPoints.Add(spc);
@@ -1584,7 +1584,7 @@ namespace SylaTra
                         textRecoWorker.RunWorkerAsync(DateTime.Now);
                     }
                     break;
-                case 12:		//	图形绘制
+                case InkCanvasEditingMode.RecognizeShape:		//	图形绘制
                     if (stylusPoints != null)
                     {
                         stylusPoints.Add(spc);
