@@ -121,7 +121,7 @@ namespace SylaTra
         private double beginMoveOffsetX = 0.0;
         private double beginMoveOffsetY = 0.0;
         private double beginMoveX = 0.0;
-        private double beginMOveY = 0.0;
+        private double beginMoveY = 0.0;
 
         // 编辑模式相关参数
         private int _editFlag = -1;
@@ -957,7 +957,7 @@ namespace SylaTra
                 beginMoveOffsetY = NotePage.OffsetY;
                 Point p = e.GetPosition(this);
                 beginMoveX = p.X;
-                beginMOveY = p.Y;
+                beginMoveY = p.Y;
             }
         }
 
@@ -968,7 +968,7 @@ namespace SylaTra
                 Point p = e.GetPosition(this);
                 // Setting the offsets notifies the page listener, which calls UpdatePageView.
                 NotePage.OffsetX = beginMoveOffsetX + p.X - beginMoveX;
-                NotePage.OffsetY = beginMoveOffsetY + p.Y - beginMOveY;
+                NotePage.OffsetY = beginMoveOffsetY + p.Y - beginMoveY;
             }
         }
 
@@ -1027,8 +1027,8 @@ namespace SylaTra
                 int width = (int)_stylusShape.Width;
                 int height = (int)_stylusShape.Height;
                 bool isRectangle = _stylusShape is RectangleStylusShape;
-                System.Drawing.Bitmap bm = new System.Drawing.Bitmap(width, height);
-                System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bm);
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height);
+                System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap);
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Brushes.Black, 1.0f);
@@ -1045,7 +1045,7 @@ namespace SylaTra
                 g.Flush();
                 g.Dispose();
                 pen.Dispose();
-                _pointEraseCursor = BitmapCursor.CreateBmpCursor(bm);
+                _pointEraseCursor = BitmapCursor.CreateBmpCursor(bitmap);
             }
             else
             {
@@ -1119,18 +1119,18 @@ namespace SylaTra
         {
             if (e.RecognitionStatus == Microsoft.Ink.RecognitionStatus.NoError)
             {
-                Action a = () =>
+                Action addText = () =>
                 {
-                    string ss = e.Result.TopAlternate.ToString();
+                    string recognized = e.Result.TopAlternate.ToString();
                     MyPoint pt = (MyPoint)(e.CustomData);
-                    // hei grows with the character count and is passed in the third SetBounds
-                    // argument, which takes the width in the typed-text call. wid is one line's
+                    // width grows with the character count and is passed in the third SetBounds
+                    // argument, which takes the width in the typed-text call. height is one line's
                     // height. Example: size 40 and 3 characters gives 140 by 60.
-                    double wid = RecognitTextSize + 20;
-                    double hei = ss.Length * RecognitTextSize + 20;
+                    double height = RecognitTextSize + 20;
+                    double width = recognized.Length * RecognitTextSize + 20;
                     LSPageObjectText text = new LSPageObjectText();
                     text.Document.Blocks.Clear();
-                    Paragraph para = new Paragraph(new Run(ss));
+                    Paragraph para = new Paragraph(new Run(recognized));
                     if (RecognitTextUnderline)
                     {
                         para.TextDecorations = TextDecorations.Underline;
@@ -1141,10 +1141,10 @@ namespace SylaTra
                     text.Document.FontSize = RecognitTextSize;
                     text.Document.FontStyle = RecognitTextItalic ? FontStyles.Italic : FontStyles.Normal;
                     text.Document.FontWeight = RecognitTextBold ? FontWeights.Bold : FontWeights.Normal;
-                    text.SetBounds(pt.X, pt.Y, hei, wid);
+                    text.SetBounds(pt.X, pt.Y, width, height);
                     NotePage.AddObj(text);
                 };
-                Dispatcher.BeginInvoke(a);
+                Dispatcher.BeginInvoke(addText);
                 
             }
             Microsoft.Ink.RecognizerContext context = (Microsoft.Ink.RecognizerContext)sender;
@@ -1406,13 +1406,13 @@ namespace SylaTra
                         t = t - _tmpRectA * Math.PI / 180;
                         double x2 = cx + v * Math.Cos(t);
                         double y2 = cy + v * Math.Sin(t);
-                        double k = x2 - x1;
-                        double l = y2 - y1;
+                        double dx = x2 - x1;
+                        double dy = y2 - y1;
                         // Example: start 100 by 80, with the unrotated pointer moved 10 right and
                         // 5 down. That gives w = 80 and h = 90, and x0 moves 10 right so the
                         // centre stays put. Neither side can go below 25.
-                        double w = _tmpRectW - k * 2;
-                        double h = _tmpRectH + l * 2;
+                        double w = _tmpRectW - dx * 2;
+                        double h = _tmpRectH + dy * 2;
                         if (w < 25) w = 25;
                         if (h < 25) h = 25;
                         double x0 = _tmpRectX - (w - _tmpRectW) * 0.5;
@@ -1421,9 +1421,9 @@ namespace SylaTra
                         // Everything above is recomputed from the snapshot taken at Down. The page
                         // therefore gets only the difference from the rectangle's current size, so
                         // repeated moves do not add up.
-                        double wp = w - _editRect.W;
-                        double hp = h - _editRect.H;
-                        NotePage.Resize(wp, hp);
+                        double dw = w - _editRect.W;
+                        double dh = h - _editRect.H;
+                        NotePage.Resize(dw, dh);
                         _editRect.SetBounds(x0, y0, w, h);
                     }
                     else if (_editFlag == 4)
@@ -1442,21 +1442,21 @@ namespace SylaTra
                         t = t - _tmpRectA * Math.PI / 180;
                         double x2 = cx + v * Math.Cos(t);
                         double y2 = cy + v * Math.Sin(t);
-                        double k = x2 - x1;
-                        double l = y2 - y1;
+                        double dx = x2 - x1;
+                        double dy = y2 - y1;
                         // Same as the handle above, except the width grows as the pointer moves
                         // right. Example: start W 100, unrotated pointer 10 right, so w = 120 and
                         // x0 = X - 10.
-                        double w = _tmpRectW + k * 2;
-                        double h = _tmpRectH + l * 2;
+                        double w = _tmpRectW + dx * 2;
+                        double h = _tmpRectH + dy * 2;
                         if (w < 25) w = 25;
                         if (h < 25) h = 25;
                         double x0 = _tmpRectX - (w - _tmpRectW) * 0.5;
                         double y0 = _tmpRectY - (h - _tmpRectH) * 0.5;
 
-                        double wp = w - _editRect.W;
-                        double hp = h - _editRect.H;
-                        NotePage.Resize(wp, hp);
+                        double dw = w - _editRect.W;
+                        double dh = h - _editRect.H;
+                        NotePage.Resize(dw, dh);
                         _editRect.SetBounds(x0, y0, w, h);
                     }
                     else if (_editFlag == 5)
@@ -1592,13 +1592,13 @@ namespace SylaTra
                         List<AForge.IntPoint> points = new List<AForge.IntPoint>();
                         foreach (StylusPoint sp in stylusPoints)
                         {
-                            points.Add(new AForge.IntPoint((int)sp.X, (int)(sp.Y)));
+                            points.Add(new AForge.IntPoint((int)sp.X, (int)sp.Y));
                         }
-                        AForge.Math.Geometry.SimpleShapeChecker ck = new AForge.Math.Geometry.SimpleShapeChecker();
+                        AForge.Math.Geometry.SimpleShapeChecker shapeChecker = new AForge.Math.Geometry.SimpleShapeChecker();
                         List<AForge.IntPoint> cornerPoints = new List<AForge.IntPoint>();
                         // A convex polygon takes priority. The circle test runs only when that
                         // fails. If neither matches, nothing is added and the stroke is discarded.
-                        if (ck.IsConvexPolygon(points, out cornerPoints))
+                        if (shapeChecker.IsConvexPolygon(points, out cornerPoints))
                         {
                             List<Point> pts = new List<Point>();
                             foreach (AForge.IntPoint ip in cornerPoints)
@@ -1616,8 +1616,8 @@ namespace SylaTra
                         {
                             AForge.Point center = new AForge.Point();
                             float radius = 0;
-                            ck.AngleError = 20;
-                            if (ck.IsCircle(points, out center, out radius))
+                            shapeChecker.AngleError = 20;
+                            if (shapeChecker.IsCircle(points, out center, out radius))
                             {
                                 LSPageObjectCicle circle = new LSPageObjectCicle
                                     (center.X, center.Y, radius);
