@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using System.Windows.Ink;
 
 namespace SylaTra
 {

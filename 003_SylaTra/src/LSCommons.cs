@@ -1,6 +1,3 @@
-using Microsoft.Ink;
-using System.Windows;
-using System.Windows.Forms;
 using System.Windows.Media;
 
 namespace SylaTra

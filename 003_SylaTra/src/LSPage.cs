@@ -1,13 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using Microsoft.Ink;
-
-using System.Windows.Controls;
-using System.Windows.Automation.Peers;
-using System.Windows.Automation.Provider;
-using System.Windows.Documents;
-using System.Windows.Media.Animation;
 
 namespace SylaTra
 {

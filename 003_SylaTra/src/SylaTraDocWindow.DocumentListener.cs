@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Ink;
-using System.Windows.Controls;
-using System.Net.Sockets;
 
 namespace SylaTra {
     //应用程序（文档窗口）

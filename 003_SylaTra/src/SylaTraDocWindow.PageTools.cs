@@ -1,9 +1,6 @@
-using System.Threading;
 using System.Windows;
-using System.Windows.Ink;
 using System.Windows.Media;
 using System.ComponentModel;
-using System.Net.Sockets;
 
 namespace SylaTra {
     public partial class SylaTraDocWindow : Window {

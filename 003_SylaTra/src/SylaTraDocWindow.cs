@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Ink;
 using System.Windows.Input;
@@ -8,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 
 using System.ComponentModel;
-using System.Net.Sockets;
 
 namespace SylaTra {
     public partial class SylaTraDocWindow : Window, INotifyPropertyChanged {

@@ -1,5 +1,0 @@
-using System.Windows;
-
-namespace SylaTra
-{
-}
