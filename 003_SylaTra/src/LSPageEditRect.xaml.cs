@@ -173,15 +173,13 @@ namespace SylaTra
                 return;
             RectX = x;
             RectY = y;
-            double oldDig = System.Math.Sqrt(RectW * RectW + RectH * RectH);
+            double diagonal = System.Math.Sqrt(RectW * RectW + RectH * RectH);
 
-            double newDig = oldDig + 100;
-            double nw = newDig;
-            double nh = newDig;
+            double frameSize = diagonal + 100;
 
-            double xx = RectX - (nw - RectW) / 2;
-            double yy = RectY - (nh - RectH) / 2;
-            this.Margin = new System.Windows.Thickness(xx, yy, 0, 0);
+            double left = RectX - (frameSize - RectW) / 2;
+            double top = RectY - (frameSize - RectH) / 2;
+            this.Margin = new System.Windows.Thickness(left, top, 0, 0);
         }
 
         public void SetSize(double w, double h)//宽度高度，不包括旋转按钮部分
@@ -190,16 +188,14 @@ namespace SylaTra
                 return;
             RectW = w;
             RectH = h;
-            double oldDig = System.Math.Sqrt(RectW * RectW + RectH * RectH);
+            double diagonal = System.Math.Sqrt(RectW * RectW + RectH * RectH);
 
-            double newDig = oldDig + 100;
-            double nw = newDig;
-            double nh = newDig;
-            this.Width = nw;
-            this.Height = nh;
+            double frameSize = diagonal + 100;
+            this.Width = frameSize;
+            this.Height = frameSize;
 
-            double left = (nw - RectW) / 2;
-            double top = (nh - RectH) / 2;
+            double left = (frameSize - RectW) / 2;
+            double top = (frameSize - RectH) / 2;
             grid.Margin = new System.Windows.Thickness(left, top, left, top);
         }
 
