@@ -67,8 +67,7 @@ namespace SylaTra
             // Every property goes through the constructor, so a new setting must be added here
             // too, or each CreateWith copy silently drops it. Color is a struct, so the copy
             // shares no state with this instance.
-            InkPenAttributes newObj = new InkPenAttributes(this.InkColor, this.Thickness,this.FitToCurve,this.IgnorePressure);
-            return newObj;
+            return new InkPenAttributes(this.InkColor, this.Thickness,this.FitToCurve,this.IgnorePressure);
         }
     }
 }
