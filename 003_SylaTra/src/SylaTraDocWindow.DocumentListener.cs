@@ -65,9 +65,9 @@ namespace SylaTra {
                             da.Height = DocWnd.Document.InkPenAttri.Thickness;
                             da.StylusTip = StylusTip.Ellipse;
                             da.IsHighlighter = false;
-                            Matrix mat = new Matrix(1.0, 0.0, 0.0, 0.333333, 0.0, 0.0);
-                            mat.Rotate(60);
-                            da.StylusTipTransform = mat;
+                            Matrix tipTransform = new Matrix(1.0, 0.0, 0.0, 0.333333, 0.0, 0.0);
+                            tipTransform.Rotate(60);
+                            da.StylusTipTransform = tipTransform;
                             DocWnd.PageInkCanvas.PenDA = da;
                         }
                         break;
@@ -94,9 +94,9 @@ namespace SylaTra {
                             da.Height = DocWnd.Document.InkWritingBrushAttri.Thickness;
                             da.StylusTip = StylusTip.Ellipse;
                             da.IsHighlighter = false;
-                            Matrix mat = new Matrix(0.666666, 0.0, 0.0, 1.0, 0.0, 0.0);
-                            mat.Rotate(-30);
-                            da.StylusTipTransform = mat;
+                            Matrix tipTransform = new Matrix(0.666666, 0.0, 0.0, 1.0, 0.0, 0.0);
+                            tipTransform.Rotate(-30);
+                            da.StylusTipTransform = tipTransform;
                             DocWnd.PageInkCanvas.PenDA = da;
                         }
                         break;
@@ -123,11 +123,11 @@ namespace SylaTra {
                         {
                             // As in UpdateEdit, ShapeDA falls back to black for non-solid stroke
                             // brushes.
-                            Color col = Colors.Black;
+                            Color strokeColor = Colors.Black;
                             if (DocWnd.Document.ShapeStrokeBrush is SolidColorBrush)
-                                col = ((SolidColorBrush)(DocWnd.Document.ShapeStrokeBrush)).Color;
+                                strokeColor = ((SolidColorBrush)(DocWnd.Document.ShapeStrokeBrush)).Color;
                             DocWnd.PageInkCanvas.ShapeStroke = DocWnd.Document.ShapeStrokeBrush;
-                            DocWnd.PageInkCanvas.ShapeDA.Color = col;
+                            DocWnd.PageInkCanvas.ShapeDA.Color = strokeColor;
                         }
                         break;
                     case "ShapeStrokeThickness":

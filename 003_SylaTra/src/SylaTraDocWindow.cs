@@ -164,9 +164,9 @@ namespace SylaTra {
                         // The tip is squashed to a third of its height and then rotated 60
                         // degrees, giving a slanted nib. For thickness 6 the tip is 6 wide and 2
                         // high before the rotation.
-                        Matrix mat11 = new Matrix(1.0, 0.0, 0.0, 0.333333, 0.0, 0.0);
-                        mat11.Rotate(60);
-                        da.StylusTipTransform = mat11;
+                        Matrix tipTransform = new Matrix(1.0, 0.0, 0.0, 0.333333, 0.0, 0.0);
+                        tipTransform.Rotate(60);
+                        da.StylusTipTransform = tipTransform;
                         PageInkCanvas.PenDA = da;
                         System.Drawing.Bitmap curbmp = SylaTra.Properties.Resources.cursor_pen;    // 钢笔状光标
                         PageInkCanvas.PenCursor = BitmapCursor.CreateBmpCursor(curbmp);
@@ -186,9 +186,9 @@ namespace SylaTra {
                         // The tip is narrowed to two thirds of its width and rotated -30 degrees.
                         // For thickness 6 the tip is 4 wide and 6 high before the rotation.
                         // DocumentListener builds the same matrix.
-                        Matrix mat12 = new Matrix(0.666666, 0.0, 0.0, 1.0, 0.0, 0.0);
-                        mat12.Rotate(-30);
-                        da.StylusTipTransform = mat12;
+                        Matrix tipTransform = new Matrix(0.666666, 0.0, 0.0, 1.0, 0.0, 0.0);
+                        tipTransform.Rotate(-30);
+                        da.StylusTipTransform = tipTransform;
                         PageInkCanvas.PenDA = da;
                         System.Drawing.Bitmap curbmp = SylaTra.Properties.Resources.cursor_writingbrush;    // 毛笔状光标
                         PageInkCanvas.PenCursor = BitmapCursor.CreateBmpCursor(curbmp);
@@ -300,11 +300,11 @@ namespace SylaTra {
                 case DocEditMode.Mode50:    // 画刷属性
                     // ShapeDA needs a plain color, so for a non-solid stroke brush it falls back
                     // to black while ShapeStroke keeps the real brush.
-                    Color col50 = Colors.Black;
+                    Color strokeColor = Colors.Black;
                     if (Document.ShapeStrokeBrush is SolidColorBrush)
-                        col50 = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
+                        strokeColor = ((SolidColorBrush)Document.ShapeStrokeBrush).Color;
                     PageInkCanvas.ShapeStroke = Document.ShapeStrokeBrush;
-                    PageInkCanvas.ShapeDA.Color = col50;
+                    PageInkCanvas.ShapeDA.Color = strokeColor;
                     PageInkCanvas.ShapeStrokeThickness = Document.ShapeStrokeThickness;
                     PageInkCanvas.ShapeDA.Width = Document.ShapeStrokeThickness;
                     PageInkCanvas.ShapeDA.Height = Document.ShapeStrokeThickness;
