@@ -101,7 +101,7 @@ namespace SylaTra
         //  当前编辑模式：0选择编辑 1笔迹橡皮 2对象橡皮 5视图移动 
         //  10手绘墨迹 11文字识别 12图形识别 13自由绘图 
         //  20绘制图形 25填充 30添加文本 
-        private int _operation = 0;
+        private int _editingMode = 0;
 
         // 操作参数
         private DrawingAttributes _shapeDA = null;
@@ -111,8 +111,8 @@ namespace SylaTra
         private LSTextEditWindow TextEditDlg = new LSTextEditWindow();
         
         //  页面布局参数
-        private double ReferWid = SystemParameters.PrimaryScreenWidth;
-        private double ReferHei = SystemParameters.PrimaryScreenHeight;
+        private double ReferWidth = SystemParameters.PrimaryScreenWidth;
+        private double ReferHeight = SystemParameters.PrimaryScreenHeight;
 
         private Viewbox PageViewbox;
         private MyGrid PagePane;
@@ -150,7 +150,7 @@ namespace SylaTra
                 if (_penCursor == value)
                     return;
                 _penCursor = value;
-                if (_operation == InkCanvasEditingMode.Ink)
+                if (_editingMode == InkCanvasEditingMode.Ink)
                     PagePane.Cursor = _penCursor;
             }
         }
@@ -345,12 +345,12 @@ namespace SylaTra
         /// </summary>
         public int EditingMode
         {
-            get { return _operation; } 
+            get { return _editingMode; } 
             set
             {
-                if (_operation == value)
+                if (_editingMode == value)
                     return;
-                _operation = value;
+                _editingMode = value;
                 PagePane.RemoveStylusPlugIns(_renderer);
                 _editRect.Visibility = Visibility.Hidden;
                 _rectangle.Visibility = Visibility.Hidden;
@@ -359,7 +359,7 @@ namespace SylaTra
                     _canvas.Children.Remove(_creatingShape.Element);
                     _creatingShape = null;
                 }
-                switch (_operation)
+                switch (_editingMode)
                 {
                     case InkCanvasEditingMode.Select:
                         PagePane.Cursor = Cursors.Arrow;
@@ -455,7 +455,7 @@ namespace SylaTra
                 if (value != null && _drawingAttributes != value)
                 {
                     _drawingAttributes = value;
-                    if (_operation == InkCanvasEditingMode.Ink)
+                    if (_editingMode == InkCanvasEditingMode.Ink)
                         _renderer.DrawingAttributes = _drawingAttributes;
                 }
             }
@@ -924,8 +924,8 @@ namespace SylaTra
             }
             PagePane.Width = PageWidth();
             PagePane.Height = PageHeight();
-            double zoom_x = ActualWidth / ReferWid;
-            double zoom_y = ActualHeight / ReferHei;
+            double zoom_x = ActualWidth / ReferWidth;
+            double zoom_y = ActualHeight / ReferHeight;
             double viewWidth = PagePane.Width * NotePage.Scale * zoom_x;
             double viewHeight = PagePane.Height * NotePage.Scale * zoom_y;
             double left = (ActualWidth - viewWidth) * 0.5 + NotePage.OffsetX * zoom_x;
@@ -1172,7 +1172,7 @@ namespace SylaTra
                 return;
             Point p = new Point(spc[0].X, spc[0].Y);
             _firstPt = p;
-            switch (_operation)
+            switch (_editingMode)
             {
                 case InkCanvasEditingMode.Select:     //  选择编辑
                     // A negative value means the edit rectangle was not hit. 1 opens the menu and
@@ -1347,7 +1347,7 @@ namespace SylaTra
             if (NotePage == null)
                 return;
             Point p = new Point(spc[0].X, spc[0].Y);
-            switch (_operation)
+            switch (_editingMode)
             {
                 case InkCanvasEditingMode.Select:     //  选择编辑
                     if (_editFlag < 0 && _editRect.Visibility != Visibility.Visible)
@@ -1521,7 +1521,7 @@ namespace SylaTra
             if (NotePage == null)
                 return;
             Point p = new Point(spc[0].X, spc[0].Y);
-            switch (_operation)
+            switch (_editingMode)
             {
                 case InkCanvasEditingMode.Select:         //  选择编辑
                     if (_editFlag < 0)
