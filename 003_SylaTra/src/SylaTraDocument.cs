@@ -285,7 +285,7 @@ namespace SylaTra
                 {
                     return;
                 }
-                Brush oldValue = shapeFillBrush; ;
+                Brush oldValue = shapeFillBrush;
                 shapeFillBrush = value;
                 NotifyPropertyChanged("ShapeFillBrush", oldValue, value);
             }
@@ -303,7 +303,7 @@ namespace SylaTra
                 {
                     return;
                 }
-                Brush oldValue = shapeStrokeBrush; ;
+                Brush oldValue = shapeStrokeBrush;
                 shapeStrokeBrush = value;
                 NotifyPropertyChanged("ShapeStrokeBrush", oldValue, value);
             }
@@ -343,27 +343,27 @@ namespace SylaTra
                 {
                     return;
                 }
-                DoubleCollection oldValue = strokeDashArray; ;
+                DoubleCollection oldValue = strokeDashArray;
                 strokeDashArray = value;
                 NotifyPropertyChanged("ShapeStrokeDashArray", oldValue, value);
             }
         }
 
-        Color textCol = Colors.Black;
+        Color textColor = Colors.Black;
         /// <summary>
         /// 文本对象绘制时所用的文字颜色
         /// </summary>
         public Color RecognitTextColor 
         {
-            get { return textCol; }
+            get { return textColor; }
             set
             {
-                if (value == textCol)
+                if (value == textColor)
                 {
                     return;
                 }
-                Color oldValue = textCol;
-                textCol = value;
+                Color oldValue = textColor;
+                textColor = value;
                 NotifyPropertyChanged("RecognitTextColor", oldValue, value);
             }
         }
