@@ -93,13 +93,13 @@ namespace SylaTra
         
         private Dictionary<String, NodeInf> NodesDict = new Dictionary<string, NodeInf>();
       
-        public NodeAddedHandled NodeAdded = null;
-        public NodeRemovedHandled NodeRemoved = null;
-        public NodeModifiedHandled NodeModified = null;
+        public NodeAddedHandler NodeAdded = null;
+        public NodeRemovedHandler NodeRemoved = null;
+        public NodeModifiedHandler NodeModified = null;
 
         public WriteInitDataDelegate WriteInitData = null;
         public ReadInitDataDelegate ReadInitData = null;
-        public UpdateDateDelegate UpdateData = null;
+        public UpdateDataDelegate UpdateData = null;
         public DealCommandDelegate DealCommand = null;
 
         private List<String> Viewers = new List<String>();

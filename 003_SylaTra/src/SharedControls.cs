@@ -9,13 +9,13 @@ namespace SylaTra
         Viewer,
     }
 
-    public delegate void NodeAddedHandled(NodeInf n);
-    public delegate void NodeRemovedHandled(NodeInf n);
-    public delegate void NodeModifiedHandled(NodeInf n);
-    public delegate void UpdateDateDelegate(NetworkStream stream);
+    public delegate void NodeAddedHandler(NodeInf n);
+    public delegate void NodeRemovedHandler(NodeInf n);
+    public delegate void NodeModifiedHandler(NodeInf n);
+    public delegate void UpdateDataDelegate(NetworkStream stream);
     public delegate void WriteInitDataDelegate(NetworkStream stream);
     public delegate bool ReadInitDataDelegate(NetworkStream stream);
-    public delegate void MsgReceivedHandled();
+    public delegate void MsgReceivedHandler();
     public delegate void LockDelegate();
     public delegate void UnlockDelegate();
     public delegate void DeleteDelegate();
